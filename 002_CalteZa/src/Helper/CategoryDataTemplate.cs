@@ -1,0 +1,116 @@
+using System;
+using CalteZa.Models;
+using CalteZa.ViewModel;
+using CalteZa.Views;
+using Xamarin.Forms;
+
+namespace CalteZa.Helper
+{
+    /// <summary>
+    /// Builds checkbox rows for either Category or PoiOrEventType items and syncs them with the
+    /// ExploreViewModel filters.
+    /// </summary>
+    public class CategoryDataTemplate
+    {
+        BasePage page;
+        ExploreViewModel viewModel;
+
+
+        public CategoryDataTemplate(BasePage page)
+        {
+            this.page = page;
+            // The page's BindingContext must already be an ExploreViewModel when this is
+            // constructed, or the cast throws.
+            viewModel = (ExploreViewModel)page.BindingContext;
+        }
+
+        public DataTemplate getCategoryDataTemplate()
+        {
+
+            return new DataTemplate(() =>
+            {
+
+                StackLayout stack = new StackLayout
+                {
+                    BackgroundColor = (Color)Application.Current.Resources["LightGray"],
+                    Padding = new Thickness(10),
+                    Orientation = StackOrientation.Horizontal
+                };
+
+                CheckBox checkBox = new CheckBox();
+                checkBox.BindingContextChanged += checkBoxBindingContextChanged;
+
+                Label label = new Label();
+
+                label.TextColor = Color.Black;
+                label.SetBinding(Label.TextProperty, "name");
+
+                stack.Children.Add(checkBox);
+                stack.Children.Add(label);
+                return stack;
+
+            });
+        }
+
+
+        /// <summary>
+        /// Runs on every context change, including cell reuse, so CheckedChanged is subscribed
+        /// again each time and may fire more than once per tick.
+        /// </summary>
+        void checkBoxBindingContextChanged(object sender, EventArgs e)
+        {
+            CheckBox details = (CheckBox)sender;
+            // The handler is attached before IsChecked is set, so restoring the saved state below
+            // also runs checkBoxChanged and re-executes the add or remove filter command.
+            details.CheckedChanged += checkBoxChanged;
+
+            // Exact type match, so subclasses of Category or PoiOrEventType are ignored.
+            if (details.BindingContext != null && details.BindingContext.GetType() == typeof(Category))
+            {
+                details.IsChecked = viewModel.getSettedCategory((Category)details.BindingContext);
+            }
+            else if (details.BindingContext != null && details.BindingContext.GetType() == typeof(PoiOrEventType))
+            {
+                details.IsChecked = viewModel.getSettedType((PoiOrEventType)details.BindingContext);
+            }
+
+        }
+
+        void checkBoxChanged(object sender, CheckedChangedEventArgs args)
+        {
+            CheckBox checkB = ((CheckBox)sender);
+            if (args.Value == true)
+            {
+
+                // BindingContext is dereferenced without a null check, so this assumes a bound
+                // item when the box changes.
+                if (checkB.BindingContext.GetType() == typeof(Category))
+                {
+                    viewModel.addCategoryFilter.Execute(checkB.BindingContext);
+                }
+                else if (checkB.BindingContext.GetType() == typeof(PoiOrEventType))
+                {
+                    viewModel.addTypeFilter.Execute(checkB.BindingContext);
+                }
+
+            }
+            else
+            {
+
+
+                if (checkB.BindingContext.GetType() == typeof(Category))
+                {
+
+                    viewModel.removeCategoryFilter.Execute(checkB.BindingContext);
+                }
+                else if (checkB.BindingContext.GetType() == typeof(PoiOrEventType))
+                {
+                    viewModel.removeTypeFilter.Execute(checkB.BindingContext);
+                }
+
+            }
+
+        }
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace CalteZa.Models
+{
+    public class Authentication
+    {
+        public LoginUser user { get; set; }
+        public string token { get; set; }
+    }
+}
