@@ -308,5 +308,71 @@ namespace CalteZa {
                 return ResourceManager.GetString("DEACTIVATE_ITINERARY", resourceCulture);
             }
         }
+        
+        internal static string SELECT_DEPARTURE_TIME_TOUR {
+            get {
+                return ResourceManager.GetString("SELECT_DEPARTURE_TIME_TOUR", resourceCulture);
+            }
+        }
+        
+        internal static string SELECT_ARRIVAL_TIME_TOUR {
+            get {
+                return ResourceManager.GetString("SELECT_ARRIVAL_TIME_TOUR", resourceCulture);
+            }
+        }
+        
+        internal static string searchByPlaceAndAroundMeLabel {
+            get {
+                return ResourceManager.GetString("searchByPlaceAndAroundMeLabel", resourceCulture);
+            }
+        }
+        
+        internal static string aroundMeLabel {
+            get {
+                return ResourceManager.GetString("aroundMeLabel", resourceCulture);
+            }
+        }
+        
+        internal static string distanceSelectionLabel {
+            get {
+                return ResourceManager.GetString("distanceSelectionLabel", resourceCulture);
+            }
+        }
+        
+        internal static string searchByDate {
+            get {
+                return ResourceManager.GetString("searchByDate", resourceCulture);
+            }
+        }
+        
+        internal static string searchStartDate {
+            get {
+                return ResourceManager.GetString("searchStartDate", resourceCulture);
+            }
+        }
+        
+        internal static string searchEndDate {
+            get {
+                return ResourceManager.GetString("searchEndDate", resourceCulture);
+            }
+        }
+        
+        internal static string searchByType {
+            get {
+                return ResourceManager.GetString("searchByType", resourceCulture);
+            }
+        }
+        
+        internal static string searchByCategory {
+            get {
+                return ResourceManager.GetString("searchByCategory", resourceCulture);
+            }
+        }
+        
+        internal static string suggestionSystemLabel {
+            get {
+                return ResourceManager.GetString("suggestionSystemLabel", resourceCulture);
+            }
+        }
     }
 }

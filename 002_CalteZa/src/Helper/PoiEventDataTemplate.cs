@@ -5,10 +5,8 @@ using XfEffects.Effects;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using CalteZa.Models;
-using CalteZa.Services;
 using CalteZa.ViewModel;
 using CalteZa.Views;
-using CalteZa.Shared;
 
 namespace CalteZa.Helper
 {

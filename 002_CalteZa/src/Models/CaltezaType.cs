@@ -12,6 +12,7 @@ namespace CalteZa.Models
         ROOM,
         SHOWCASE,
         ARTEFACT,
-        ITINERARY
+        ITINERARY,
+        GENERIC
     }
 }

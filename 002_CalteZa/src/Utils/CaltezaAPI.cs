@@ -314,17 +314,17 @@ namespace CalteZa.Utils
         {
             ClientHttp<NominatimValue> request = new ClientHttp<NominatimValue>();
 
-            Console.WriteLine("https://nominatim.openstreetmap.org/search/" + name + "?format=json");
-            return await request.getNominatim("https://nominatim.openstreetmap.org/search/" + name + "?format=json");
+            Console.WriteLine(StaticParameters.NOMINATIM_URL + "/search/" + name + "?format=json");
+            return await request.getNominatim(StaticParameters.NOMINATIM_URL + "/search/" + name + "?format=json");
         }
 
         public static async System.Threading.Tasks.Task<NominatimValue> GetNominatimValue(double latitude, double longitude)
         {
             ClientHttp<NominatimValue> request = new ClientHttp<NominatimValue>();
 
-            NominatimValue val = await request.getNominatimValue("https://nominatim.openstreetmap.org/reverse/?format=json&lat=" + latitude.ToString(CultureInfo.InvariantCulture) + "&lon=" + longitude.ToString(CultureInfo.InvariantCulture));
+            NominatimValue val = await request.getNominatimValue(StaticParameters.NOMINATIM_URL + "/reverse/?format=json&lat=" + latitude.ToString(CultureInfo.InvariantCulture) + "&lon=" + longitude.ToString(CultureInfo.InvariantCulture));
 
-            Console.WriteLine("https://nominatim.openstreetmap.org/reverse/?format=json&lat=" + latitude.ToString(CultureInfo.InvariantCulture) + "&lon=" + longitude.ToString(CultureInfo.InvariantCulture));
+            Console.WriteLine(StaticParameters.NOMINATIM_URL + "/reverse/?format=json&lat=" + latitude.ToString(CultureInfo.InvariantCulture) + "&lon=" + longitude.ToString(CultureInfo.InvariantCulture));
 
             return val;
         }

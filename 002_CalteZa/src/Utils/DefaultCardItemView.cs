@@ -1,5 +1,4 @@
 using FFImageLoading.Forms;
-using PanCardView.Processors;
 using System;
 using Xamarin.Forms;
 

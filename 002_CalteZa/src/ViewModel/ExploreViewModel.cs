@@ -316,8 +316,8 @@ namespace CalteZa.ViewModel
             }
         }
 
-        public Map map;      
-        public void setMap(Map map)
+        public Xamarin.Forms.GoogleMaps.Map map;      
+        public void setMap(Xamarin.Forms.GoogleMaps.Map map)
         {
             this.map = map;
 

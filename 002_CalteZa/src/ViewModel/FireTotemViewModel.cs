@@ -215,7 +215,7 @@ namespace CalteZa.ViewModel
         {
             applicationModel = ((App)App.Current).applicationModel;
 
-            firebase = new FirebaseClient("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
+            firebase = new FirebaseClient(Utils.StaticParameters.FIREBASE_URL);
             setConnectionCommand();
             setDisconnectionCommand();
 

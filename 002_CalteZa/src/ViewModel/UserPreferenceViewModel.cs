@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using CalteZa.Models;
-using CalteZa.Services;
 
 namespace CalteZa.ViewModel
 {

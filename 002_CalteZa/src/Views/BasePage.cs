@@ -44,10 +44,10 @@ namespace CalteZa.Views
             absoluteLayout.Children.Add(mainLayout);
             absoluteLayout.BackgroundColor = Color.White;
             //setto il posto iniziale del mainLayout rispetto al contenitore
-            mainLayout.setToPointOfTheScreen(.0, .0, 1, 1);
+            LayoutHelper.setToPointOfTheScreen(mainLayout, .0, .0, 1, 1);
 
             //activity indicator
-            boxLoading = absoluteLayout.createActivityIndicatorContainer(loadingText);
+            boxLoading = LayoutHelper.createActivityIndicatorContainer(absoluteLayout, loadingText);
 
             // The login form sits inside a scroll view so the fields stay reachable when the
             // keyboard or a small screen leaves too little height.
@@ -64,7 +64,7 @@ namespace CalteZa.Views
 
             //inserisci email
             loginForm.Children.Add(new StackLayout() { WidthRequest=App.ScreenWidth-20,HorizontalOptions=LayoutOptions.Center, Children = { new Label() { Text="Inserisci la tua email",FontFamily= Helper.Helper.FindResource("OpenSansSemiBold"), HorizontalTextAlignment= TextAlignment.Start, Padding = new Thickness(10, 0 ,0 ,1) },
-                          username = new Entry()
+                          (username = new Entry()
                           {
                               TextColor = Color.Black,
                               Placeholder = "Inserisci email",
@@ -72,13 +72,13 @@ namespace CalteZa.Views
                               HeightRequest = 50,
                               FontFamily= Helper.Helper.FindResource("OpenSansRegular"),
                               Keyboard = Keyboard.Email
-                          }
+                          })
                  }
             });
 
             //inserisci password
             loginForm.Children.Add(new StackLayout() {WidthRequest = App.ScreenWidth - 20, HorizontalOptions = LayoutOptions.Center, Children = { new Label() { Text="Inserisci la tua password",FontFamily= Helper.Helper.FindResource("OpenSansSemiBold"), HorizontalTextAlignment= TextAlignment.Start, Padding = new Thickness(10, 0 ,0 ,1) },
-                          password = new Entry()
+                          (password = new Entry()
                           {
                               IsPassword = true,
                               TextColor = Color.Black,
@@ -86,7 +86,7 @@ namespace CalteZa.Views
                               PlaceholderColor = Color.Gray,
                               HeightRequest = 50,
                               FontFamily= Helper.Helper.FindResource("OpenSansRegular"),
-                          }
+                          })
                  }
             });
       

@@ -1,5 +1,4 @@
 using CalteZa.Models;
-using CalteZa.Services;
 using CalteZa.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
@@ -7,7 +6,7 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
 namespace CalteZa.Views
 {
-    public class BaseTabbedPage : TabbedPage
+    public class BaseTabbedPage : Xamarin.Forms.TabbedPage
     {
         public StackLayout boxLoading;
         AbsoluteLayout absoluteLayout;
@@ -19,8 +18,8 @@ namespace CalteZa.Views
             
             // Android tabs are placed at the bottom and swiping between them is turned off, so the
             // scanner and lists do not switch tab by a swipe.
-            On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
-            On<Android>().SetIsSwipePagingEnabled(false);
+            On<Xamarin.Forms.PlatformConfiguration.Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
+            On<Xamarin.Forms.PlatformConfiguration.Android>().SetIsSwipePagingEnabled(false);
 
             explorePage = new NavigationPage(new ExplorePage(type, id)) {Title=AppResources.EXPLORE, IconImageSource = "pin.png" };
             bagPage = new NavigationPage(new BagPage()) { Title = AppResources.BAG, IconImageSource = "minibag.png" };

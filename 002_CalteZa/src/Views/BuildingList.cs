@@ -1,7 +1,6 @@
 using FFImageLoading.Forms;
 using CalteZa.Helper;
 using CalteZa.Models;
-using CalteZa.Persistence;
 using CalteZa.ViewModel;
 using System.Collections.Generic;
 using Xamarin.Forms;

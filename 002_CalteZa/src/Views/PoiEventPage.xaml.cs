@@ -1,7 +1,6 @@
 using ImageCircle.Forms.Plugin.Abstractions;
 using MediaManager;
 using MediaManager.Media;
-using Plugin.FirebasePushNotification;
 using Plugin.MapsPlugin;
 using CalteZa.CustomControls;
 using CalteZa.Helper;

@@ -3,7 +3,6 @@ using CalteZa.Models;
 using CalteZa.ViewModel;
 using System;
 using Xamarin.Forms;
-using CalteZa.Services;
 using CalteZa.Views;
 
 namespace CalteZa.Views

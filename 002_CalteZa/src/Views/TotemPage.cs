@@ -1,4 +1,3 @@
-using Plugin.MapsPlugin.Abstractions;
 using CalteZa.CustomControls;
 using CalteZa.Models;
 using CalteZa.ViewModel;

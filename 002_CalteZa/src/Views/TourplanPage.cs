@@ -1,4 +1,3 @@
-using Plugin.MapsPlugin.Abstractions;
 using CalteZa.CustomControls;
 using CalteZa.Helper;
 using CalteZa.Models;

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using CalteZa.ViewModel;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
-using CalteZa.Model;
 using CalteZa.CustomControls;
 using CalteZa.Helper;
 using System.Linq;
@@ -44,7 +43,7 @@ namespace CalteZa.Views
         {
             // The page title is bound to the view model's title, which only works because
             // BindingContext is set a few lines below.
-            SetBinding(TitleProperty, "title");
+            this.SetBinding(TitleProperty, "title");
 
             scroll = new ScrollView();
             stackScroll = new StackLayout();

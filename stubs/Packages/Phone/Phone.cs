@@ -31,8 +31,12 @@ namespace Stubs
         /// Completed by the host when the user answers.</summary>
         public static TaskCompletionSource<string> Pending { get; private set; }
 
+        /// <summary>The text of the last question asked (shown while Pending is set).</summary>
+        public static string Prompt { get; private set; }
+
         public static Task<string> Ask(string prompt)
         {
+            Prompt = prompt;
             Pending = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
             Show(prompt);
             return Pending.Task;
