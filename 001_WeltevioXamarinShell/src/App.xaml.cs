@@ -9,10 +9,12 @@ using Syncfusion.Licensing;
 using System.Globalization;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Xamarin.Forms.Xaml;
 using Application = Xamarin.Forms.Application;
 
 namespace Weltevio.Xamarin.Shell
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Application
     {
         /// <summary>

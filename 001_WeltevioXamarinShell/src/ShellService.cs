@@ -6,6 +6,8 @@ using System.Globalization;
 using System.Linq;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(Weltevio.Xamarin.Shell.ShellService))]
+
 namespace Weltevio.Xamarin.Shell
 {
     /// <summary>

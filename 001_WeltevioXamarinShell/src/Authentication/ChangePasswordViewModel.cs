@@ -8,7 +8,6 @@ using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Weltevio.Xamarin.Base.Common;
 using Weltevio.Xamarin.Base.Common.Resource;
-using Weltevio.Xamarin.Shell.BaseInfo;
 using Xamarin.Forms;
 
 namespace Weltevio.Xamarin.Shell.Authentication

@@ -2,14 +2,12 @@ using ASM.Weltevio.OutService.Contracts.Portal.Common.Data.Request;
 using ASM.Weltevio.OutService.Contracts.Portal.Common.Data.Response;
 using Microsoft.AppCenter.Crashes;
 using Weltevio.Xamarin.Base.Common;
-using Weltevio.Xamarin.Base.Common.Enums;
 using Weltevio.Xamarin.Base.Common.Helper;
 using Weltevio.Xamarin.Base.Common.Resource;
 using System;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Weltevio.Xamarin.Shell.Home;
 
 namespace Weltevio.Xamarin.Shell.Authentication
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 using System.ComponentModel;
-using Weltevio.Xamarin.Base.Common.Global;
+using static Weltevio.Xamarin.Base.Common.Global;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,10 +1,30 @@
+using System;
+using System.Windows.Input;
+using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data;
+using Microsoft.AppCenter.Crashes;
+using Weltevio.Xamarin.Base.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xamarin.Forms.Xaml;
 
 namespace Weltevio.Xamarin.Shell.Desktop
 {
 	public partial class ChildMenuDesktopPage : ContentPage
 	{
+		private ChildMenuDesktopPage ChildMenuDesktop;
+		private Image BtnMenuItem1, BtnMenuItem2, BtnMenuItem3, BtnMenuItem4, BtnMenuItem5, BtnMenuItem6, BtnMenuItem7, BtnMenuItem8, BtnMenuItem9;
+		private Label LblMenuItem1, LblMenuItem2, LblMenuItem3, LblMenuItem4, LblMenuItem5, LblMenuItem6, LblMenuItem7, LblMenuItem8, LblMenuItem9;
+		private Label LblMenuItemAmount;
+
+		/// <summary>
+		/// Shows the children of a parent menu item as one page of tiles.
+		/// </summary>
+		public ChildMenuDesktopPage(MenuPage menuPage)
+		{
+			InitializeComponent();
+			BindingContext = new ChildMenuDesktopPageViewModel(Navigation, menuPage);
+		}
+
 		/// <summary>
 		/// Items fill each row right to left (Item1 in column 2), and the grid stops 70 above the
 		/// bottom to leave room for the footer.
@@ -234,5 +254,82 @@ namespace Weltevio.Xamarin.Shell.Desktop
 				element.StyleId = name;
 			}
 		}
+	}
+
+	[Android.Runtime.Preserve(AllMembers = true)]
+	class ChildMenuDesktopPageViewModel : NavigationPageViewModelBase
+	{
+		public ICommand MenuItemTappedCommand { get; }
+
+		public ChildMenuDesktopPageViewModel(INavigation navigation, MenuPage menuPage) : base(navigation)
+		{
+			MenuItemTappedCommand = new Command(MenuItemTapped);
+			MenuPage = menuPage;
+		}
+
+		#region Properties
+
+		private bool _isBusy;
+
+		public bool IsBusy
+		{
+			get { return _isBusy; }
+			set
+			{
+				_isBusy = value;
+				OnPropertyChanged();
+			}
+		}
+
+		private bool _listIsEmpty;
+
+		public bool ListIsEmpty
+		{
+			get { return _listIsEmpty; }
+			set
+			{
+				_listIsEmpty = value;
+				OnPropertyChanged();
+			}
+		}
+
+		#endregion
+
+		/// <summary>
+		/// simple method for handling tap event
+		/// </summary>
+		private async void MenuItemTapped(object obj)
+		{
+			// Without a connection the tap is dropped before opening anything.
+			if (!CheckConnectivity()) return;
+
+			// The method is async void, so an exception escaping here could not be caught by the
+			// command; it is reported to App Center instead.
+			try
+			{
+				// A tapped object that is not a MenuItemDTO arrives as null.
+				await MenuHelper.MenuItemTapHandler(this, obj as MenuItemDTO);
+			}
+			catch (Exception exception)
+			{
+				Crashes.TrackError(exception);
+			}
+		}
+
+		private MenuPage _menuPage;
+
+		public MenuPage MenuPage
+		{
+			get { return _menuPage; }
+			set
+			{
+				_menuPage = value;
+				// ListIsEmpty is raised here only, so it tracks whether a menu page is assigned,
+				// not how many items that page holds.
+				ListIsEmpty = _menuPage == null;
+				OnPropertyChanged();
+			}
+		}
+
 	}
 }

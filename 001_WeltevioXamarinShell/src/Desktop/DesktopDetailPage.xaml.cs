@@ -1,4 +1,5 @@
 using Microsoft.AppCenter.Push;
+using Syncfusion.SfRotator.XForms;
 using Weltevio.Xamarin.Base.Common;
 using Weltevio.Xamarin.Base.Common.Helper;
 using Weltevio.Xamarin.Base.Common.Resource;
@@ -6,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Weltevio.Xamarin.Shell.Desktop
@@ -26,6 +28,9 @@ namespace Weltevio.Xamarin.Shell.Desktop
         /// </summary>
         private static string _notificationTitle;
         private static string _notificationMessage;
+        private DesktopDetailPage DesktopDetail;
+        private SfRotator MenuSFRotator;
+        private Label LblMenuItemAmount;
 
         public DesktopDetailPage()
         {
@@ -35,6 +40,154 @@ namespace Weltevio.Xamarin.Shell.Desktop
             BindingContext = _vm;
 
             ShellService.DesktopManager.SetDetailPage(_vm, this);
+        }
+
+        /// <summary>
+        /// Children are added in z-order: overlay, spinner and empty message sit above rotator.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            DesktopDetail = this;
+            // Registered so that the tiles' template finds this page, whose binding context holds
+            // MenuItemTappedCommand.
+            INameScope nameScope = new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("DesktopDetail", this);
+            Title = " ";
+
+            var layout = new RelativeLayout { Padding = new Thickness(0) };
+
+            var backgroundImage = new Image
+            {
+                Aspect = Aspect.AspectFill,
+                Source = "Image_Background00.png",
+                Opacity = 1,
+                BackgroundColor = (Color)Application.Current.Resources["PrimaryColor"]
+            };
+            layout.Children.Add(backgroundImage,
+                null,
+                null,
+                Constraint.RelativeToParent(parent => parent.Width),
+                Constraint.RelativeToParent(parent => parent.Height));
+
+            MenuSFRotator = new SfRotator
+            {
+                EnableLooping = false,
+                NavigationDelay = 1000,
+                NavigationDirection = NavigationDirection.Horizontal,
+                NavigationStripPosition = NavigationStripPosition.Bottom,
+                NavigationStripMode = NavigationStripMode.Dots,
+                DotsBorderColor = Color.White,
+                SelectedDotColor = Color.White,
+                UnselectedDotColor = Color.Transparent,
+                BackgroundColor = Color.Transparent
+            };
+            var menuItemTemplate = new DataTemplate();
+            var templateLoader = new MenuItemTemplateLoader
+            {
+                parentValues = new object[] { menuItemTemplate, MenuSFRotator, layout, this },
+                root = this
+            };
+            menuItemTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
+            templateLoader.parentValues[0] = menuItemTemplate;
+            MenuSFRotator.ItemTemplate = menuItemTemplate;
+            layout.Children.Add(MenuSFRotator,
+                Constraint.Constant(0),
+                Constraint.Constant(0),
+                Constraint.RelativeToParent(parent => parent.Width * 1 + 0),
+                Constraint.RelativeToParent(parent => parent.Height * 1 - 70));
+
+            var waitingBox = new BoxView
+            {
+                IsEnabled = false,
+                Style = (Style)Application.Current.Resources["WaitingBoxViewStyle"],
+                BackgroundColor = Color.Transparent
+            };
+            waitingBox.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
+            layout.Children.Add(waitingBox,
+                Constraint.Constant(0),
+                Constraint.Constant(0),
+                Constraint.RelativeToParent(parent => parent.Width * 1 + 0),
+                Constraint.RelativeToParent(parent => parent.Height * 1 + 0));
+
+            var busyIndicator = new ActivityIndicator
+            {
+                IsRunning = true,
+                IsEnabled = true,
+                Style = (Style)Application.Current.Resources["DefaultActivityIndicatorStyle"]
+            };
+            busyIndicator.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
+            layout.Children.Add(busyIndicator,
+                Constraint.RelativeToParent(parent => parent.Width * 0.5 - 25),
+                Constraint.RelativeToParent(parent => parent.Height * 0.5 - 25),
+                Constraint.Constant(50),
+                Constraint.Constant(50));
+
+            var emptyListImage = new Image
+            {
+                Aspect = Aspect.AspectFill,
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center,
+                Source = "Image_Cloud.png"
+            };
+            emptyListImage.SetBinding(VisualElement.IsVisibleProperty, "ListIsEmpty");
+            layout.Children.Add(emptyListImage,
+                Constraint.RelativeToParent(parent => parent.Width * 0.5 - 75),
+                Constraint.RelativeToParent(parent => parent.Height * 0.5 - 150),
+                Constraint.Constant(150),
+                Constraint.Constant(150));
+
+            LblMenuItemAmount = new Label
+            {
+                Text = "موردی یافت نشد!",
+                Style = (Style)Application.Current.Resources["DefaultLabelStyle"],
+                HorizontalOptions = LayoutOptions.Center
+            };
+            LblMenuItemAmount.SetBinding(VisualElement.IsVisibleProperty, "ListIsEmpty");
+            layout.Children.Add(LblMenuItemAmount,
+                Constraint.RelativeToParent(parent => parent.Width * 0.5 - 75),
+                Constraint.RelativeToParent(parent => parent.Height * 0.45 + 0),
+                Constraint.Constant(150),
+                Constraint.Constant(50));
+
+            var bottomBar = new BoxView
+            {
+                Color = (Color)Application.Current.Resources["PrimaryDarkColor"],
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            layout.Children.Add(bottomBar,
+                Constraint.Constant(0),
+                Constraint.RelativeToParent(parent => parent.Height * 1 - 70),
+                Constraint.RelativeToParent(parent => parent.Width * 1 + 0),
+                Constraint.Constant(60));
+
+            var bottomBarLine = new BoxView
+            {
+                Color = Color.White,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.Center
+            };
+            layout.Children.Add(bottomBarLine,
+                Constraint.Constant(0),
+                Constraint.RelativeToParent(parent => parent.Height * 1 - 70),
+                Constraint.RelativeToParent(parent => parent.Width * 1 + 0),
+                Constraint.Constant(0.4));
+
+            var logoImage = new Image
+            {
+                Aspect = Aspect.AspectFill,
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center,
+                Source = "Image_Logo.png"
+            };
+            layout.Children.Add(logoImage,
+                Constraint.RelativeToParent(parent => parent.Width * 0.5 - 25),
+                Constraint.RelativeToParent(parent => parent.Height * 1 - 65),
+                Constraint.Constant(50),
+                Constraint.Constant(50));
+
+            Content = layout;
         }
 
         protected override bool OnBackButtonPressed()
@@ -227,5 +380,114 @@ namespace Weltevio.Xamarin.Shell.Desktop
             };
         }
         #endregion
+
+        sealed partial class MenuItemTemplateLoader
+        {
+            /// <summary>
+            /// The template, the rotator, the layout and the page, searched in this order for
+            /// names and resources.
+            /// </summary>
+            internal object[] parentValues;
+            internal DesktopDetailPage root;
+
+            internal object LoadDataTemplate()
+            {
+                var grid = new Grid { BackgroundColor = Color.Transparent };
+                // Each template instance gets its own name scope, so the BtnMenuItemN and
+                // LblMenuItemN names do not clash between instances.
+                INameScope nameScope = new NameScope();
+                NameScope.SetNameScope (grid, nameScope);
+
+                grid.ColumnDefinitions.Add (new ColumnDefinition { Width = GridLength.Star });
+                grid.ColumnDefinitions.Add (new ColumnDefinition { Width = GridLength.Star });
+                grid.ColumnDefinitions.Add (new ColumnDefinition { Width = GridLength.Star });
+
+                grid.RowDefinitions.Add (new RowDefinition { Height = GridLength.Star });
+                // Each tile takes two rows: an image row that shares the leftover height with the
+                // other image rows, and a fixed 70-unit row for its title underneath.
+                grid.RowDefinitions.Add (new RowDefinition { Height = new GridLength (70) });
+                grid.RowDefinitions.Add (new RowDefinition { Height = GridLength.Star });
+                grid.RowDefinitions.Add (new RowDefinition { Height = new GridLength (70) });
+                grid.RowDefinitions.Add (new RowDefinition { Height = GridLength.Star });
+                grid.RowDefinitions.Add (new RowDefinition { Height = new GridLength (70) });
+
+                var desktopDetail = FindByName ("DesktopDetail");
+                var labelStyle = (Style)FindResource ("DesktopLabelStyle");
+
+                // Tiles fill each row from the rightmost column to the leftmost.
+                for (var index = 0; index < 9; index++)
+                    AddMenuItem (grid, nameScope, index + 1, index / 3 * 2, 2 - index % 3, desktopDetail, labelStyle);
+
+                return grid;
+            }
+
+            /// <summary>
+            /// Row is the tile's image row and its label goes in row + 1. For example, index 4
+            /// gives Item5 at row 2, column 1, with its label in row 3.
+            /// </summary>
+            void AddMenuItem (Grid grid, INameScope nameScope, int number, int row, int column, object desktopDetail, Style labelStyle)
+            {
+                var item = "Item" + number;
+
+                var image = new Image {
+                    Margin = new Thickness (15, 15, 15, 0),
+                    Aspect = Aspect.AspectFit,
+                    VerticalOptions = LayoutOptions.EndAndExpand
+                };
+                nameScope.RegisterName ("BtnMenuItem" + number, image);
+                if (image.StyleId == null)
+                    image.StyleId = "BtnMenuItem" + number;
+                Grid.SetRow (image, row);
+                Grid.SetColumn (image, column);
+                image.SetBinding (Image.SourceProperty, new Binding (item + ".ImageName"));
+
+                var tapGestureRecognizer = new TapGestureRecognizer ();
+                // The command comes from the DesktopDetail element's BindingContext rather than
+                // the tile's. The parameter is bound to the tile's own context, so a tap passes
+                // that ItemN object.
+                tapGestureRecognizer.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("BindingContext.MenuItemTappedCommand", source: desktopDetail));
+                tapGestureRecognizer.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("." + item));
+                image.GestureRecognizers.Add (tapGestureRecognizer);
+                grid.Children.Add (image);
+
+                var label = new Label ();
+                nameScope.RegisterName ("LblMenuItem" + number, label);
+                if (label.StyleId == null)
+                    label.StyleId = "LblMenuItem" + number;
+                Grid.SetRow (label, row + 1);
+                Grid.SetColumn (label, column);
+                label.SetBinding (Label.TextProperty, new Binding (item + ".Title"));
+                label.Style = labelStyle;
+                grid.Children.Add (label);
+            }
+
+            object FindByName (string name)
+            {
+                // The first entry in parentValues whose name scope holds the name wins. If none
+                // does, the result is null.
+                foreach (var value in parentValues) {
+                    if (value is BindableObject bindable) {
+                        var scope = NameScope.GetNameScope (bindable);
+                        var found = scope?.FindByName (name);
+                        if (found != null)
+                            return found;
+                    }
+                }
+                return null;
+            }
+
+            object FindResource (string key)
+            {
+                foreach (var value in parentValues) {
+                    if (value is VisualElement element && element.Resources.TryGetValue (key, out var resource))
+                        return resource;
+                }
+                // Application resources are searched only after every entry in parentValues. A
+                // missing key returns null.
+                if (Application.Current != null && Application.Current.Resources.TryGetValue (key, out var applicationResource))
+                    return applicationResource;
+                return null;
+            }
+        }
     }
 }

@@ -7,7 +7,6 @@ using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data;
 using Microsoft.AppCenter.Crashes;
 using Weltevio.Xamarin.Base.Common;
 using Xamarin.Forms;
-using Application = CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data.Application;
 
 namespace Weltevio.Xamarin.Shell.Desktop
 {

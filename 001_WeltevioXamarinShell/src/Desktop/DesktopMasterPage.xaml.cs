@@ -1,5 +1,4 @@
 using Weltevio.Xamarin.Base.Common;
-using Weltevio.Xamarin.Shell.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,10 +1,8 @@
 using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data;
 using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data.Request;
 using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data.Response;
-using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.DataContracts.Requests;
 using Newtonsoft.Json;
 using Weltevio.Xamarin.Base.Common;
-using Weltevio.Xamarin.Base.Common.Converters;
 using Weltevio.Xamarin.Base.Common.Pages;
 using Weltevio.Xamarin.Base.Common.Resource;
 using Weltevio.Xamarin.Base.Desktop;
