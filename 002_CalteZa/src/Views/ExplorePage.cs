@@ -223,6 +223,103 @@ namespace CalteZa.Views
 			focusPoiOverlay.IsVisible = false;
 		}
 
+		// riquadro in basso con nome, icona, stelle, cuore e dettagli del punto selezionato
+		private void SetFocusPoiOverlay()
+		{
+			focusPoiImage = new CachedImage
+			{
+				LoadingPlaceholder = "loading.gif",
+				Aspect = Aspect.AspectFill,
+				HeightRequest = App.ScreenWidth / 5,
+				WidthRequest = App.ScreenWidth / 5
+			};
+
+			f9pLabel = new Forms9Patch.Label
+			{
+				TextColor = (Color)Application.Current.Resources["Primary"],
+				FontFamily = Helper.Helper.FindResource("OpenSansSemiBold"),
+				MaxLines = 2,
+				AutoFit = Forms9Patch.AutoFit.Width,
+				FontSize = 16
+			};
+
+			iconType = Helper.LayoutHelper.labelIcon("", 25, "AppBlue", "CaltezaFont");
+
+			// The stars follow the clicked item's rating, the heart its place among the favourites.
+			valutationGrid = new ValutationGrid { HeightRequest = 20 };
+			valutationGrid.SetBinding(ValutationGrid.ValutationProperty, "clickedStar");
+			valutationViewOverlay = valutationGrid;
+
+			addIcon = new ImageButton { BackgroundColor = Color.Transparent, WidthRequest = 40, HeightRequest = 40 };
+			addIcon.SetBinding(ImageButton.SourceProperty, "SelectedImage");
+			addIcon.SetBinding(ImageButton.CommandProperty, "addToSelected");
+
+			selectButton = new Button
+			{
+				Text = "DETTAGLI",
+				TextColor = Color.White,
+				BackgroundColor = (Color)Application.Current.Resources["AppBlue"],
+				CornerRadius = 11
+			};
+			selectButton.Clicked += DetailsButton_Clicked;
+
+			centralGridOverlay = new Grid { ColumnSpacing = 10 };
+			centralGridOverlay.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+			centralGridOverlay.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+			centralGridOverlay.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+			centralGridOverlay.Children.Add(focusPoiImage, 0, 0);
+			centralGridOverlay.Children.Add(new StackLayout { Children = { f9pLabel, valutationViewOverlay, iconType } }, 1, 0);
+			centralGridOverlay.Children.Add(addIcon, 2, 0);
+
+			focusPoiOverlay = new StackLayout
+			{
+				Padding = 10,
+				BackgroundColor = Color.White
+			};
+			focusPoiOverlay.Children.Add(centralGridOverlay);
+			focusPoiOverlay.Children.Add(selectButton);
+
+			// Above the bottom buttons, across the whole width.
+			AbsoluteLayout.SetLayoutBounds(focusPoiOverlay, new Rectangle(0, 0.88, 1, AbsoluteLayout.AutoSize));
+			AbsoluteLayout.SetLayoutFlags(focusPoiOverlay, AbsoluteLayoutFlags.PositionProportional | AbsoluteLayoutFlags.WidthProportional);
+			absLayout.Children.Add(focusPoiOverlay);
+		}
+
+		// pulsanti in basso: lista e filtri
+		private void SetBottomOverlay()
+		{
+			Button listButton = new Button
+			{
+				Text = "LISTA",
+				TextColor = Color.White,
+				BackgroundColor = (Color)Application.Current.Resources["AppBlue"],
+				CornerRadius = 11,
+				HorizontalOptions = LayoutOptions.FillAndExpand
+			};
+			listButton.Clicked += ListButton_Clicked;
+
+			Button filterButton = new Button
+			{
+				Text = "FILTRI",
+				TextColor = Color.White,
+				BackgroundColor = (Color)Application.Current.Resources["AppOrange"],
+				CornerRadius = 11,
+				HorizontalOptions = LayoutOptions.FillAndExpand
+			};
+			filterButton.Clicked += FilterButton_Clicked;
+
+			StackLayout bottomOverlay = new StackLayout
+			{
+				Orientation = StackOrientation.Horizontal,
+				Padding = 10,
+				Children = { listButton, filterButton }
+			};
+
+			AbsoluteLayout.SetLayoutBounds(bottomOverlay, new Rectangle(0, 1, 1, AbsoluteLayout.AutoSize));
+			AbsoluteLayout.SetLayoutFlags(bottomOverlay, AbsoluteLayoutFlags.PositionProportional | AbsoluteLayoutFlags.WidthProportional);
+			absLayout.Children.Add(bottomOverlay);
+		}
+
 
 		protected override async void OnAppearing()
 		{

@@ -74,6 +74,133 @@ namespace CalteZa.Views
 
         TapGestureRecognizer gestureRecognizerOpenNavigation;
 
+        /// <summary>
+        /// Builds the frame of the page: map, header (stars, name, type icon, audio and heart),
+        /// description, thumbnails and the info grid. The item itself is loaded on the first
+        /// appearance, which fills the frame.
+        /// </summary>
+        public PoiEventPage(int id, CaltezaType type)
+        {
+            this.id = id;
+            this.type = type;
+            poiEventViewModel = new PoiEventViewModel(id, type);
+            BindingContext = poiEventViewModel;
+
+            isOpenInfoPage = false;
+            infoUtilIndex = 0;
+            action = new LogAction()
+            {
+                id_object = id,
+                type = type.ToString(),
+                operation = "Open details"
+            };
+
+            defineIcon();
+
+            gestureRecognizerOpenNavigation = new TapGestureRecognizer();
+            gestureRecognizerOpenNavigation.Tapped += GestureRecognizerOpenNavigation_Tapped;
+
+            poiPosition = new Map
+            {
+                MapType = MapType.Street,
+                HeightRequest = App.ScreenHeight / 4
+            };
+
+            //Header
+            valutation = new ValutationGrid { HeightRequest = App.ScreenHeight * 0.04 };
+
+            audio = new ImageButton { IsVisible = false, BackgroundColor = Color.Transparent };
+            audio.Clicked += Audio_Clicked;
+
+            heartEmpty = new ImageButton { BackgroundColor = Color.Transparent };
+            heartEmpty.SetBinding(ImageButton.SourceProperty, "poi.heart_image");
+            heartEmpty.Clicked += AddIcon_Clicked;
+
+            toolsButtonsStack = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.EndAndExpand
+            };
+            toolsButtonsStack.Children.Add(audio);
+            toolsButtonsStack.Children.Add(heartEmpty);
+
+            StackLayout headerLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
+            headerLayout.Children.Add(valutation);
+            headerLayout.Children.Add(toolsButtonsStack);
+
+            nameLabel = new Label
+            {
+                FontFamily = Helper.Helper.FindResource("OpenSansSemiBold"),
+                FontSize = 20,
+                TextColor = (Color)Application.Current.Resources["Primary"],
+                HorizontalOptions = LayoutOptions.StartAndExpand
+            };
+            iconType = LayoutHelper.labelIcon("", 30, "AppBlue", "CaltezaFont");
+
+            StackLayout nameLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
+            nameLayout.Children.Add(nameLabel);
+            nameLayout.Children.Add(iconType);
+
+            descriptionLabel = new Label
+            {
+                FontFamily = Helper.Helper.FindResource("OpenSansRegular"),
+                FontSize = 14
+            };
+
+            // Places open their inner structure, events their whole description.
+            visitText = type == CaltezaType.POI ? "VISITA" : "LEGGI TUTTO";
+            visit = new Button
+            {
+                Text = visitText,
+                TextColor = Color.White,
+                BackgroundColor = (Color)Application.Current.Resources["AppOrange"],
+                CornerRadius = 11
+            };
+            visit.Clicked += Visit_Clicked;
+
+            stack = new StackLayout { Padding = 10 };
+            stack.Children.Add(headerLayout);
+            stack.Children.Add(nameLayout);
+            stack.Children.Add(descriptionLabel);
+
+            //Gallery (events)
+            thumbnails = new HVScrollGridView
+            {
+                ListOrientation = StackOrientation.Horizontal,
+                IsVisible = false
+            };
+            thumbnails.SelectedItemChanged += Thumbnails_SelectedItemChanged;
+
+            //Info
+            infoUtilGrid = new Grid { Padding = new Thickness(10, 5) };
+            infoUtilGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.15, GridUnitType.Star) });
+            infoUtilGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.85, GridUnitType.Star) });
+
+            infoMainStacklayout = new StackLayout();
+            infoMainStacklayout.Children.Add(infoUtilGrid);
+
+            mainStackLayout = new StackLayout();
+            mainStackLayout.Children.Add(poiPosition);
+            mainStackLayout.Children.Add(stack);
+            mainStackLayout.Children.Add(thumbnails);
+            mainStackLayout.Children.Add(infoMainStacklayout);
+
+            scroll = new ScrollView { Content = mainStackLayout };
+            AbsoluteLayout.SetLayoutBounds(scroll, new Rectangle(0, 0, 1, 1));
+            AbsoluteLayout.SetLayoutFlags(scroll, AbsoluteLayoutFlags.All);
+
+            absLayout = new AbsoluteLayout();
+            absLayout.Children.Add(scroll);
+
+            ToolbarItem selectedToolbarItem = new ToolbarItem();
+            selectedToolbarItem.SetBinding(ToolbarItem.IconImageSourceProperty, "heartToolbar");
+            selectedToolbarItem.Clicked += SelectedToolbarItem_Clicked;
+            ToolbarItems.Add(selectedToolbarItem);
+
+            mainLayout = absLayout;
+            setPageContent("loading");
+        }
+
         async void GestureRecognizerOpenNavigation_Tapped(object sender, EventArgs e)
         {
             // The coordinates are turned into text and any comma is swapped for a dot, so a

@@ -31,6 +31,42 @@ namespace CalteZa.Views
             this.ColumnDefinitions.Add(new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(1 / 5.0, Xamarin.Forms.GridUnitType.Star) });
             // Zero spacing keeps the stars touching, so a tap always lands in some column.
             this.ColumnSpacing = 0;
+            drawStars();
+        }
+
+        /// <summary>
+        /// Every change of the value draws the stars again.
+        /// </summary>
+        private static void ValutationPropertyChanged(Xamarin.Forms.BindableObject bindable, object oldValue, object newValue)
+        {
+            ((ValutationGrid)bindable).drawStars();
+        }
+
+        /// <summary>
+        /// Five stars, one per column: a star is full (orange) when the value reaches at least half
+        /// of it, so 3.5 shows four full stars. An editable grid takes the tapped star as the new
+        /// value and hands it to its view model.
+        /// </summary>
+        private void drawStars()
+        {
+            this.Children.Clear();
+            for (int i = 0; i < 5; i++)
+            {
+                int value = i + 1;
+                Xamarin.Forms.Label star = CalteZa.Helper.LayoutHelper.labelIcon("\uF005", 20, Valutation >= i + 0.5 ? "AppOrange" : "LightGray", "FontAwesomeSolid");
+                star.HorizontalOptions = Xamarin.Forms.LayoutOptions.Center;
+                if (isEditable)
+                {
+                    Xamarin.Forms.TapGestureRecognizer tap = new Xamarin.Forms.TapGestureRecognizer();
+                    tap.Tapped += (sender, e) =>
+                    {
+                        Valutation = value;
+                        updateViewModel(this, value);
+                    };
+                    star.GestureRecognizers.Add(tap);
+                }
+                this.Children.Add(star, i, 0);
+            }
         }
 
 
@@ -38,6 +74,7 @@ namespace CalteZa.Views
         public void setEditable(bool editable)
         {
             this.isEditable = editable;
+            drawStars();
 
         }
 
