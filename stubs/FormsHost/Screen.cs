@@ -19,15 +19,16 @@ namespace FormsHost
         /// <summary>Delivers an SMS to the app (set by the app's start file).</summary>
         public static Action<string> Sms;
 
-        /// <summary>Extension point for views the screen does not know (CalteZa's map): the lines that describe
-        /// the view, or null. A described view is numbered, and the map commands reach it through MapTap/MapPan.</summary>
-        public static Func<View, IEnumerable<string>> Describe;
+        /// <summary>Extension point for views the screen does not know (CalteZa's map and scanner): the lines that
+        /// describe the view, or null. A described view is numbered, so are the lines with a tap (a pin, a cluster),
+        /// and the map commands reach the view through MapTap/MapPan.</summary>
+        public static Func<View, IEnumerable<(string Text, Action Tap)>> Describe;
 
-        /// <summary>`map N LAT LON`: the user taps the map at a point.</summary>
-        public static Action<View, double, double> MapTap;
+        /// <summary>`map N LAT LON`: the user taps the map at a point; false when the view is no map.</summary>
+        public static Func<View, double, double, bool> MapTap;
 
-        /// <summary>`pan N LAT LON KM`: the user moves the map by hand to a centre and radius.</summary>
-        public static Action<View, double, double, double> MapPan;
+        /// <summary>`pan N LAT LON KM`: the user moves the map by hand to a centre and radius; false when the view is no map.</summary>
+        public static Func<View, double, double, double, bool> MapPan;
 
         public const string Commands = "tap N|name|text, type N|name TEXT, back, tab N|title, menu, answer BUTTON, swipe left|right [N], "
             + "pick N VALUE, slide N VALUE, check N, map N LAT LON, pan N LAT LON KM, wait MS, show, quit; "
@@ -35,6 +36,7 @@ namespace FormsHost
 
         static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
         static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> Realised = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+        static readonly ConditionalWeakTable<CarouselView, Tuple<int, object>> Scrolled = new ConditionalWeakTable<CarouselView, Tuple<int, object>>();
         static List<(object Thing, string Text)> _targets = new List<(object, string)>();
         static StringBuilder _text;
 
@@ -145,13 +147,9 @@ namespace FormsHost
                         }
                     case "check": return Check(Find(args[0]));
                     case "map":
-                        if (!(Find(args[0]) is View map) || MapTap == null) return "not a map";
-                        MapTap(map, Number(args[1]), Number(args[2]));
-                        return null;
+                        return Find(args[0]) is View map && MapTap?.Invoke(map, Number(args[1]), Number(args[2])) == true ? null : "not a map";
                     case "pan":
-                        if (!(Find(args[0]) is View panned) || MapPan == null) return "not a map";
-                        MapPan(panned, Number(args[1]), Number(args[2]), Number(args[3]));
-                        return null;
+                        return Find(args[0]) is View panned && MapPan?.Invoke(panned, Number(args[1]), Number(args[2]), Number(args[3])) == true ? null : "not a map";
                     default: return "unknown command; commands: " + Commands;
                 }
             });
@@ -178,6 +176,7 @@ namespace FormsHost
             switch (target)
             {
                 case VisualElement disabled when !disabled.IsEnabled: return "it is disabled";
+                case Action action: action(); return null;
                 case Button button: button.SendClicked(); return null;
                 case ImageButton imageButton: imageButton.SendClicked(); return null;
                 case ToolbarItem item: ((IMenuItemController)item).Activate(); return null;
@@ -381,8 +380,8 @@ namespace FormsHost
             var lines = element is View described && Describe != null ? Describe(described)?.ToList() : null;
             if (lines != null)
             {
-                Line(depth, lines.FirstOrDefault() ?? element.GetType().Name, element);
-                foreach (var line in lines.Skip(1)) Line(depth + 1, line);
+                Line(depth, lines.FirstOrDefault().Text ?? element.GetType().Name, element);
+                foreach (var (text, tap) in lines.Skip(1)) Line(depth + 1, text, tap);
                 return;
             }
             switch (element)
@@ -553,8 +552,15 @@ namespace FormsHost
             if (items.Count == 0) VisitEmpty(carousel, depth, fresh);
             else
             {
+                // As a renderer: it scrolls to the CurrentItem the app sets (at first, or since the last print
+                // while Position stayed), else to Position, and keeps the two in step.
                 var position = Math.Max(0, Math.Min(carousel.Position, items.Count - 1));
+                var seen = Scrolled.TryGetValue(carousel, out var last);
+                if (items.Contains(carousel.CurrentItem) && (!seen || (last.Item1 == carousel.Position && !Equals(last.Item2, carousel.CurrentItem))))
+                    position = items.IndexOf(carousel.CurrentItem);
+                carousel.Position = position;
                 if (!Equals(carousel.CurrentItem, items[position])) carousel.CurrentItem = items[position];
+                Scrolled.AddOrUpdate(carousel, Tuple.Create(position, items[position]));
                 Line(depth, "carousel " + (position + 1) + "/" + items.Count + " (swipe left|right)", carousel);
                 Visit(Realise(carousel, items[position], carousel.ItemTemplate, fresh), depth + 1);
             }

@@ -3,11 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CalteZa.Models;
-using CalteZa.Utils;
 using CalteZa.Views;
 using FormsHost;
 using Xamarin.Forms;
-using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.GoogleMaps.Clustering;
 using Xunit;
 
@@ -23,37 +21,24 @@ namespace CalteZa.Tests
     public class AppStartTests
     {
         [Fact]
-        public async Task Explore_tab_shows_the_servers_pins_where_the_map_is_moved()
+        public async Task Explore_tab_shows_the_servers_pins_at_start()
         {
             var server = CaltezaServer.Server.Create("http://127.0.0.1:0");
             await server.StartAsync();
             var phone = Path.Combine(Path.GetTempPath(), "calteza-tests", Guid.NewGuid().ToString("N"));
             try
             {
-                var url = server.Urls.First();
-                StaticParameters.BASE_URL = url;
-                StaticParameters.PLAN_URL = url + "/plan?";
-                StaticParameters.ITACA_BASE_URL = url;
-                StaticParameters.RECOMMENDERSYSTEM = url + "/api/rs/get/";
-                StaticParameters.NOMINATIM_URL = url + "/nominatim";
-                StaticParameters.FIREBASE_URL = url + "/";
                 Directory.CreateDirectory(phone);
                 Platform.Init(phone);
-                App.ScreenWidth = (int)Device.Info.ScaledScreenSize.Width;
-                App.ScreenHeight = (int)Device.Info.ScaledScreenSize.Height;
-
-                var app = (App)Platform.Start(() => new App());
+                var app = (App)CaltezaStart.Start(server.Urls.First());
                 Assert.True(Platform.WaitIdle(20000));
                 var explore = Platform.Run(() => ((NavigationPage)((BaseTabbedPage)app.MainPage).Children[0]).CurrentPage);
                 var map = Platform.Run(() => Find<ClusteredMap>(explore));
 
-                // The map opens north-west of Catanzaro (ExplorePage's start region); moved there by
-                // hand it loads what the server has in the new region.
-                Platform.Run(() => map.PanTo(MapSpan.FromCenterAndRadius(new Position(38.9098, 16.5877), Distance.FromKilometers(20))));
-                Assert.True(Platform.WaitIdle(20000));
-
-                Assert.Equal(14, map.Pins.Count(p => p.BindingContext is Poi));
-                Assert.Equal(8, map.Pins.Count(p => p.BindingContext is EventOccurrence));
+                // The map is not drawn yet, so the first load takes the app's default box: Catanzaro,
+                // without Scolacium, the Lido and Squillace to the south and the two events there.
+                Assert.Equal(11, map.Pins.Count(p => p.BindingContext is Poi));
+                Assert.Equal(6, map.Pins.Count(p => p.BindingContext is EventOccurrence));
                 Assert.Empty(Platform.Errors);
             }
             finally

@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms.GoogleMaps: a map view that keeps its region and pins; there are no
 // tiles here, so its input (a tap on the map or a pin, a move by hand) comes from the host
-// (stubs/FormsHost) through TapMap, TapPin and PanTo, and the host reads Region and Pins.
+// (stubs/FormsHost) through TapMap, TapPin and PanTo, and the host reads Region and Pins. As on a
+// phone, the map has no visible region until it is drawn: the host calls Draw when it first shows it.
 using System;
 using System.Collections.ObjectModel;
 
@@ -94,7 +95,8 @@ namespace Xamarin.Forms.GoogleMaps
                                Math.Abs(bounds.NorthEast.Longitude - bounds.SouthWest.Longitude));
         }
 
-        internal bool Contains(Position p) =>
+        /// <summary>Whether the span holds the position (the host shows the pins on the screen by it).</summary>
+        public bool Contains(Position p) =>
             Math.Abs(p.Latitude - Center.Latitude) <= LatitudeDegrees / 2 && Math.Abs(p.Longitude - Center.Longitude) <= LongitudeDegrees / 2;
     }
 
@@ -194,6 +196,9 @@ namespace Xamarin.Forms.GoogleMaps
 
     public class Map : View
     {
+        MapSpan _pending;
+        bool _drawn;
+
         public MapType MapType { get; set; }
 
         public bool MyLocationEnabled { get; set; }
@@ -210,7 +215,7 @@ namespace Xamarin.Forms.GoogleMaps
 
         public ObservableCollection<Pin> Pins { get; } = new ObservableCollection<Pin>();
 
-        /// <summary>Null until the map is first moved.</summary>
+        /// <summary>Null until the map is drawn.</summary>
         public MapRegion Region { get; private set; }
 
         public Pin SelectedPin { get; private set; }
@@ -223,7 +228,25 @@ namespace Xamarin.Forms.GoogleMaps
 
         public event EventHandler<CameraIdledEventArgs> CameraIdled;
 
-        public void MoveToRegion(MapSpan mapSpan, bool animate = true) => Move(mapSpan, false);
+        /// <summary>Before the map is drawn, the region is only kept for then.</summary>
+        public void MoveToRegion(MapSpan mapSpan, bool animate = true)
+        {
+            if (_drawn)
+                Move(mapSpan, false);
+            else
+                _pending = mapSpan;
+        }
+
+        /// <summary>The host shows the map for the first time: the camera goes, as moved by code, to
+        /// the region asked for before.</summary>
+        public void Draw()
+        {
+            if (_drawn)
+                return;
+            _drawn = true;
+            if (_pending != null)
+                Move(_pending, false);
+        }
 
         /// <summary>The host's tap on the map at a point: it unselects the selected pin.</summary>
         public void TapMap(Position point)
