@@ -207,6 +207,8 @@ namespace FormsHost
         static void Attach(Application app)
         {
             if (_app == app) return;
+            // The pages of the app this one replaces leave the screen with it.
+            foreach (var page in _shown) page.SendDisappearing();
             _app = app;
             _modals.Clear();
             _shown = new HashSet<Page>();

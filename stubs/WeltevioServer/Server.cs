@@ -144,12 +144,14 @@ namespace WeltevioServer
         };
 
         /// <summary>
-        /// First factor: "2" wrong credentials, "3" locked (after MaxPasswordFailures wrong
-        /// passwords, for LockMinutes), "4" disabled, "-1" no second factor asked for; success
-        /// sends a new code by SMS.
+        /// First factor: "-1" a request it cannot take (a username not of digits, or no second
+        /// factor asked for), "2" wrong credentials, "3" locked (after MaxPasswordFailures wrong
+        /// passwords, for LockMinutes), "4" disabled; success sends a new code by SMS.
         /// </summary>
         private static object Login(Data data, LoginRequest r)
         {
+            if (!r.SendSecondFactor || !r.UserName.All(char.IsDigit))
+                return LoginResponse("-1");
             var user = data.Find(r.UserName);
             if (user == null)
                 return LoginResponse("2");
@@ -165,8 +167,6 @@ namespace WeltevioServer
             }
             if (user.Disabled)
                 return LoginResponse("4");
-            if (!r.SendSecondFactor)
-                return LoginResponse("-1");
             user._failures = 0;
             user._codeTries = 0;
             user._code = Random.Shared.Next(100000, 1000000).ToString();

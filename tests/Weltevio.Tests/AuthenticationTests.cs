@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
-using System.Globalization;
+using System.IO;
+using Weltevio.Xamarin.Base.Common;
 using Weltevio.Xamarin.Base.Common.Resource;
 using Weltevio.Xamarin.Shell.Authentication;
 using Xamarin.Forms;
@@ -8,31 +10,54 @@ using Xunit;
 namespace Weltevio.Tests
 {
     /// <summary>
-    /// The checks the sign-in and password pages make before calling the server (W2, W5).
+    /// The rules the sign-in and password jobs rest on (W2, W5): every login failure reaches its
+    /// popup text, the second factor's endings, the password checks.
     /// </summary>
     public class AuthenticationTests
     {
+        /// <param name="trouble">"network off", or a path that makes the server answer 404 (no response).</param>
         [Theory]
-        [InlineData(null, "secret1", "UsernameIsNullOrEmpty")]
+        [InlineData("", "Pass1234", "UsernameIsNullOrEmpty")]
         [InlineData("123456", "", "PasswordIsNullOrEmpty")]
-        [InlineData("12345", "secret1", "InvalidUsername")]
-        public void Login_rejects_bad_input_with_a_message_key_the_page_can_show(string username, string password, string expected)
+        [InlineData("12345", "Pass1234", "InvalidUsername")]
+        [InlineData("999999", "Pass1234", "Login2")]
+        [InlineData("123456", "Wrong123", "Login3", 5)]
+        [InlineData("456789", "Pass4567", "Login4")]
+        [InlineData("12345a", "Pass1234", "Login2")]
+        [InlineData("123456", "Pass1234", "UknownError", 1, "network off")]
+        [InlineData("123456", "Pass1234", "Login", 1, "/none")]
+        public void Each_login_failure_shows_its_message(string username, string password, string key, int tries = 1, string trouble = "")
         {
-            var vm = new LoginPageViewModel(null) { Username = username, Password = password };
-            string key = null;
-            MessagingCenter.Subscribe<LoginPageViewModel, string>(this, "LoginError", (sender, k) => key = k);
-            try
+            using (var phone = new PhoneSession(serverPath: trouble.StartsWith("/") ? trouble : ""))
             {
-                vm.LoginCommand.Execute(null);
-            }
-            finally
-            {
-                MessagingCenter.Unsubscribe<LoginPageViewModel, string>(this, "LoginError");
-            }
+                phone.Do("menu", "tap " + FieldsResource.LoginTitle);
+                if (trouble == "network off") phone.Do("network off");
+                for (var i = 0; i < tries; i++)
+                    phone.Do("answer 1", "type EntryUsername " + username, "type EntryPassword " + password, "tap " + FieldsResource.Login);
 
-            Assert.Equal(expected, key);
-            Assert.NotNull(ErrorMessageResource.ResourceManager.GetString(key, new CultureInfo("fa-IR")));
-            Assert.False(vm.IsBusy);
+                Assert.Equal(ErrorMessageResource.ResourceManager.GetString(key, ErrorMessageResource.Culture), phone.Alert);
+            }
+        }
+
+        [Theory]
+        [InlineData(3, 120, "SecondLoginTryLimitExceeded")]
+        [InlineData(1, 0, "SecondLoginTimedOut")]
+        public void Three_wrong_codes_or_an_expired_one_end_with_a_popup_and_a_new_login(int wrongCodes, int codeLifetime, string key)
+        {
+            var data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            File.WriteAllText(data, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"))
+                .Replace("\"CodeLifetimeSeconds\": 120", "\"CodeLifetimeSeconds\": " + codeLifetime));
+            using (var phone = new PhoneSession(data))
+            {
+                phone.SignIn("123456", "Pass1234", sendCode: false);
+                for (var i = 0; i < wrongCodes; i++)
+                    phone.Do("answer 1", "type EntrySecondFactor 1", "tap " + FieldsResource.Submit);
+
+                Assert.Equal(ErrorMessageResource.ResourceManager.GetString(key, ErrorMessageResource.Culture), phone.Alert);
+                phone.Do("answer 1");
+                Assert.IsType<LoginPage>(phone.Page);
+                Assert.Null(Global.LoginResponse);
+            }
         }
 
         [Fact]

@@ -224,7 +224,7 @@ namespace Weltevio.Xamarin.Shell.Authentication
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                 Password = null;
-                return new Tuple<bool, string>(false, ErrorMessageResource.UknownError);
+                return new Tuple<bool, string>(false, nameof(ErrorMessageResource.UknownError));
             }
 
             if (result != null)
@@ -259,9 +259,9 @@ namespace Weltevio.Xamarin.Shell.Authentication
                 }
             }
 
-            // A null response clears the password and reports failure with an empty message.
+            // A null response clears the password and reports the plain sign-in failure.
             Password = null;
-            return new Tuple<bool, string>(false, string.Empty);
+            return new Tuple<bool, string>(false, "Login");
         }
         private Tuple<bool, string> ValidateClientSide(string username, string password)
         {

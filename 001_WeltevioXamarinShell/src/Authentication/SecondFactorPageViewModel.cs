@@ -35,10 +35,12 @@ namespace Weltevio.Xamarin.Shell.Authentication
 
         private void SubscribeToOtpReceiving()
         {
-            // The subscription is keyed to this view model as sender, so only "OtpReceived"
-            // messages sent as SecondFactorPageViewModel reach it.
+            // Every "OtpReceived" sent as SecondFactorPageViewModel reaches every view model that
+            // subscribed; only the one of the second-factor page in front takes the code.
             MessagingCenter.Subscribe<SecondFactorPageViewModel, string>(this, "OtpReceived", (sender, code) =>
             {
+                if (Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault()?.BindingContext != this)
+                    return;
                 // Submit is async void, so this catch sees only errors thrown before its first
                 // await.
                 try

@@ -280,9 +280,10 @@ namespace Weltevio.Xamarin.Shell.Desktop
 
             _pushNotificationInited = true;
 
-            // Subscribed on Application.Current and never unsubscribed, so notifications keep
-            // arriving while this page is hidden.
-            MessagingCenter.Subscribe<Application>(Application.Current, "PushNotification", (model) =>
+            // Subscribed once per process, by this type rather than the first App (which a later
+            // start replaces), and never unsubscribed, so notifications keep arriving while this
+            // page is hidden.
+            MessagingCenter.Subscribe<Application>(typeof(DesktopDetailPage), "PushNotification", (model) =>
             {
                 if (!string.IsNullOrEmpty(_notificationTitle) && !string.IsNullOrEmpty(_notificationMessage))
                 {

@@ -85,8 +85,8 @@ namespace Weltevio.Xamarin.Shell.Desktop
     public static class MenuHelper
     {
         /// <summary>
-        /// Each response is cached for the process lifetime after its first non-null result, so
-        /// later rights or version changes are not refetched.
+        /// Each response is cached after its first non-null result; the user's menu only until
+        /// sign-out, so the next user gets their own.
         /// </summary>
         private static MenuItemResponse _publicMenuItems = null;
         private static MenuItemResponse _userMenuItems = null;
@@ -189,11 +189,12 @@ namespace Weltevio.Xamarin.Shell.Desktop
         }
 
         /// <summary>
-        /// The logged-in state picks which cached menu is used, and each of the two caches is
-        /// filled only once.
+        /// The logged-in state picks which cached menu is used; signed out, the user's cache is
+        /// dropped.
         /// </summary>
         public static async Task<List<MenuPage>> GetMenuItems()
         {
+            if (!Global.IsLoginSuccessful) _userMenuItems = null;
             var menuItems = Global.IsLoginSuccessful
                 ? await GetMenuItemsByUserPrivilege()
                 : await GetPublicMenuItems();
@@ -208,7 +209,6 @@ namespace Weltevio.Xamarin.Shell.Desktop
         /// </summary>
         public static async Task MenuItemTapHandler(this NavigationPageViewModelBase navigationPageViewModel, MenuItemDTO menuItem)
         {
-            // Runs before the null check below, so a null menuItem throws here.
             await HandleIfIsParentMenu(navigationPageViewModel, menuItem);
 
             if (string.IsNullOrEmpty(menuItem?.PageHandler))
@@ -235,7 +235,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
 
         private static async Task HandleIfIsParentMenu(NavigationPageViewModelBase navigationPageViewModel, MenuItemDTO menuItem)
         {
-            if (menuItem.ChildMenuItems != null && menuItem.ChildMenuItems.Any())
+            if (menuItem?.ChildMenuItems != null && menuItem.ChildMenuItems.Any())
             {
                 // All children go into one MenuPage, so more than nine children leaves every slot
                 // empty.
