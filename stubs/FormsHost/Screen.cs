@@ -388,6 +388,14 @@ namespace FormsHost
             {
                 case Label label:
                     var text = LabelText(label);
+                    // An icon font's star (a rating) is shown by its colour: coloured full, grey empty.
+                    if (text == "\uF005" && label.FontFamily?.Contains("Awesome") == true) text = label.TextColor.Saturation > 0.2 ? "★" : "☆";
+                    // Stars side by side (not tappable) share one line.
+                    if ((text == "★" || text == "☆") && !Tappable(label) && _text.Length > 1 && "★☆".IndexOf(_text[_text.Length - 2]) >= 0)
+                    {
+                        _text.Insert(_text.Length - 1, text);
+                        return;
+                    }
                     if (!string.IsNullOrEmpty(text) || Tappable(label)) Line(depth, text, Tappable(label) ? label : null);
                     return;
                 case Button button:

@@ -39,8 +39,8 @@ namespace CalteZa.Helper
                     Padding = 6
                 };
 
-                // The imageUrl binding below replaces this source once the cell has a binding
-                // context.
+                // The visited_image binding below replaces this source once the cell has a binding
+                // context: a visited stop shows its mark.
                 var image = new CachedImage
                 {
                     Source = new UriImageSource { Uri = new Uri("http://www.google.com/images/srpr/logo11w.png") },
@@ -48,10 +48,10 @@ namespace CalteZa.Helper
                     WidthRequest = 50,
                     HeightRequest = 50
                 };
-                image.SetBinding(CachedImage.SourceProperty, "imageUrl");
+                image.SetBinding(CachedImage.SourceProperty, "visited_image");
 
                 var name = new Label { TextColor = Color.Black };
-                name.SetBinding(Label.TextProperty, "name");
+                name.SetBinding(Label.TextProperty, "poi.extraData.name");
 
                 var time = new Label { TextColor = Color.Black };
                 time.SetBinding(Label.TextProperty, "startend");
@@ -97,9 +97,8 @@ namespace CalteZa.Helper
                 go.SetAppThemeColor(Button.BorderColorProperty,
                     (Color)Application.Current.Resources["SaclayGreen"],
                     (Color)Application.Current.Resources["White"]);
-                // The item's id travels in CommandParameter. openPoiPage unboxes it to int, so id
-                // must be an int.
-                go.SetBinding(Button.CommandParameterProperty, "id");
+                // The place's id travels in CommandParameter. openPoiPage unboxes it to int.
+                go.SetBinding(Button.CommandParameterProperty, "poi.extraData.id");
                 go.Clicked += openPoiPage;
 
                 var labelLayout = new StackLayout

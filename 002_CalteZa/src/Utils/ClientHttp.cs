@@ -358,7 +358,8 @@ namespace CalteZa.Utils
             var response = await client.PostAsync(url, data);
             string result = await response.Content.ReadAsStringAsync();
             System.Console.WriteLine(result);
-            return default(T);
+            // A bool answer says whether the server took the data.
+            return response.IsSuccessStatusCode && typeof(T) == typeof(bool) ? (T)(object)true : default(T);
         }
 
         /// <summary>

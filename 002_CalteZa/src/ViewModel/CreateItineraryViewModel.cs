@@ -142,10 +142,10 @@ namespace CalteZa.ViewModel
 
         public void removeFromDay(int day,int itemIndex)
         {
-            // Only the displayed list and the counter change here; the step already added to
-            // itinerary.steps stays in place.
+            // The day's itemIndex-th step goes with the stop; the next stop still takes a new
+            // sequence number.
             this.days[day].RemoveAt(itemIndex);
-            this.stepSequence[day]--;
+            this.itinerary.steps.Remove(this.itinerary.steps.FindAll(s => s.dayNumber == day + 1)[itemIndex]);
             OnPropertyChanged("removeFromDay");
         }
     }

@@ -229,6 +229,7 @@ namespace CalteZa.ViewModel
             distance = 0;
             isActiveSlider = false;
             placeText = "";
+            place = null;
             // The change is named after this method, so only bindings listening for "clearFilter"
             // are notified.
             OnPropertyChanged("clearFilter");
@@ -437,12 +438,10 @@ namespace CalteZa.ViewModel
             {
                 p.heart_image = "circle_heart_full.png";
                 applicationModel.addPoiToSelected(p);
-                int index = PoiOrEventOnMap.IndexOf(poiClicked);
+                int index = PoiOrEventOnMap.IndexOf(p);
                 if (index >= 0 && index < PoiOrEventOnMap.Count)
                 {
                     PoiOrEventOnMap[index].heart_image = "circle_heart_full.png";
-                    if (index < filteredPoiOrEvents.Count)
-                        filteredPoiOrEvents[index].heart_image = "circle_heart_empty.png";
                 }
                 if (applicationModel.PoiOrEventSelected.Count > 0)
                 {
@@ -454,12 +453,10 @@ namespace CalteZa.ViewModel
             {
                 applicationModel.removePoiFromSelected(p);
                 p.heart_image = "circle_heart_empty.png";
-                int index = PoiOrEventOnMap.IndexOf(poiClicked);
+                int index = PoiOrEventOnMap.IndexOf(p);
                 if (index >= 0 && index < PoiOrEventOnMap.Count)
                 {
                     PoiOrEventOnMap[index].heart_image = "circle_heart_empty.png";
-                    if (index < filteredPoiOrEvents.Count)
-                        filteredPoiOrEvents[index].heart_image = "circle_heart_empty.png";
                 }
                 if (applicationModel.PoiOrEventSelected.Count == 0)
                 {

@@ -205,6 +205,7 @@ namespace CalteZa.ViewModel
          
             buttonWriteReviewVisibility = true;
             applicationModel = ((App)Application.Current).applicationModel;
+            heartToolbar = ExploreViewModel.getIstance().heartToolbar;
             audioVisibility = false;
             isInPlying = false;
 
@@ -256,6 +257,9 @@ namespace CalteZa.ViewModel
                     selectedPois = false;
                 }
             }
+            // The map's view model shows the same favourites.
+            ExploreViewModel.getIstance().heartToolbar = heartToolbar;
+            ExploreViewModel.getIstance().selectedPois = selectedPois;
             // Raises change notification under the method's name instead of a property name.
             OnPropertyChanged("swapPoiSelected");
         }

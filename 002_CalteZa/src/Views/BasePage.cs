@@ -193,6 +193,7 @@ namespace CalteZa.Views
             this.model = model;
             loginScrollView.BindingContext = model;
             loginScrollView.SetBinding(ScrollView.IsVisibleProperty, "notAuthenticated");
+            loginForm.IsVisible = true;
             NavigationPage.SetHasBackButton(this, false);
         }
 

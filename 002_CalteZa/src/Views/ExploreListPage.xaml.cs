@@ -88,7 +88,7 @@ namespace CalteZa.Views
 
             // The list shows the filtered collection, not the full one, so searching and sorting
             // change only what the view model exposes here.
-            pagerListView.SetBinding(ItemsView.ItemsSourceProperty, "filteredPoiOrEvents");
+            pagerListView.SetBinding(ListView.ItemsSourceProperty, "filteredPoiOrEvents");
             pagerListView.ItemTapped += ListView_ItemTapped;
 
             StackLayout listLayout = new StackLayout();

@@ -62,6 +62,7 @@ namespace CalteZa.Views
         Label iconSite;
         Button visit;
         Button review;
+        Label noReviewMesage;
         string visitText;
 
         double latitude;
@@ -554,12 +555,9 @@ namespace CalteZa.Views
                     addNewReview.Clicked += SendReview_Clicked;
                     insertReviewStack.Children.Add(addNewReview);
 
-                    stackAccordion.Children.Add(review);
-
-                    // Reviews are fetched and listed only when the star value is above 1; at 1 or
-                    // below the section shows a no-reviews message. The star value is shown in the
+                    // Reviews are fetched and listed; with no rating yet the section also shows a
+                    // no-reviews message until a review is sent. The star value is shown in the
                     // header grid in both cases.
-                    if (p.star > 1)
                     {
                         poiEventViewModel.getReviews();
                         ListView reviewList = new ListView
@@ -578,10 +576,9 @@ namespace CalteZa.Views
                         stackAccordion.Children.Add(reviewList);
                         valutation.Valutation = p.star;
                     }
-                    else
+                    if (p.star == 0)
                     {
-                        valutation.Valutation = p.star;
-                        Label noReviewMesage = new Label { Text = "Non ci sono recensioni" };
+                        noReviewMesage = new Label { Text = "Non ci sono recensioni" };
                         stackAccordion.Padding = new Thickness(10);
                         stackAccordion.BackgroundColor = Color.White;
                         stackAccordion.Children.Add(noReviewMesage);
@@ -617,8 +614,6 @@ namespace CalteZa.Views
                     accordionReview.AccordionContentView = stackAccordion;
                     this.infoMainStacklayout.Children.Add(accordionReview);
 
-                    this.infoMainStacklayout.Children.Add(accordionReview);
-
                     review = new Button { Text = "Lascia la tua opinione", HorizontalOptions = LayoutOptions.Center };
                     review.Clicked += Review_Clicked;
                     stackAccordion.Children.Add(review);
@@ -644,7 +639,6 @@ namespace CalteZa.Views
                     addNewReview.Clicked += SendReview_Clicked;
                     insertReviewStack.Children.Add(addNewReview);
 
-                    if (s.star > 1)
                     {
                         poiEventViewModel.getReviews();
                         ListView reviewList = new ListView
@@ -659,10 +653,9 @@ namespace CalteZa.Views
                         stackAccordion.Children.Add(reviewList);
                         valutation.Valutation = s.star;
                     }
-                    else
+                    if (s.star == 0)
                     {
-                        valutation.Valutation = s.star;
-                        Label noReviewMesage = new Label { Text = "Non ci sono recensioni" };
+                        noReviewMesage = new Label { Text = "Non ci sono recensioni" };
                         stackAccordion.Padding = new Thickness(10);
                         stackAccordion.BackgroundColor = Color.White;
                         stackAccordion.Children.Add(noReviewMesage);
@@ -778,6 +771,7 @@ namespace CalteZa.Views
             if (poiEventViewModel.applicationModel.authenticated)
             {
                 await poiEventViewModel.sendMyReview();
+                if (noReviewMesage != null) noReviewMesage.IsVisible = false;
             }
             boxLoading.IsVisible = false;
         }
@@ -979,7 +973,7 @@ namespace CalteZa.Views
 
         /// <summary>
         /// Adds one grid row with the heading and, for each opening, its name, its day range and
-        /// its hours as hh:mm.
+        /// its hours as HH:mm.
         /// </summary>
         private void setNormalOpening(List<Opening> normalOpenenig)
         {
@@ -1008,7 +1002,7 @@ namespace CalteZa.Views
 
                 Label jourOpening = new Label
                 {
-                    Text = string.Format("{0:hh:mm}", day.time_from_formatted) + " - " + string.Format("{0:hh:mm}", day.time_to_formatted)
+                    Text = string.Format("{0:HH:mm}", day.time_from_formatted) + " - " + string.Format("{0:HH:mm}", day.time_to_formatted)
 
 
                 };
@@ -1041,8 +1035,8 @@ namespace CalteZa.Views
 
                 Label label_type = new Label
                 {
-                    Text = "DAL: " + string.Format("{0:dd/MM/yyyy hh:mm}", jour.date_from) +
-                           " AL:" + string.Format("{0:dd/MM/yyyy hh:mm}", jour.date_to)
+                    Text = "DAL: " + string.Format("{0:dd/MM/yyyy HH:mm}", jour.date_from) +
+                           " AL:" + string.Format("{0:dd/MM/yyyy HH:mm}", jour.date_to)
                 };
                 Label daySpecial = new Label
                 {

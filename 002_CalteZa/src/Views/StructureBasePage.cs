@@ -272,15 +272,13 @@ namespace CalteZa.Views
         /// </summary>
         private async void ContentFirstAccordion_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            boxLoading.IsVisible = true;
-
             isOpenInfo = true;
-            // This returns while the loading box is still visible. The null selection comes from
-            // resetting SelectedItem below.
+            // The null selection comes from resetting SelectedItem below.
             if (((ListView)sender).SelectedItem == null)
             {
                 return;
             }
+            boxLoading.IsVisible = true;
 
             switch (type)
             {
@@ -310,16 +308,16 @@ namespace CalteZa.Views
         }
 
         /// <summary>
-        /// isOpenInfo is not set here. Opening an artefact therefore counts as leaving this page,
-        /// and its visit gets logged.
+        /// Opening an artefact does not count as leaving this page.
         /// </summary>
         private async void ContentSecondAccordion_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            boxLoading.IsVisible = true;
+            isOpenInfo = true;
             if (((ListView)sender).SelectedItem == null)
             {
                 return;
             }
+            boxLoading.IsVisible = true;
             await Navigation.PushAsync(new StructureBasePage(CaltezaType.ARTEFACT, ((Artefact)e.SelectedItem).id));
             ((ListView)sender).SelectedItem = null;
             boxLoading.IsVisible = false;

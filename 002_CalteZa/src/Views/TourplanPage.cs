@@ -136,9 +136,8 @@ namespace CalteZa.Views
                 return;
             }
 
-            // titleLayout is kept across rebuilds, so each call with a non-zero id adds another
-            // activation label to it.
-            if (id != 0)
+            // titleLayout is kept across rebuilds, so the activation label is added to it once.
+            if (id != 0 && titleLayout.Children.Count == 2)
             {
                 Label activationLabel = new Label {
                     FontFamily = Helper.Helper.FindResource("OpenSansSemiBold"),
@@ -235,8 +234,8 @@ namespace CalteZa.Views
                     {
                         if (sender.Equals(lists[i]))
                         {
-                            ((Visit)e.Item).visited_image = "apply.png";
                             viewModel.visit(v.poi.extraData, i, e.ItemIndex);
+                            ((Visit)e.Item).visited_image = viewModel.bagItem.Log.visited(i + 1, e.ItemIndex + 1) ? "apply.png" : "";
                             break;
                         }
                     }
@@ -291,7 +290,8 @@ namespace CalteZa.Views
         {
             // The loading overlay is hidden again only after activate completes.
             boxLoading.IsVisible = true;
-            await viewModel.activate();
+            if (viewModel.bagItem.activation_status == 1) await viewModel.deActivate();
+            else await viewModel.activate();
             boxLoading.IsVisible = false;
         }
 
