@@ -24,13 +24,7 @@ namespace CalteZa.Tests
             {
                 _app = CaltezaServer.Server.Create("http://127.0.0.1:0");
                 await _app.StartAsync();
-                var url = _app.Urls.First();
-                StaticParameters.BASE_URL = url;
-                StaticParameters.PLAN_URL = url + "/plan?";
-                StaticParameters.ITACA_BASE_URL = url;
-                StaticParameters.RECOMMENDERSYSTEM = url + "/api/rs/get/";
-                StaticParameters.NOMINATIM_URL = url + "/nominatim";
-                StaticParameters.FIREBASE_URL = url + "/";
+                FormsHost.CaltezaStart.PointAt(_app.Urls.First());
             }
 
             public async Task DisposeAsync() => await _app.DisposeAsync();
