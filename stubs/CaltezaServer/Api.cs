@@ -20,9 +20,8 @@ namespace CaltezaServer
                 var box = new[] { "nelat", "nelong", "swlat", "swlong" }.Select(k => ParseDbl(c.Query[k])).ToArray();
                 if (box.Any(v => v == null))
                     return Reply(c, null, "Parametri nelat, nelong, swlat, swlong obbligatori.", 422);
-                // The corners may come in either order: the box spans from the smaller to the larger value.
-                double lat0 = Math.Min(box[0].Value, box[2].Value), lat1 = Math.Max(box[0].Value, box[2].Value);
-                double lon0 = Math.Min(box[1].Value, box[3].Value), lon1 = Math.Max(box[1].Value, box[3].Value);
+                // The box spans from the south-west corner to the north-east one.
+                double lat0 = box[2].Value, lat1 = box[0].Value, lon0 = box[3].Value, lon1 = box[1].Value;
                 return Reply(c, PlacesEvents(s, c, p => p.lat >= lat0 && p.lat <= lat1 && p.lon >= lon0 && p.lon <= lon1, null));
             }));
 
@@ -444,15 +443,13 @@ namespace CaltezaServer
             };
         }
 
-        /// <summary>The app sends the period as seconds since 1970 on its own clock and reads it back as .NET ticks.</summary>
+        /// <summary>The period as the app sent it: seconds since 1970 on its own clock.</summary>
         private static JsonObject TourplanOut(JsonObject t, bool data = true) => new JsonObject
         {
             ["id"] = t["id"].DeepClone(), ["name"] = t["name"].DeepClone(),
-            ["date_start"] = Unix(t["date_start"]).Ticks, ["date_end"] = Unix(t["date_end"]).Ticks,
+            ["date_start"] = t["date_start"].DeepClone(), ["date_end"] = t["date_end"].DeepClone(),
             ["data"] = data ? t["data"].DeepClone() : null
         };
-
-        private static DateTime Unix(JsonNode seconds) => new DateTime(1970, 1, 1).AddSeconds(seconds.GetValue<long>());
         #endregion
     }
 }

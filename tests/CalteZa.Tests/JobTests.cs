@@ -242,12 +242,13 @@ namespace CalteZa.Tests
             phone.Do("type 1 Due giorni", "pick 2 2027-07-01", "pick 3 09:00", "pick 4 2027-07-02", "pick 5 18:00");
             var screen = phone.Do("map 6 38.9077 16.5937", "map 6 38.9098 16.5877", "tap CREA", "tap GIORNO 1");
             Assert.Contains("=== VISITA PIANIFICATA : Due giorni ===", screen);
-            Assert.True(Before(screen, "Duomo di Catanzaro", "MARCA - Museo delle Arti di Catanzaro"));
+            Assert.True(Before(screen, "Duomo di Catanzaro\n    09:00 - 09:40", "MARCA - Museo delle Arti di Catanzaro"));
             phone.Do("tap SALVA IN VALIGIA");
             Assert.Contains("Due giorni\n    01/07/2027 09:00\n    02/07/2027 18:00", phone.SignIn());
 
             screen = phone.Do("tap 5", "tap Attiva", "tap GIORNO 1", "tap 3", "answer Contrassegna come visitato");
             Assert.Contains("Itinerario attivo", screen);
+            Assert.Contains("GIORNO 1 - 01/07/2027", screen);
             Assert.Contains("image \"apply.png\"\n    Duomo di Catanzaro", screen);
             phone.Do("tap AGGIORNA");
             Assert.Contains("\"status\":1,\"day_number\":1,\"sequence\":1", phone.Store.BagItems.Single()["log"].ToString());

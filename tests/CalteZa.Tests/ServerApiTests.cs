@@ -121,7 +121,7 @@ namespace CalteZa.Tests
             Bag bag = await CaltezaAPI.GetBag(token);
             Tourplan saved = await CaltezaAPI.GetTourplan(bag.items.Single(i => i.name == "Catanzaro in due giorni").tour_plan.id, token);
 
-            Assert.Equal(new DateTime(2027, 7, 1, 16, 0, 0), new DateTime(saved.date_start));
+            Assert.Equal(start, saved.date_start);
             Assert.Equal(visits.Select(v => v.enter), saved.GetSolution().visits.Select(v => v.enter));
             Assert.Equal("9,2,1", saved.GetInstance().poi);
         }

@@ -125,7 +125,7 @@ namespace CalteZa.Helper
                         Content = new StackLayout
                         {
                             Orientation = StackOrientation.Horizontal,
-                            Children = {image, labelLayout, buttonLayout, visitor, indicatorColor}
+                            Children = {image, labelLayout, buttonLayout, indicatorColor}
                         }
                     });
                 var viewCell = new ViewCell

@@ -16,6 +16,11 @@ namespace CalteZa.Models
         public string type { get; set; }
 
         public TourPoi poi { get; set; }
+
+        /// <summary>
+        /// When the visit begins and ends, e.g. "09:30 - 10:15" (enter and exit are ticks).
+        /// </summary>
+        public string startend => new System.DateTime(enter).ToString("HH:mm") + " - " + new System.DateTime(exit).ToString("HH:mm");
         public string visited_image
         {
             get

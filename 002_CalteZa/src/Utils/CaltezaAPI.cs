@@ -204,12 +204,12 @@ namespace CalteZa.Utils
 
         public static async Task<PoiEvent> GetPoiEvent(MapBounds bounds)
         {
-            return await GetPoiEvent(bounds.sw.Latitude, bounds.sw.Longitude, bounds.ne.Latitude, bounds.ne.Longitude);
+            return await GetPoiEvent(bounds.ne.Latitude, bounds.ne.Longitude, bounds.sw.Latitude, bounds.sw.Longitude);
         }
 
         public static async Task<PoiEvent> GetPoiEvent(MapBounds bounds, string filter)
         {
-            return await GetPoiEvent(bounds.sw.Latitude, bounds.sw.Longitude, bounds.ne.Latitude, bounds.ne.Longitude, filter);
+            return await GetPoiEvent(bounds.ne.Latitude, bounds.ne.Longitude, bounds.sw.Latitude, bounds.sw.Longitude, filter);
         }
 
         public static async System.Threading.Tasks.Task<Me> GetMe(string token)

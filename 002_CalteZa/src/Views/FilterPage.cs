@@ -327,7 +327,7 @@ namespace CalteZa.Views
                 WidthRequest = App.ScreenWidth - 20,
                 CornerRadius = 11,
                 HorizontalOptions = LayoutOptions.Center,
-                BackgroundColor = this.BackgroundColor = (Color)Application.Current.Resources["DarkGray"],
+                BackgroundColor = (Color)Application.Current.Resources["DarkGray"],
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label))
             };
             clearFilter.Clicked += ClearFilterButton_Clicked;
