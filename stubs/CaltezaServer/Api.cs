@@ -303,6 +303,9 @@ namespace CaltezaServer
                     ["content"] = content, ["received_at"] = DateTime.Now.ToString("s", CultureInfo.InvariantCulture)
                 };
                 s.Logs.Add(entry);
+                // The back office's view of what arrived, on the server's terminal.
+                Console.WriteLine("[server] usage log " + entry["id"] + " (user " + (entry["id_user"]?.ToString() ?? "-") + "): "
+                    + string.Join(", ", (content["actions"] as JsonArray ?? new JsonArray()).Select(a => a?["type"] + " " + a?["id_object"] + " " + a?["operation"])));
                 return Reply(c, new JsonObject { ["id"] = entry["id"].DeepClone(), ["actions"] = (content["actions"] as JsonArray)?.Count ?? 0 }, "Log registrato.", 201);
             }));
             #endregion

@@ -36,7 +36,7 @@ namespace CalteZa.Views
             eventsInPoiView.SeparatorColor = Color.White;
             // ItemsSource binds to eventsInPoi, which the AddListEventInPoi call above filled with
             // the events passed to this constructor.
-            eventsInPoiView.SetBinding(ItemsView.ItemsSourceProperty, "eventsInPoi");
+            eventsInPoiView.SetBinding(ListView.ItemsSourceProperty, "eventsInPoi");
             eventsInPoiView.ItemTapped += ListView_ItemTapped;
 
             StackLayout listLayout = new StackLayout();
