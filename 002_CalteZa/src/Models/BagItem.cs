@@ -1,4 +1,3 @@
-using System;
 using Newtonsoft.Json;
 
 namespace CalteZa.Models
@@ -20,9 +19,9 @@ namespace CalteZa.Models
         public ItineraryLog Log { get; set; }
 
         [JsonIgnore]
-        public string startString => itinerary != null ? itinerary.check_in : tour_plan != null ? new DateTime(1970, 1, 1).AddSeconds(tour_plan.date_start).ToString("dd/MM/yyyy HH:mm") : "";
+        public string startString => itinerary != null ? itinerary.check_in : tour_plan != null ? tour_plan.start.ToString("dd/MM/yyyy HH:mm") : "";
 
         [JsonIgnore]
-        public string endString => itinerary != null ? itinerary.check_out : tour_plan != null ? new DateTime(1970, 1, 1).AddSeconds(tour_plan.date_end).ToString("dd/MM/yyyy HH:mm") : "";
+        public string endString => itinerary != null ? itinerary.check_out : tour_plan != null ? tour_plan.end.ToString("dd/MM/yyyy HH:mm") : "";
     }
 }

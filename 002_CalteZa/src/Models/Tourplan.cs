@@ -17,6 +17,15 @@ namespace CalteZa.Models
         public long date_end { get; set; }
         public string data { get; set; }
 
+        /// <summary>
+        /// date_start and date_end are seconds since 1970, as the app saves them.
+        /// </summary>
+        [JsonIgnore]
+        public DateTime start => new DateTime(1970, 1, 1).AddSeconds(date_start);
+
+        [JsonIgnore]
+        public DateTime end => new DateTime(1970, 1, 1).AddSeconds(date_end);
+
         public TourplanSolution GetSolution()
         {
             return JsonConvert.DeserializeObject<TourplanSolution>(data);

@@ -255,11 +255,10 @@ namespace CalteZa.ViewModel
 
             if (tour != null)
             {
-                // date_start and date_end are seconds since 1970, as saveTourplan sends them; they
-                // overwrite the shared departure and arrival dates, which createListOfDay then uses
-                // for day indexing.
-                applicationModel.departureDate = new DateTime(1970, 1, 1).AddSeconds(tour.date_start); ;
-                applicationModel.arrivalDate = new DateTime(1970, 1, 1).AddSeconds(tour.date_end);
+                // The saved start and end overwrite the shared departure and arrival dates, which
+                // createListOfDay then uses for day indexing.
+                applicationModel.departureDate = tour.start; ;
+                applicationModel.arrivalDate = tour.end;
                 applicationModel.itineraryAlias = tour.name;
 
                 solution = tour.GetSolution();
