@@ -207,15 +207,18 @@ namespace CalteZa.Tests
         {
             using var phone = new PhoneSession();
             Assert.Contains("Non puoi visualizzare la pagina se non hai effettuato il login", phone.Do("tab Valigia", "tap Annulla"));
-            phone.Do("answer OK", "pan 3 38.91 16.59 5", "tap pin Ponte Bisantis", "tap circle_heart_empty.png");
+            phone.Do("answer OK", "tab Valigia");
+            Assert.Contains("=== VALIGIA ===", phone.SignIn());
+            phone.Do("tab Esplora", "pan 3 38.91 16.59 5", "tap pin Ponte Bisantis", "tap circle_heart_empty.png");
             phone.Do("tap pin Complesso Monumentale", "tap circle_heart_empty.png", "tap selected_heart.png", "tap Crea itinerario");
             phone.Do("type 1 Weekend", "pick 2 2027-07-01", "pick 3 2027-07-02", "tap CREA", "tap GIORNO 1");
             foreach (var stop in new[] { "Ponte Bisantis", "Complesso Monumentale" })
                 phone.Do("tap AGGIUNGI TAPPA", "tap " + stop, "answer Aggiungi");
             Assert.Equal(1, Rows(phone.Do("tap Ponte Bisantis", "answer Rimuovi")));
-            phone.Do("tap SALVA");
-            var screen = phone.SignIn();
+            // Signed in on the bag's own form, the bag shows the saved itinerary at once.
+            var screen = phone.Do("tap SALVA");
             Assert.Contains("=== VALIGIA ===", screen);
+            Assert.Contains("Weekend\n    2027-07-01\n    2027-07-02", screen);
             Assert.Contains("Weekend\n    2027-07-01\n    2027-07-02", phone.Do("tap ITINERARI"));
 
             screen = phone.Do("tap VALIGIA", "tap 5", "tap GIORNO 1");
@@ -239,14 +242,16 @@ namespace CalteZa.Tests
         {
             using var phone = new PhoneSession();
             phone.Do("pan 3 38.91 16.59 5", "tap LISTA", "tap 4", "tap 6", "tap 8", "back", "tap selected_heart.png", "tap Pianifica la visita");
-            phone.Do("type 1 Due giorni", "pick 2 2027-07-01", "pick 3 09:00", "pick 4 2027-07-02", "pick 5 18:00");
-            var screen = phone.Do("map 6 38.9077 16.5937", "map 6 38.9098 16.5877", "tap CREA", "tap GIORNO 1");
+            // The tour ends the next day earlier in the day than it starts.
+            phone.Do("type 1 Due giorni", "pick 2 2027-07-01", "pick 3 17:00", "pick 4 2027-07-02", "pick 5 12:00");
+            var screen = phone.Do("map 6 38.9077 16.5937", "map 6 38.9098 16.5877", "tap CREA", "tap GIORNO 1", "tap GIORNO 2");
             Assert.Contains("=== VISITA PIANIFICATA : Due giorni ===", screen);
-            Assert.True(Before(screen, "Duomo di Catanzaro\n    09:00 - 09:40", "MARCA - Museo delle Arti di Catanzaro"));
+            Assert.True(Before(screen, "Duomo di Catanzaro\n    17:00 - 17:40", "GIORNO 2 - 02/07/2027"));
             phone.Do("tap SALVA IN VALIGIA");
-            Assert.Contains("Due giorni\n    01/07/2027 09:00\n    02/07/2027 18:00", phone.SignIn());
+            Assert.Contains("Due giorni\n    01/07/2027 17:00\n    02/07/2027 12:00", phone.SignIn());
+            Assert.True(Before(phone.Do("tap 5", "tap GIORNO 2"), "GIORNO 2 - 02/07/2027", "MARCA - Museo delle Arti di Catanzaro"));
 
-            screen = phone.Do("tap 5", "tap Attiva", "tap GIORNO 1", "tap 3", "answer Contrassegna come visitato");
+            screen = phone.Do("back", "tap 5", "tap Attiva", "tap GIORNO 1", "tap 3", "answer Contrassegna come visitato");
             Assert.Contains("Itinerario attivo", screen);
             Assert.Contains("GIORNO 1 - 01/07/2027", screen);
             Assert.Contains("image \"apply.png\"\n    Duomo di Catanzaro", screen);
@@ -254,7 +259,7 @@ namespace CalteZa.Tests
             Assert.Contains("\"status\":1,\"day_number\":1,\"sequence\":1", phone.Store.BagItems.Single()["log"].ToString());
             Assert.DoesNotContain("apply.png", phone.Do("tap 3", "answer Contrassegna come visitato"));
 
-            screen = phone.Do("tap 6", "back");
+            screen = phone.Do("tap 4", "back");
             Assert.Single(screen.Split('\n'), l => l.Trim() == "Itinerario attivo");
             Assert.Contains("Itinerario non attivo", phone.Do("tap Disattiva"));
             Assert.Equal("0", phone.Store.BagItems.Single()["activation_status"].ToString());
@@ -288,6 +293,7 @@ namespace CalteZa.Tests
 
             Assert.Contains("Vuoi veramente uscire?", phone.Do("answer ok", "tap Logout"));
             Assert.Contains("=== Login ===", phone.Do("answer Si"));
+            Assert.Contains("=== Benvenuto Mario ===\n  (tabs: 1 Esplora | 2 Valigia | *3 Profilo | 4 QR-Code)\n  image \"user_images.png\"", phone.SignIn());
         }
 
         [Fact]
@@ -295,7 +301,8 @@ namespace CalteZa.Tests
         {
             using var phone = new PhoneSession();
             Assert.Contains("=== Mostra: Rotella e il Novecento ===", phone.Do("tab QR-Code", "scan event:101"));
-            phone.Do("back", "tab Profilo");
+            Assert.Contains("Non puoi connetterti al totem se non hai effettuato il login", phone.Do("back", "scan totem:3"));
+            phone.Do("answer OK", "tab Profilo");
             phone.SignIn();
             var screen = phone.Do("tab QR-Code", "scan totem:1");
             Assert.Contains("Totem ingresso MARCA\n  Non connesso", screen);

@@ -255,10 +255,11 @@ namespace CalteZa.ViewModel
 
             if (tour != null)
             {
-                // The saved start and end overwrite the shared departure and arrival dates, which
-                // createListOfDay then uses for day indexing.
-                applicationModel.departureDate = tour.start; ;
-                applicationModel.arrivalDate = tour.end;
+                // The saved start and end days overwrite the shared departure and arrival dates, as
+                // dates without their time of day like a new plan's, which createListOfDay then
+                // uses for day indexing.
+                applicationModel.departureDate = tour.start.Date; ;
+                applicationModel.arrivalDate = tour.end.Date;
                 applicationModel.itineraryAlias = tour.name;
 
                 solution = tour.GetSolution();

@@ -173,11 +173,9 @@ namespace CalteZa.Views
         {
             this.boxLoading.IsVisible = true;
             loginScrollView.IsVisible = false;
+            // The list's binding to the view model's bag shows the rows, now and after every later
+            // fetch, on whichever of the two tabs is active.
             await viewModel.getBag().ConfigureAwait(true);
-
-            // Sets ItemsSource directly to the bag items, which replaces the binding; this matches
-            // the bag tab only if it is the one active.
-            itemList.ItemsSource = viewModel.bag.items;
             this.boxLoading.IsVisible = false;
         }
 

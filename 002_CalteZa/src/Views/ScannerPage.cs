@@ -1,10 +1,3 @@
-// The QR codes CalteZa reads are plain text "kind:id":
-//   poi:ID     the detail of the point of interest ID   (PoiEventPage(ID, POI))
-//   event:ID   the detail of the event ID               (PoiEventPage(ID, EVENT))
-//   totem:ID   the exhibit totem whose id is ID          (TotemPage(ID); FireTotemViewModel
-//              looks the totem up by its id among the totems node)
-// The kind is read without regard to case and ID is a whole number; any other code is refused
-// with an alert.
 using System;
 using CalteZa.Models;
 using Xamarin.Forms;
@@ -14,7 +7,15 @@ namespace CalteZa.Views
 {
     /// <summary>
     /// The QR-Code tab: the camera scans while the page is shown, and a code opens the page it
-    /// names on top of this one.
+    /// names on top of this one. The QR codes CalteZa reads are plain text "kind:id":
+    /// <list type="bullet">
+    /// <item>poi:ID, the detail of the point of interest ID (PoiEventPage(ID, POI));</item>
+    /// <item>event:ID, the detail of the event ID (PoiEventPage(ID, EVENT));</item>
+    /// <item>totem:ID, the exhibit totem whose id is ID (TotemPage(ID); FireTotemViewModel looks
+    /// the totem up by its id among the totems node), opened only for a signed-in user.</item>
+    /// </list>
+    /// The kind is read without regard to case and ID is a whole number; any other code is refused
+    /// with an alert.
     /// </summary>
     public class ScannerPage : ContentPage
     {
@@ -68,8 +69,14 @@ namespace CalteZa.Views
             scanner.IsAnalyzing = false;
             Device.BeginInvokeOnMainThread(async () =>
             {
-                Page page = pageOf(result.Text);
-                if (page != null)
+                // A totem's page starts playing as the signed-in user as soon as it is made, so none
+                // is made for a signed-out one.
+                bool totem = (result.Text ?? "").Trim().StartsWith("totem:", StringComparison.OrdinalIgnoreCase);
+                if (totem && !((App)Application.Current).applicationModel.authenticated)
+                {
+                    await DisplayAlert("Attenzione", "Non puoi connetterti al totem se non hai effettuato il login", "OK");
+                }
+                else if (pageOf(result.Text) is Page page)
                 {
                     await Navigation.PushAsync(page);
                 }

@@ -29,8 +29,8 @@ namespace CalteZa.Views
         StackLayout stackScroll;
         MediaFile mediaFile;
         /// <summary>
-        /// Kept as a field so that after an upload the preview can be replaced straight away,
-        /// without waiting for the bound AvatarSource to change.
+        /// Kept as a field so that its Source can be bound to the user's AvatarSource once the
+        /// image stack is built.
         /// </summary>
         CachedImage imageProfile;
         /// <summary>
@@ -235,8 +235,8 @@ namespace CalteZa.Views
 
 
             ((Button)imageStack.Children[1]).Clicked += ImageEdit_Clicked;
-            // The image is bound to the user's AvatarSource; ImageEdit_Clicked later overwrites
-            // Source directly, which replaces this binding on that control.
+            // The image is bound to the signed-in user's AvatarSource, so it shows the photo the
+            // server answers after an upload, and each user's own photo (or none) after a sign-in.
             imageProfile.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, new Binding("applicationModel.me.user_data.AvatarSource"));
 
             stack.Children.Add(imageStack);
@@ -412,8 +412,7 @@ namespace CalteZa.Views
             }
 
             var file = await CrossMedia.Current.PickPhotoAsync();
-            // Stored in a field because the stream lambda below reads mediaFile later, when the
-            // image is loaded.
+            // Stored in a field; the upload below reads the picked file from it.
             this.mediaFile = file;
 
             // A null file means the user cancelled the picker; nothing is uploaded and no alert is
@@ -433,13 +432,6 @@ namespace CalteZa.Views
             }
             boxLoading.IsVisible = false;
             await DisplayAlert("Messaggio", "Immagine caricata correttamente.", "ok");
-
-            // The preview is updated only after a successful upload. Each time the image loads it
-            // asks for a fresh stream from the picked file.
-            imageProfile.Source = ImageSource.FromStream(() =>
-            {
-                return mediaFile.GetStream();
-            });
         }
 
         /// <summary>
