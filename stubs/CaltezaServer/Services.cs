@@ -26,14 +26,6 @@ namespace CaltezaServer
 
             // The Firebase-style node: GET gives the node's JSON, PUT stores the body (null removes a key).
             app.MapGet("/totems.json", Handle(s, false, (c, _) => Bare(c, s.Totems)));
-            app.MapPut("/totems.json", Handle(s, false, (c, _) =>
-            {
-                if (c.Json is not JsonObject all)
-                    return Bare(c, new JsonObject { ["error"] = "Invalid data; couldn't parse JSON object." }, 400);
-                s.Totems = (JsonObject)(s.Data["totems"] = all.DeepClone());
-                return Bare(c, s.Totems);
-            }));
-            app.MapGet("/totems/{key}.json", Handle(s, false, (c, _) => Bare(c, s.Totems[(string)c.Req.RouteValues["key"]])));
             app.MapPut("/totems/{key}.json", Handle(s, false, (c, _) =>
             {
                 var key = (string)c.Req.RouteValues["key"];

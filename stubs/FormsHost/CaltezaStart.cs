@@ -20,19 +20,6 @@ namespace FormsHost
 
         public static Application Start(string server)
         {
-            PointAt(server);
-            App.ScreenWidth = (int)Device.Info.ScaledScreenSize.Width;
-            App.ScreenHeight = (int)Device.Info.ScaledScreenSize.Height;
-            Screen.Describe = view => view is Map map ? Describe(map) : view is ZXingScannerView scanner ? Describe(scanner) : null;
-            Screen.MapTap = (view, latitude, longitude) => Input(view, map => map.TapMap(new Position(latitude, longitude)));
-            Screen.MapPan = (view, latitude, longitude, km) =>
-                Input(view, map => map.PanTo(MapSpan.FromCenterAndRadius(new Position(latitude, longitude), Distance.FromKilometers(km))));
-            return Platform.Start(() => new App());
-        }
-
-        /// <summary>Every address the app uses at the server.</summary>
-        public static void PointAt(string server)
-        {
             server = (server ?? Server).TrimEnd('/');
             StaticParameters.BASE_URL = server;
             StaticParameters.PLAN_URL = server + "/plan?";
@@ -40,6 +27,13 @@ namespace FormsHost
             StaticParameters.RECOMMENDERSYSTEM = server + "/api/rs/get/";
             StaticParameters.NOMINATIM_URL = server + "/nominatim";
             StaticParameters.FIREBASE_URL = server + "/";
+            App.ScreenWidth = (int)Device.Info.ScaledScreenSize.Width;
+            App.ScreenHeight = (int)Device.Info.ScaledScreenSize.Height;
+            Screen.Describe = view => view is Map map ? Describe(map) : view is ZXingScannerView scanner ? Describe(scanner) : null;
+            Screen.MapTap = (view, latitude, longitude) => Input(view, map => map.TapMap(new Position(latitude, longitude)));
+            Screen.MapPan = (view, latitude, longitude, km) =>
+                Input(view, map => map.PanTo(MapSpan.FromCenterAndRadius(new Position(latitude, longitude), Distance.FromKilometers(km))));
+            return Platform.Start(() => new App());
         }
 
         static bool Input(View view, Action<Map> input)

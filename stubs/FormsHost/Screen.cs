@@ -520,11 +520,11 @@ namespace FormsHost
         static List<object> Items(IEnumerable source) => source?.Cast<object>().ToList() ?? new List<object>();
 
         /// <summary>The view an item shows, made from the item template as a renderer would and kept while the
-        /// item stays in the list.</summary>
+        /// item stays in the list and the list keeps that template.</summary>
         static View Realise(ItemsView owner, object item, DataTemplate template, Dictionary<object, View> fresh)
         {
             var views = Realised.GetOrCreateValue(owner);
-            var key = item ?? owner;
+            var key = (item ?? owner, template);
             if (!views.TryGetValue(key, out var view))
             {
                 if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, owner);

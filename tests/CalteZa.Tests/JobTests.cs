@@ -30,6 +30,8 @@ namespace CalteZa.Tests
             Assert.Contains("selected: MARCA", screen);
             Assert.Contains("MARCA - Museo delle Arti di Catanzaro\n  ★★★★☆", screen);
             Assert.Contains("DETTAGLI", phone.Do("tap DETTAGLI", "back"));
+            // Moved south, the map asks the server for the places in its new bounds.
+            Assert.Contains("] pin Parco Archeologico di Scolacium", phone.Do("pan 3 38.80 16.60 20"));
 
             screen = phone.Do("tap menù", "tap Credits");
             Assert.Contains("=== CreditsPage ===", screen);
@@ -94,8 +96,9 @@ namespace CalteZa.Tests
             Assert.Contains("Chiesa di Sant'Omobono", screen);
             Assert.DoesNotContain("Parco della Biodiversità", screen);
 
-            screen = phone.Do("back", "tap FILTRI", "tap PULISCI", "tap search.png");
-            Assert.Contains("map: centre 38.9077,16.5937, span 0.018°", screen);
+            screen = phone.Do("back", "tap FILTRI", "tap PER TIPOLOGIA");
+            Assert.DoesNotContain("[x]", phone.Do("check " + PhoneSession.Number(screen, "check box [ ]\n  Museo"), "tap PULISCI"));
+            Assert.Contains("map: centre 38.9077,16.5937, span 0.018°", phone.Do("tap search.png"));
         }
 
         [Fact]

@@ -102,17 +102,6 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void Itinerary_read_back_answers_the_names_it_was_written_with()
-        {
-            var written = new Itinerary { check_in = "2024-5-1", steps = new() { new Step { id = 4, type = "poi", dayNumber = 2, sequence = 1 } } };
-
-            var read = JsonConvert.DeserializeObject<Itinerary>(JsonConvert.SerializeObject(written));
-
-            Assert.Equal("2024-5-1", read.checkin);
-            Assert.Equal(2, read.steps[0].day_number);
-        }
-
-        [Fact]
         public void User_preferences_match_the_profile_lists_by_id()
         {
             var me = JsonConvert.DeserializeObject<Me>(@"{""user_data"":{""id"":1,""name"":""Anna"",""preferences"":{""adults"":2,

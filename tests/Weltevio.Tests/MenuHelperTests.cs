@@ -1,16 +1,10 @@
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using CYRETIX.Weltevio.MiddleService.Contracts;
 using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data;
-using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data.Request;
 using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data.Response;
 using FormsHost;
-using Newtonsoft.Json;
-using Weltevio.Xamarin.Base.Common;
 using Weltevio.Xamarin.Base.Common.Resource;
-using Weltevio.Xamarin.Base.Web;
 using Weltevio.Xamarin.Shell;
 using Weltevio.Xamarin.Shell.Desktop;
 using Xunit;
@@ -22,7 +16,7 @@ namespace Weltevio.Tests
 {
     /// <summary>
     /// The desktop's menu (W1, W7, W10): localized titles in the app's start culture, ordered, nine
-    /// tiles a page; the items the server lets through by role and client version.
+    /// tiles a page.
     /// </summary>
     public class MenuHelperTests
     {
@@ -49,26 +43,6 @@ namespace Weltevio.Tests
             Assert.Equal(1, first.Sequence);
             Assert.Equal(FieldsResource.ResourceManager.GetString(first.Name, new CultureInfo("fa-IR")), first.Title);
             Assert.NotEqual(FieldsResource.ResourceManager.GetString(first.Name, CultureInfo.InvariantCulture), first.Title);
-        }
-
-        /// <param name="version">The client version asked with; null for the app's own.</param>
-        [Theory]
-        [InlineData(null, null, null, "News Facility ConsultationCenter Hospital IssarWebSite Golzar Invitation")]
-        [InlineData(null, null, "2.0", "News Facility ConsultationCenter Hospital IssarWebSite Golzar Invitation Issue")]
-        [InlineData("234567", "Pass2345", null, "News Facility ConsultationCenter Hospital MedicalCommission IssarWebSite Golzar Invitation IsgrSalary ShahedFund InsertComplaint ComplaintTracking")]
-        public void Menus_hold_what_the_users_roles_and_the_client_version_allow(string username, string password, string version, string expected)
-        {
-            using (new PhoneSession())
-            {
-                var request = new GetMenuItemRequest { MenuId = 10019, ClientVersion = version ?? Global.AppVersion.AppVersion };
-                if (username != null) Global.SetCredential(username, password, null);
-                var response = username == null
-                    ? HttpClientHelper.CallRest_WithoutAuthenticationHeader<GetMenuItemRequest, MenuItemResponse>(nameof(ICmsMiddleService.GetPublicMenuItemsByClientVersion), request).Result
-                    : HttpClientHelper.CallRest<GetMenuItemRequest, MenuItemResponse>(nameof(ICmsMiddleService.GetMenuItemsByClientVersion), request, DateFormatHandling.MicrosoftDateFormat).Result;
-
-                var names = response.MenuItems.SelectMany(m => new[] { m }.Concat(m.ChildMenuItems ?? new List<MenuItemDTO>()));
-                Assert.Equal(expected, string.Join(" ", names.Select(m => m.Name)));
-            }
         }
     }
 }

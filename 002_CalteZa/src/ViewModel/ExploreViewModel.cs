@@ -317,8 +317,8 @@ namespace CalteZa.ViewModel
             }
         }
 
-        public Xamarin.Forms.GoogleMaps.Map map;      
-        public void setMap(Xamarin.Forms.GoogleMaps.Map map)
+        public Map map;      
+        public void setMap(Map map)
         {
             this.map = map;
 

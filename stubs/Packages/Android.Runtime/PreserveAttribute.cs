@@ -8,7 +8,5 @@ namespace Android.Runtime
     public sealed class PreserveAttribute : Attribute
     {
         public bool AllMembers;
-
-        public bool Conditional;
     }
 }

@@ -52,7 +52,7 @@ namespace Firebase.Database.Query
     public class ChildQuery
     {
         /// <summary>How often the live stream reads the node again.</summary>
-        public static TimeSpan PollInterval { get; set; } = TimeSpan.FromSeconds(1);
+        static readonly TimeSpan PollInterval = TimeSpan.FromSeconds(1);
 
         readonly FirebaseClient _client;
         readonly string _path;

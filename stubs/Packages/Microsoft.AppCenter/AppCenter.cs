@@ -1,7 +1,8 @@
 // Stand-in for the Microsoft.AppCenter SDK (+ Analytics, Crashes, Push), which no registry serves
-// for this target: Start and SetUserId are recorded, Crashes.TrackError appends the error to
-// crashes.log in the phone's data folder, and Push raises PushNotificationReceived when the host
-// delivers a notification (Stubs.Phone.Push) once Push has been started.
+// for this target: Start turns Push on when it is among the services, SetUserId is accepted,
+// Crashes.TrackError appends the error to crashes.log in the phone's data folder, and Push raises
+// PushNotificationReceived when the host delivers a notification (Stubs.Phone.Push) once Push has
+// been started.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,22 +11,15 @@ namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        /// <summary>The app secret and the services of the last Start.</summary>
-        public static string AppSecret { get; private set; }
-
-        public static IReadOnlyList<Type> Services { get; private set; } = new Type[0];
-
-        public static string UserId { get; private set; }
-
         public static void Start(string appSecret, params Type[] services)
         {
-            AppSecret = appSecret;
-            Services = services;
             if (Array.IndexOf(services, typeof(Push.Push)) >= 0)
                 Push.Push.Enable();
         }
 
-        public static void SetUserId(string userId) => UserId = userId;
+        public static void SetUserId(string userId)
+        {
+        }
     }
 }
 

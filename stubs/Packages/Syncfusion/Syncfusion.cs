@@ -8,12 +8,9 @@ namespace Syncfusion.Licensing
 {
     public static class SyncfusionLicenseProvider
     {
-        /// <summary>Stays false: no key is accepted here.</summary>
-        public static bool IsLicensed { get; private set; }
-
+        /// <summary>No key is accepted here.</summary>
         public static void RegisterLicense(string licenseKey)
         {
-            IsLicensed = false;
             Stubs.Phone.Show("Syncfusion: the licence key was not accepted; the controls run unlicensed.");
         }
     }

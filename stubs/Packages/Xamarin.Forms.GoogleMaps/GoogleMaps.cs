@@ -41,8 +41,6 @@ namespace Xamarin.Forms.GoogleMaps
 
         public double Meters { get; }
 
-        public double Kilometers => Meters / 1000;
-
         public static Distance FromMeters(double meters) => new Distance(meters);
 
         public static Distance FromKilometers(double kilometers) => new Distance(kilometers * 1000);
@@ -68,8 +66,8 @@ namespace Xamarin.Forms.GoogleMaps
         public MapSpan(Position center, double latitudeDegrees, double longitudeDegrees)
         {
             Center = center;
-            LatitudeDegrees = Math.Min(Math.Max(latitudeDegrees, 8.993216059187306E-06), 90);
-            LongitudeDegrees = Math.Min(Math.Max(longitudeDegrees, 8.993216059187306E-06), 180);
+            LatitudeDegrees = latitudeDegrees;
+            LongitudeDegrees = longitudeDegrees;
         }
 
         public Position Center { get; }
@@ -108,8 +106,6 @@ namespace Xamarin.Forms.GoogleMaps
             Span = span;
             double halfLat = span.LatitudeDegrees / 2, halfLon = span.LongitudeDegrees / 2;
             NearLeft = new Position(span.Center.Latitude - halfLat, span.Center.Longitude - halfLon);
-            NearRight = new Position(span.Center.Latitude - halfLat, span.Center.Longitude + halfLon);
-            FarLeft = new Position(span.Center.Latitude + halfLat, span.Center.Longitude - halfLon);
             FarRight = new Position(span.Center.Latitude + halfLat, span.Center.Longitude + halfLon);
         }
 
@@ -117,14 +113,10 @@ namespace Xamarin.Forms.GoogleMaps
 
         public Position NearLeft { get; }
 
-        public Position NearRight { get; }
-
-        public Position FarLeft { get; }
-
         public Position FarRight { get; }
     }
 
-    public enum MapType { Street, Satellite, Hybrid, None }
+    public enum MapType { Street }
 
     /// <summary>How a pin is drawn: a default marker of a colour, or a view.</summary>
     public sealed class BitmapDescriptor
