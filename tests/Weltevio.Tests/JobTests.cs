@@ -205,6 +205,9 @@ namespace Weltevio.Tests
                 var desktop = phone.Do("menu");
                 Assert.Contains("carousel 1/1", desktop);
                 Assert.DoesNotContain(Field("EmployeeSalary"), desktop);
+
+                phone.SignIn("234567", "Pass2345");
+                Assert.DoesNotContain(Field("EmployeeSalary"), phone.Do("menu"));
             }
         }
 
