@@ -42,7 +42,8 @@ namespace Weltevio.Tests
         [Theory]
         [InlineData(3, 120, "SecondLoginTryLimitExceeded")]
         [InlineData(1, 0, "SecondLoginTimedOut")]
-        public void Three_wrong_codes_or_an_expired_one_end_with_a_popup_and_a_new_login(int wrongCodes, int codeLifetime, string key)
+        [InlineData(1, 120, "UknownError", "network off")]
+        public void Three_wrong_codes_an_expired_one_or_a_failed_call_end_with_a_popup_and_a_new_login(int wrongCodes, int codeLifetime, string key, string trouble = "")
         {
             var data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             File.WriteAllText(data, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"))
@@ -50,10 +51,12 @@ namespace Weltevio.Tests
             using (var phone = new PhoneSession(data))
             {
                 phone.SignIn("123456", "Pass1234", sendCode: false);
+                if (trouble == "network off") phone.Do("network off");
                 for (var i = 0; i < wrongCodes; i++)
                     phone.Do("answer 1", "type EntrySecondFactor 1", "tap " + FieldsResource.Submit);
 
                 Assert.Equal(ErrorMessageResource.ResourceManager.GetString(key, ErrorMessageResource.Culture), phone.Alert);
+                Assert.DoesNotContain("(working...)", phone.Do("show"));
                 phone.Do("answer 1");
                 Assert.IsType<LoginPage>(phone.Page);
                 Assert.Null(Global.LoginResponse);

@@ -80,10 +80,11 @@ namespace Weltevio.Xamarin.Shell.Authentication
 
         public async void Submit()
         {
-            // Submit goes on after pushing the login page, so the second login is still attempted.
+            // Without a first login there is nothing to complete: the login page comes back instead.
             if (Global.LoginResponse == null)
             {
                 await PushAsync(new LoginPage());
+                return;
             }
 
             IsBusy = true;
@@ -102,7 +103,8 @@ namespace Weltevio.Xamarin.Shell.Authentication
                 Crashes.TrackError(e);
 
                 // Any exception clears saved credentials and is shown as "UnknownError"; IsBusy
-                // stays true because this path returns before it is reset.
+                // is reset here because this path returns before the reset below.
+                IsBusy = false;
                 await Global.ClearCredential();
                 MessagingCenter.Send(this, "UnknownError");
                 return;
