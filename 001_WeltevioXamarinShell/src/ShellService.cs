@@ -52,9 +52,12 @@ namespace Weltevio.Xamarin.Shell
             if (FlowDirection == FlowDirection.RightToLeft &&
                 Device.RuntimePlatform == Device.iOS)
             {
-                // On iOS a right-to-left layout is also applied through the platform service;
-                // switching back to left-to-right makes no matching call.
+                // On iOS the layout direction is also applied through the platform service.
                 DependencyService.Get<IFlowDirectionManager>().SetLayoutRtl();
+            }
+            else if (Device.RuntimePlatform == Device.iOS)
+            {
+                DependencyService.Get<IFlowDirectionManager>().SetLayoutLtr();
             }
 
             // Resources.Add throws on a duplicate key, so the old font entry is dropped first to
