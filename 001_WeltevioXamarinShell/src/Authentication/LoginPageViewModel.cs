@@ -96,9 +96,9 @@ namespace Weltevio.Xamarin.Shell.Authentication
             }
             else
             {
-                // The first segment is the username, and the rest are joined with no separator.
-                // For example, "user1:ab:cd" gives ("user1", "abcd").
-                var arr = oauthToken.Split(':');
+                // The first segment is the username, and the rest is the password, colons kept.
+                // For example, "user1:ab:cd" gives ("user1", "ab:cd").
+                var arr = oauthToken.Split(new[] { ':' }, 2);
                 if (arr != null && arr.Count() >= 2)
                 {
                     var arr2 = arr.ToArray();
