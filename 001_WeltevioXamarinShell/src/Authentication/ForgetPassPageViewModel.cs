@@ -171,7 +171,12 @@ namespace Weltevio.Xamarin.Shell.Authentication
                              AppUserId = _appUserId.Value,
                              SecurityAnswer = SecurityAnswer
                          });
-                    if (!response.IsError)
+                    // A null response is reported with the login message, as on the username step.
+                    if (response == null)
+                    {
+                        InfoMessage = ErrorMessageResource.Login;
+                    }
+                    else if (!response.IsError)
                     {
                         InfoMessage = ErrorMessageResource.PasswordRecoverySuccess;
                         // From here on, Submit only navigates back.
