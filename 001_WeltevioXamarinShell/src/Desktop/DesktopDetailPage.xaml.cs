@@ -287,6 +287,10 @@ namespace Weltevio.Xamarin.Shell.Desktop
             {
                 if (!string.IsNullOrEmpty(_notificationTitle) && !string.IsNullOrEmpty(_notificationMessage))
                 {
+                    // Each pop-up keeps its own text, so a notification that arrives during the
+                    // delay does not replace it.
+                    var title = _notificationTitle;
+                    var message = _notificationMessage;
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         // Waits 7.5 seconds (1500 ms * 5) before showing the pop-up, which holds
@@ -294,14 +298,11 @@ namespace Weltevio.Xamarin.Shell.Desktop
                         // starting.
                         await Task.Delay(1500 * 5);
                         DisplayAlertHelper.DisplaySfPopupAlert(
-                                _notificationTitle,
-                                _notificationMessage,
+                                title,
+                                message,
                                 ErrorMessageResource.OK,
                                 DisplayAlertHelper.PopupIcon.Wait);
 
-                        // Cleared only after the pop-up call, so a notification that arrives
-                        // during the delay overwrites these fields and its text is the one
-                        // displayed.
                         _notificationTitle = null;
                         _notificationMessage = null;
                     });
