@@ -279,6 +279,12 @@ namespace CalteZa.Tests
             Assert.Contains("Le password non coincidono.", phone.Do("tap 6"));
             Assert.Contains("Registrazione completata", phone.Do("answer OK", "type 5 segreta1", "tap 6"));
             phone.Do("answer OK", "tap Chiudi");
+            // The server cannot give the profile: the sign-in fails and the user stays signed out.
+            var categories = phone.Store.Data["categories"];
+            phone.Store.Data.Remove("categories");
+            Assert.Contains("Login fallito", phone.SignIn("lucia.verdi@example.it", "segreta1"));
+            Assert.DoesNotContain("Logout", phone.Do("answer ok"));
+            phone.Store.Data["categories"] = categories;
             Assert.Contains("=== Benvenuto Lucia ===", phone.SignIn("lucia.verdi@example.it", "segreta1"));
 
             phone.Do("type 2 Luciana", "tap CHI VIAGGIA CON TE", "tap 6", "tap COSA PREFERISCI VISITARE", "check 13", "tap COME PREFERISCI MUOVERTI", "check 30");

@@ -217,12 +217,12 @@ namespace CalteZa.Models
                 auth = await CaltezaAPI.Login(username, password);
                 if (auth != null && auth.token != null)
                 {
-                    authenticated = true;
-                    notAuthenticated = false;
-                    CredentialUtility.SaveCredentials(username, password);
                     me = await CaltezaAPI.GetMe(auth.token);
                     
                     App.logUserAction.user = new UserLog { id = me.user_data.id, login = DateTime.Now.ToString(), logout = null };
+                    authenticated = true;
+                    notAuthenticated = false;
+                    CredentialUtility.SaveCredentials(username, password);
 
                     return true;
 
