@@ -245,8 +245,8 @@ namespace CalteZa.Tests
         {
             using var phone = new PhoneSession();
             phone.Do("pan 3 38.91 16.59 5", "tap LISTA", "tap 4", "tap 6", "tap 8", "back", "tap selected_heart.png", "tap Pianifica la visita");
-            // The tour ends the next day earlier in the day than it starts.
-            phone.Do("type 1 Due giorni", "pick 2 2027-07-01", "pick 3 17:00", "pick 4 2027-07-02", "pick 5 12:00");
+            // The tour ends the next day earlier in the day than it starts; CREA waits for the start and end places.
+            Assert.Contains("button \"CREA\" (disabled)", phone.Do("type 1 Due giorni", "pick 2 2027-07-01", "pick 3 17:00", "pick 4 2027-07-02", "pick 5 12:00"));
             var screen = phone.Do("map 6 38.9077 16.5937", "map 6 38.9098 16.5877", "tap CREA", "tap GIORNO 1", "tap GIORNO 2");
             Assert.Contains("=== VISITA PIANIFICATA : Due giorni ===", screen);
             Assert.True(Before(screen, "Duomo di Catanzaro\n    17:00 - 17:40", "GIORNO 2 - 02/07/2027"));
@@ -266,6 +266,10 @@ namespace CalteZa.Tests
             Assert.Single(screen.Split('\n'), l => l.Trim() == "Itinerario attivo");
             Assert.Contains("Itinerario non attivo", phone.Do("tap Disattiva"));
             Assert.Equal("0", phone.Store.BagItems.Single()["activation_status"].ToString());
+
+            // The new plan is made again from the favourites: with the last one taken away it has no visits.
+            phone.Do("tab Esplora", "tap GIORNO 1", "tap Duomo di Catanzaro", "tap circle_heart_full.png", "back");
+            Assert.Contains("Nessuna visita pianificata", phone.Do("tap GIORNO 1", "tap MARCA", "tap circle_heart_full.png", "back"));
         }
 
         [Fact]

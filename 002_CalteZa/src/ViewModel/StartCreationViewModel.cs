@@ -236,8 +236,8 @@ namespace CalteZa.ViewModel
         /// </summary>
         void setCreateButtonEnabled() { 
         
-            // Position and TimeSpan are structs, so the null checks here and below are always
-            // true; only the name and the date order really decide.
+            // TimeSpan is a struct, so the time null checks here and below are always true; a
+            // place is chosen once its position is no longer the default 0,0.
             if (isItinerary)
             {
                 createButtonEnabled = !String.IsNullOrEmpty(name)
@@ -272,8 +272,8 @@ namespace CalteZa.ViewModel
             createButtonEnabled = !String.IsNullOrEmpty(name)
                                     && departureTime != null
                                     && arrivalTime != null
-                                    && departurePosition != null
-                                    && arrivalPosition != null
+                                    && departurePosition != default(Position)
+                                    && arrivalPosition != default(Position)
                                     && arrivalDate.CompareTo(departureDate) >= 0 ? true : false;
         
         }
@@ -305,10 +305,9 @@ namespace CalteZa.ViewModel
             _departureDate = DateTime.Now.Date;
             _arrivalDate = DateTime.Now.Date.AddDays(1);
             _maxDepartureDate = DateTime.Now.Date.AddDays(7);
-            // Minute+1 and Minute+2 may reach 60 or 61; the TimeSpan constructor carries that into
-            // the hour instead of throwing.
-            _arrivalTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute+1,0);
-            _departureTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute + 2, 0);
+            // One and two minutes from now as times of day, so near midnight they wrap to 00:00.
+            _arrivalTime = new TimeSpan(DateTime.Now.AddMinutes(1).Hour, DateTime.Now.AddMinutes(1).Minute, 0);
+            _departureTime = new TimeSpan(DateTime.Now.AddMinutes(2).Hour, DateTime.Now.AddMinutes(2).Minute, 0);
             applicationModel = ((App)Xamarin.Forms.Application.Current).applicationModel;
             // Searches run only after 600 ms without typing, not on every keystroke.
             assistant = new TypeAssistant(600);

@@ -119,9 +119,9 @@ namespace CalteZa.ViewModel
                 result += ",";
             }
 
-            // Drops the trailing comma, e.g. ids 4 and 9 give "4,9". With no selected sights,
-            // result is empty and Substring(0, -1) throws.
-            instance.poi = result.Substring(0, result.Length - 1);
+            // Drops the trailing comma, e.g. ids 4 and 9 give "4,9". With no selected sights the
+            // planner is asked for none and the tour comes back empty.
+            instance.poi = result.TrimEnd(',');
 
             // Removes any time of day from the departure date before the days are grouped, so day
             // indices and the trip length are counted from midnight.

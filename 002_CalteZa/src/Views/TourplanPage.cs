@@ -251,7 +251,7 @@ namespace CalteZa.Views
                 }
                 else
                 {
-                    Event ev = (Event)e.Item;
+                    PoiOrEvent ev = v.poi.extraData;
                     await Navigation.PushAsync(new NavigationPage(new PoiEventPage(ev.id, CaltezaType.EVENT)));
                 }
             }
