@@ -17,9 +17,8 @@ namespace CalteZa.Models
         {
             get
             {
-                // Throws if surname is null or empty, since Substring(0, 1) needs at least one
-                // character; "Anna" and "Rossi" give "Anna R.".
-                return this.name + " " + this.surname.Substring(0, 1) + ".";
+                // "Anna" and "Rossi" give "Anna R."; without a surname only the name is shown.
+                return this.name + (string.IsNullOrEmpty(this.surname) ? "" : " " + this.surname.Substring(0, 1) + ".");
             }
         }
 
