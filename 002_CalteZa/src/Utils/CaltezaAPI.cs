@@ -220,11 +220,11 @@ namespace CalteZa.Utils
 
         public static async Task<Me> UpdateImage(string token, User user_data, MediaFile mediafile)
         {
-            MultipartFormDataContent content = new MultipartFormDataContent();
+            using MultipartFormDataContent content = new MultipartFormDataContent();
 
             content.Add(new StreamContent(mediafile.GetStream()), "image_profile", "avatar.jpeg");
 
-            content.Add(new StringContent("id=" + user_data.id.ToString()));
+            content.Add(new StringContent(user_data.id.ToString()), "id");
 
             ClientHttp<Me> client = new ClientHttp<Me>();
             return await client.updateImage(StaticParameters.BASE_URL + "/api/v1/logged/user/avatar", content, token);

@@ -412,7 +412,9 @@ namespace CalteZa.Views
             }
 
             var file = await CrossMedia.Current.PickPhotoAsync();
-            // Stored in a field; the upload below reads the picked file from it.
+            // Stored in a field; the upload below reads the picked file from it. The file picked
+            // before is released.
+            this.mediaFile?.Dispose();
             this.mediaFile = file;
 
             // A null file means the user cancelled the picker; nothing is uploaded and no alert is
