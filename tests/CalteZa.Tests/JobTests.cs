@@ -67,6 +67,9 @@ namespace CalteZa.Tests
             Assert.Equal(2, Rows(screen));
             Assert.Contains("button \"Crea itinerario\"\n", screen);
             Assert.Contains("button \"Pianifica la visita\"\n", screen);
+            // A favourite event opens on the same navigation stack as a place.
+            screen = phone.Do("back", "tap pin Natale al San Giovanni", "tap circle_heart_empty.png", "tap selected_heart.png", "tap Natale al San Giovanni", "tap selected_heart.png");
+            Assert.Contains("4 QR-Code; back to: Natale al San Giovanni)", screen);
         }
 
         [Fact]
@@ -170,7 +173,7 @@ namespace CalteZa.Tests
         {
             using var phone = new PhoneSession();
             var screen = phone.Do("tab QR-Code", "scan poi:2", "tap VISITA", "tap MOSTRA TUTTO");
-            Assert.Contains("=== DescriptionPage ===", screen);
+            Assert.Contains("=== MARCA - Museo delle Arti di Catanzaro ===", screen);
             Assert.Contains("pinacoteca provinciale con opere di Mattia Preti", screen);
             screen = phone.Do("back", "tap 4", "swipe right");
             Assert.Contains("=== SliderPage ===", screen);
@@ -250,7 +253,9 @@ namespace CalteZa.Tests
             var screen = phone.Do("map 6 38.9077 16.5937", "map 6 38.9098 16.5877", "tap CREA", "tap GIORNO 1", "tap GIORNO 2");
             Assert.Contains("=== VISITA PIANIFICATA : Due giorni ===", screen);
             Assert.True(Before(screen, "Duomo di Catanzaro\n    17:00 - 17:40", "GIORNO 2 - 02/07/2027"));
-            phone.Do("tap SALVA IN VALIGIA");
+            // A stop's Visita opens the place on the same navigation stack.
+            Assert.Contains("4 QR-Code; back to: Duomo di Catanzaro)", phone.Do("tap 3", "tap selected_heart.png"));
+            phone.Do("back", "back", "tap SALVA IN VALIGIA");
             Assert.Contains("Due giorni\n    01/07/2027 17:00\n    02/07/2027 12:00", phone.SignIn());
             Assert.True(Before(phone.Do("tap 5", "tap GIORNO 2"), "GIORNO 2 - 02/07/2027", "MARCA - Museo delle Arti di Catanzaro"));
 

@@ -54,15 +54,15 @@ namespace CalteZa.Helper
 
 
         /// <summary>
-        /// Runs on every context change, including cell reuse, so CheckedChanged is subscribed
-        /// again each time and may fire more than once per tick.
+        /// Runs on every context change, including cell reuse, so CheckedChanged is taken off
+        /// before it is subscribed again and fires once per tick.
         /// </summary>
         void checkBoxBindingContextChanged(object sender, EventArgs e)
         {
             CheckBox details = (CheckBox)sender;
-            // The handler is attached before IsChecked is set, so restoring the saved state below
-            // also runs checkBoxChanged and re-executes the add or remove filter command.
-            details.CheckedChanged += checkBoxChanged;
+            // The handler is off while the saved state is restored below and attached again after,
+            // so the restore does not run the add or remove filter command.
+            details.CheckedChanged -= checkBoxChanged;
 
             // Exact type match, so subclasses of Category or PoiOrEventType are ignored.
             if (details.BindingContext != null && details.BindingContext.GetType() == typeof(Category))
@@ -73,6 +73,7 @@ namespace CalteZa.Helper
             {
                 details.IsChecked = viewModel.getSettedType((PoiOrEventType)details.BindingContext);
             }
+            details.CheckedChanged += checkBoxChanged;
 
         }
 

@@ -48,12 +48,11 @@ namespace CalteZa.Helper
         private void checkBoxBindingContextChanged(object sender, EventArgs e)
         {
             CheckBox cb = (CheckBox)sender;
+            // The handler of an earlier context is taken off, so a rebound cell runs it once.
+            cb.CheckedChanged -= checkBoxChanged;
             // A null context is skipped and leaves the box unchanged.
             if (cb.BindingContext != null)
             {
-                // The handler is attached before IsChecked is set, so restoring a checked state
-                // raises CheckedChanged and runs the add command.
-                cb.CheckedChanged += checkBoxChanged;
                 // Exact type match: subclasses and other item types leave the box untouched and do
                 // nothing when clicked.
                 if (cb.BindingContext.GetType() == typeof(Category))
@@ -63,6 +62,9 @@ namespace CalteZa.Helper
                 {
                     cb.IsChecked = viewModel.getSettedTransportMenas((TransportMeans)cb.BindingContext);
                 }
+                // The handler is attached after IsChecked is set, so restoring a checked state
+                // does not run the add command.
+                cb.CheckedChanged += checkBoxChanged;
             }
         }
         private void checkBoxChanged(object sender, CheckedChangedEventArgs args)

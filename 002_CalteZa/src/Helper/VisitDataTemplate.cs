@@ -145,7 +145,7 @@ namespace CalteZa.Helper
         {
             Button button = (Button)sender;
 
-            page.NavigateTo(new NavigationPage(new PoiEventPage((int)button.CommandParameter, CaltezaType.POI)));
+            page.NavigateTo(new PoiEventPage((int)button.CommandParameter, CaltezaType.POI));
         }
     }
 }

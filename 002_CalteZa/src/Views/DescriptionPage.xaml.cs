@@ -46,9 +46,9 @@ namespace CalteZa.Views
             mainStackLayout.Children.Add(titleLabel);
             mainStackLayout.Children.Add(descriptionLabel);
 
-            // This reads the label's text right after the binding is set, so the page title is a
-            // one-time copy. Later changes to title do not update it.
-            Title = titleLabel.Text;
+            // The labels get their context only once the page holds them, so the page title is a
+            // one-time copy of the view model's title. Later changes to title do not update it.
+            Title = viewModel.title;
             scrollView.Content = mainStackLayout;
 
 

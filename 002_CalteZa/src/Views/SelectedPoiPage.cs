@@ -72,9 +72,8 @@ namespace CalteZa.Views
             else {
                 Event event_p = (Event)e.Item;
 
-                // Events open inside their own NavigationPage, while POIs are pushed onto the
-                // current stack.
-                Navigation.PushAsync(new NavigationPage(new PoiEventPage(event_p.id, CaltezaType.EVENT)));
+                // Events, like POIs, are pushed onto the current stack.
+                Navigation.PushAsync(new PoiEventPage(event_p.id, CaltezaType.EVENT));
             }
         }
 
