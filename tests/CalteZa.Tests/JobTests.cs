@@ -142,6 +142,14 @@ namespace CalteZa.Tests
             screen = phone.Do("back", "back", "back", "scan poi:7", "tap circle_360.png");
             Assert.Contains("=== Il teatro romano a 360° ===\n", screen);
             Assert.Contains("images/panorama360.png", screen);
+
+            // An event held at no listed place and without texts opens, and LEGGI TUTTO opens nothing.
+            var party = phone.Store.Events.Single(e => e["id"].ToString() == "107").AsObject();
+            party.Remove("poi_id");
+            party.Remove("contents");
+            screen = phone.Do("back", "back", "scan event:107", "tap LEGGI TUTTO");
+            Assert.Contains("=== Notte bianca al Lido ===", screen);
+            Assert.DoesNotContain("(working...)", screen);
         }
 
         [Fact]
@@ -206,6 +214,7 @@ namespace CalteZa.Tests
             phone.Do("tap exit.png", "tap Sala arte contemporanea");
             Assert.Contains("Servizio non disponibile", phone.Do("answer OK"));
             Assert.Contains("=== QR-Code ===", phone.Do("answer OK"));
+            Assert.Contains("Palazzo del MARCA", phone.Do("scan poi:2", "tap Percorso interno"));
         }
 
         [Fact]
@@ -346,6 +355,17 @@ namespace CalteZa.Tests
             Assert.Equal(2, phone.Store.Logs.Count);
             Assert.Equal("1", last["id_user"].ToString());
             Assert.Equal("POI 5", last["content"]["actions"].AsArray().Select(a => a["type"] + " " + a["id_object"]).Single());
+
+            // A batch that fails to go (here on leaving for another tab) leaves no loading box and
+            // goes with the next closed page.
+            phone.Do("tab QR-Code", "scan poi:1", "back", "scan poi:3", "back", "scan poi:4", "back", "scan event:103", "back", "scan poi:2", "tap VISITA", "tap REPERTI", "tap Busto marmoreo");
+            var server = Utils.StaticParameters.BASE_URL;
+            Utils.StaticParameters.BASE_URL = "http://127.0.0.1:9";
+            Assert.DoesNotContain("(working...)", phone.Do("tab Profilo", "tab QR-Code"));
+            phone.Do("back");
+            Utils.StaticParameters.BASE_URL = server;
+            phone.Do("back");
+            Assert.Equal(new[] { "POI 1", "POI 3", "POI 4", "EVENT 103", "ARTEFACT 9" }, phone.Store.Logs.Last()["content"]["actions"].AsArray().Select(a => a["type"] + " " + a["id_object"]).Take(5));
         }
 
         private static int Rows(string screen) => screen.Split('\n').Count(l => l.EndsWith("] row:"));

@@ -471,25 +471,23 @@ namespace CalteZa.Views
 		/// <returns>The geographical bounds encompassing the given pins.</returns>
 		Bounds getClusterBound(IEnumerable<Pin> pins)
 		{
-			// The start values are inverted: the max variables track the smallest values and the
-			// min variables the largest. Because of the else-if, a pin that lowers the smallest
-			// value never raises the largest in the same pass.
-			double minLatitude = 0;
-			double maxLatitude = 10000;
-			double minLongitude = 0;
-			double maxLongitude = 10000;
+			// Each pin may lower the smallest and raise the largest value in the same pass.
+			double minLatitude = double.MaxValue;
+			double maxLatitude = double.MinValue;
+			double minLongitude = double.MaxValue;
+			double maxLongitude = double.MinValue;
 			foreach (var pin in pins)
 			{
-				if (pin.Position.Latitude < maxLatitude) maxLatitude = pin.Position.Latitude;
-				else if (pin.Position.Latitude > minLatitude) minLatitude = pin.Position.Latitude;
+				if (pin.Position.Latitude < minLatitude) minLatitude = pin.Position.Latitude;
+				if (pin.Position.Latitude > maxLatitude) maxLatitude = pin.Position.Latitude;
 
-				if (pin.Position.Longitude < maxLongitude) maxLongitude = pin.Position.Longitude;
-				else if (pin.Position.Longitude > minLongitude) minLongitude = pin.Position.Longitude;
+				if (pin.Position.Longitude < minLongitude) minLongitude = pin.Position.Longitude;
+				if (pin.Position.Longitude > maxLongitude) maxLongitude = pin.Position.Longitude;
 			}
 
 			// The first position carries the smallest latitude and longitude, the second the
-			// largest. With no pins it spans (10000, 10000) to (0, 0).
-			return new Bounds(new Position(maxLatitude, maxLongitude), new Position(minLatitude, minLongitude));
+			// largest.
+			return new Bounds(new Position(minLatitude, minLongitude), new Position(maxLatitude, maxLongitude));
 		}
 
 

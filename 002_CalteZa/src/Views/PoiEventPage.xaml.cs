@@ -382,10 +382,10 @@ namespace CalteZa.Views
                         infoUtilIndex++;
 
                     }
-                    else
+                    else if (poi.geoposition != null)
                     {
                         // Without a linked place, the event's own geoposition is used and the pin
-                        // gets the default marker.
+                        // gets the default marker; with neither, no pin and no address are shown.
                         poiPosition.Pins.Add(new Pin
                         {
                             Position = new Position(poi.geoposition.latitude, poi.geoposition.longitude),
@@ -502,6 +502,7 @@ namespace CalteZa.Views
                         {
                             await Navigation.PushAsync(new StructureElementList<Building>(p.buildings, StructureElementType.BUILDING, true, null));
                         };
+                        stack.Children.Add(itinerary);
                     }
                     if (p.events != null && p.events.Count > 0)
                     {
@@ -709,7 +710,7 @@ namespace CalteZa.Views
                 await Navigation.PushAsync(new StructureBasePage(CaltezaType.POI, poi.id));
             }
             else
-             if (poi.Contents.Count > 0)
+             if (poi.Contents != null && poi.Contents.Count > 0)
             {
                 Label descr = new Label { FontSize = 16, FontFamily = Helper.Helper.FindResource("OpenSansRegular"), Text = LayoutHelper.removeHtmlTag(poi.Contents[0].description) };
                 Label title = new Label { FontSize = 16, FontFamily = Helper.Helper.FindResource("OpenSansSemiBold") } ;
@@ -807,14 +808,15 @@ namespace CalteZa.Views
 
         /// <summary>
         /// Audio is always stopped when the page goes away. The visit is logged only when the page
-        /// is really left, not when another page was pushed on top (isOpenInfoPage). Every 5 logged
-        /// visits, the batch is checked out and sent; a failure is written to the console and never
-        /// reaches the caller.
+        /// is really left, not when another page was pushed on top (isOpenInfoPage), and only the
+        /// first time. From 5 logged visits on, the batch is checked out and sent; a failure is
+        /// written to the console, and the batch goes again with the next logged visit.
         /// </summary>
         protected override async void OnDisappearing()
         {
             base.OnDisappearing();
             audioStop();
+            CrossMediaManager.Current.MediaItemFinished -= Current_MediaItemFinished;
 
             if (isOpenInfoPage)
             {
@@ -825,12 +827,15 @@ namespace CalteZa.Views
             {
                 try
                 {
-                    action.setTimeEnd();
+                    // A page left for real once more (back from another tab) keeps its first end.
+                    if (action.time_end == null)
+                    {
+                        action.setTimeEnd();
 
-                    App.logUserAction.actions.Add(action);
-                    // The send triggers only when the count is exactly 5, so it relies on the list
-                    // being emptied by sendLog.
-                    if (App.logUserAction.actions.Count == 5)
+                        App.logUserAction.actions.Add(action);
+                    }
+                    // sendLog empties the list; a batch that failed to go stays and is sent again.
+                    if (App.logUserAction.actions.Count >= 5)
                     {
                         boxLoading.IsVisible = true;
                         App.logUserAction.setCheckout();
@@ -840,6 +845,7 @@ namespace CalteZa.Views
                 }
                 catch (Exception e)
                 {
+                    boxLoading.IsVisible = false;
                     Console.WriteLine(e.Message);
                 }
             }
@@ -850,13 +856,13 @@ namespace CalteZa.Views
 
         async void SelectedToolbarItem_Clicked(System.Object sender, System.EventArgs e)
         {
-            isOpenInfoPage = true;
             if (!poiEventViewModel.selectedPois)
             {
                 await DisplayAlert("", "Non hai ancora selezionato nessun punto di interesse", "OK");
             }
             else
             {
+               isOpenInfoPage = true;
                await Navigation.PushAsync(new SelectedPoiPage());
             }
         }
@@ -868,9 +874,9 @@ namespace CalteZa.Views
         /// </summary>
         async void Thumbnails_SelectedItemChanged(object sender, EventArgs e)
         {
-            isOpenInfoPage = true;
             if (thumbnails.SelectedItem == null)
                 return;
+            isOpenInfoPage = true;
 
 
             var temp = ((HVScrollGridView)sender).BindingContext;
@@ -880,7 +886,7 @@ namespace CalteZa.Views
 
         /// <summary>
         /// The audio button is shown only when the first content entry has audio. The finished
-        /// handler is attached on each call, so repeated appearances add it again.
+        /// handler is attached on each appearance and removed when the page disappears.
         /// </summary>
         private void setAudio()
         {

@@ -168,9 +168,9 @@ namespace CalteZa.Views
             overlayButtonCoverLayout.Children.Add(audioButton);
             overlayButtonCoverLayout.Children.Add(itineraryIndoorButton);
 
-            // The cover and the button column share cell (0,0). The buttons are added second, so
-            // they draw on top of the image.
-            mainGrid.Children.Add(cover,0,0);
+            // The cover on its backdrop and the button column share cell (0,0). The buttons are
+            // added second, so they draw on top of the image.
+            mainGrid.Children.Add(backgroundCachedImage,0,0);
             mainGrid.Children.Add(overlayButtonCoverLayout, 0,0);
         }
 
@@ -192,16 +192,16 @@ namespace CalteZa.Views
         }
 
         /// <summary>
-        /// isOpenInfo is set before the null check, so deselecting also counts as opening info. The
-        /// modal slider gets the list view itself so it can read the selection.
+        /// Deselecting opens nothing and leaves isOpenInfo as it was. The modal slider gets the list
+        /// view itself so it can read the selection.
         /// </summary>
         private async void Thumbnails_SelectedItemChanged(object sender, EventArgs e)
         {
-            isOpenInfo = true;
             if (thumbnails.SelectedItem == null)
             {
                 return;
             }
+            isOpenInfo = true;
 
             var listView = (HVScrollGridView)sender;
 
@@ -272,12 +272,13 @@ namespace CalteZa.Views
         /// </summary>
         private async void ContentFirstAccordion_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            isOpenInfo = true;
-            // The null selection comes from resetting SelectedItem below.
+            // The null selection comes from resetting SelectedItem below, after the child page
+            // was pushed, so it must not set isOpenInfo again.
             if (((ListView)sender).SelectedItem == null)
             {
                 return;
             }
+            isOpenInfo = true;
             boxLoading.IsVisible = true;
 
             switch (type)
@@ -312,11 +313,11 @@ namespace CalteZa.Views
         /// </summary>
         private async void ContentSecondAccordion_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            isOpenInfo = true;
             if (((ListView)sender).SelectedItem == null)
             {
                 return;
             }
+            isOpenInfo = true;
             boxLoading.IsVisible = true;
             await Navigation.PushAsync(new StructureBasePage(CaltezaType.ARTEFACT, ((Artefact)e.SelectedItem).id));
             ((ListView)sender).SelectedItem = null;
@@ -398,13 +399,16 @@ namespace CalteZa.Views
 
             try
             {
-                // The end time is stamped before the action is queued.
-                action.setTimeEnd();
-                App.logUserAction.actions.Add(action);
-                // The log is sent in batches of five actions. The check is for exactly 5, so it
-                // depends on sendLog emptying the list. Otherwise the count passes 5 and no later
-                // batch is sent.
-                if (App.logUserAction.actions.Count == 5)
+                // The end time is stamped before the action is queued, once: a page left for real
+                // once more (back from another tab) keeps its first end.
+                if (action.time_end == null)
+                {
+                    action.setTimeEnd();
+                    App.logUserAction.actions.Add(action);
+                }
+                // The log is sent in batches of five actions. sendLog empties the list; a batch
+                // that failed to go stays and is sent again with the next action.
+                if (App.logUserAction.actions.Count >= 5)
                 {
                     boxLoading.IsVisible = true;
                     App.logUserAction.setCheckout();
@@ -414,6 +418,7 @@ namespace CalteZa.Views
             }
             catch (Exception ex)
             {
+                boxLoading.IsVisible = false;
                 Console.WriteLine(ex.Message);
             }
         }
