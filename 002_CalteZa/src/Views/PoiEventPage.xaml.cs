@@ -695,23 +695,24 @@ namespace CalteZa.Views
         }
 
         /// <summary>
-        /// isOpenInfoPage is set before pushing, so OnDisappearing treats this as moving deeper
-        /// into the same visit and does not log it as ended.
+        /// isOpenInfoPage is set before a page is pushed, so OnDisappearing treats this as moving
+        /// deeper into the same visit and does not log it as ended.
         /// </summary>
         async void Visit_Clicked(object sender, EventArgs e)
         {
             boxLoading.IsVisible = true;
 
-            isOpenInfoPage = true;
             // Places open their structure page; events show their first description on a separate
             // page, and only when there is at least one content entry.
             if (type.Equals(CaltezaType.POI))
             {
+                isOpenInfoPage = true;
                 await Navigation.PushAsync(new StructureBasePage(CaltezaType.POI, poi.id));
             }
             else
              if (poi.Contents != null && poi.Contents.Count > 0)
             {
+                isOpenInfoPage = true;
                 Label descr = new Label { FontSize = 16, FontFamily = Helper.Helper.FindResource("OpenSansRegular"), Text = LayoutHelper.removeHtmlTag(poi.Contents[0].description) };
                 Label title = new Label { FontSize = 16, FontFamily = Helper.Helper.FindResource("OpenSansSemiBold") } ;
                 title.TextColor = (Color)Application.Current.Resources["Primary"];
