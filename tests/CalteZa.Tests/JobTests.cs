@@ -67,6 +67,9 @@ namespace CalteZa.Tests
             Assert.Equal(2, Rows(screen));
             Assert.Contains("button \"Crea itinerario\"\n", screen);
             Assert.Contains("button \"Pianifica la visita\"\n", screen);
+            // A favourite event opens on the same navigation stack as a place.
+            screen = phone.Do("back", "tap pin Natale al San Giovanni", "tap circle_heart_empty.png", "tap selected_heart.png", "tap Natale al San Giovanni", "tap selected_heart.png");
+            Assert.Contains("4 QR-Code; back to: Natale al San Giovanni)", screen);
         }
 
         [Fact]
@@ -139,6 +142,14 @@ namespace CalteZa.Tests
             screen = phone.Do("back", "back", "back", "scan poi:7", "tap circle_360.png");
             Assert.Contains("=== Il teatro romano a 360° ===\n", screen);
             Assert.Contains("images/panorama360.png", screen);
+
+            // An event held at no listed place and without texts opens, and LEGGI TUTTO opens nothing.
+            var party = phone.Store.Events.Single(e => e["id"].ToString() == "107").AsObject();
+            party.Remove("poi_id");
+            party.Remove("contents");
+            screen = phone.Do("back", "back", "scan event:107", "tap LEGGI TUTTO");
+            Assert.Contains("=== Notte bianca al Lido ===", screen);
+            Assert.DoesNotContain("(working...)", screen);
         }
 
         [Fact]
@@ -170,7 +181,7 @@ namespace CalteZa.Tests
         {
             using var phone = new PhoneSession();
             var screen = phone.Do("tab QR-Code", "scan poi:2", "tap VISITA", "tap MOSTRA TUTTO");
-            Assert.Contains("=== DescriptionPage ===", screen);
+            Assert.Contains("=== MARCA - Museo delle Arti di Catanzaro ===", screen);
             Assert.Contains("pinacoteca provinciale con opere di Mattia Preti", screen);
             screen = phone.Do("back", "tap 4", "swipe right");
             Assert.Contains("=== SliderPage ===", screen);
@@ -203,6 +214,7 @@ namespace CalteZa.Tests
             phone.Do("tap exit.png", "tap Sala arte contemporanea");
             Assert.Contains("Servizio non disponibile", phone.Do("answer OK"));
             Assert.Contains("=== QR-Code ===", phone.Do("answer OK"));
+            Assert.Contains("Palazzo del MARCA", phone.Do("scan poi:2", "tap Percorso interno"));
         }
 
         [Fact]
@@ -250,7 +262,9 @@ namespace CalteZa.Tests
             var screen = phone.Do("map 6 38.9077 16.5937", "map 6 38.9098 16.5877", "tap CREA", "tap GIORNO 1", "tap GIORNO 2");
             Assert.Contains("=== VISITA PIANIFICATA : Due giorni ===", screen);
             Assert.True(Before(screen, "Duomo di Catanzaro\n    17:00 - 17:40", "GIORNO 2 - 02/07/2027"));
-            phone.Do("tap SALVA IN VALIGIA");
+            // A stop's Visita opens the place on the same navigation stack.
+            Assert.Contains("4 QR-Code; back to: Duomo di Catanzaro)", phone.Do("tap 3", "tap selected_heart.png"));
+            phone.Do("back", "back", "tap SALVA IN VALIGIA");
             Assert.Contains("Due giorni\n    01/07/2027 17:00\n    02/07/2027 12:00", phone.SignIn());
             Assert.True(Before(phone.Do("tap 5", "tap GIORNO 2"), "GIORNO 2 - 02/07/2027", "MARCA - Museo delle Arti di Catanzaro"));
 
@@ -351,6 +365,17 @@ namespace CalteZa.Tests
             Assert.Equal(2, phone.Store.Logs.Count);
             Assert.Equal("1", last["id_user"].ToString());
             Assert.Equal("POI 5", last["content"]["actions"].AsArray().Select(a => a["type"] + " " + a["id_object"]).Single());
+
+            // A batch that fails to go (here on leaving for another tab) leaves no loading box and
+            // goes with the next closed page.
+            phone.Do("tab QR-Code", "scan poi:1", "back", "scan poi:3", "back", "scan poi:4", "back", "scan event:103", "back", "scan poi:2", "tap VISITA", "tap REPERTI", "tap Busto marmoreo");
+            var server = Utils.StaticParameters.BASE_URL;
+            Utils.StaticParameters.BASE_URL = "http://127.0.0.1:9";
+            Assert.DoesNotContain("(working...)", phone.Do("tab Profilo", "tab QR-Code"));
+            phone.Do("back");
+            Utils.StaticParameters.BASE_URL = server;
+            phone.Do("back");
+            Assert.Equal(new[] { "POI 1", "POI 3", "POI 4", "EVENT 103", "ARTEFACT 9" }, phone.Store.Logs.Last()["content"]["actions"].AsArray().Select(a => a["type"] + " " + a["id_object"]).Take(5));
         }
 
         private static int Rows(string screen) => screen.Split('\n').Count(l => l.EndsWith("] row:"));
