@@ -225,13 +225,18 @@ namespace CalteZa.Tests
             phone.Do("answer OK", "tab Valigia");
             Assert.Contains("=== VALIGIA ===", phone.SignIn());
             phone.Do("tab Esplora", "pan 3 38.91 16.59 5", "tap pin Ponte Bisantis", "tap circle_heart_empty.png");
-            phone.Do("tap pin Complesso Monumentale", "tap circle_heart_empty.png", "tap selected_heart.png", "tap Crea itinerario");
+            phone.Do("tap pin Complesso Monumentale", "tap circle_heart_empty.png", "tap pin Natale al San Giovanni", "tap circle_heart_empty.png");
+            phone.Do("tap selected_heart.png", "tap Crea itinerario");
             phone.Do("type 1 Weekend", "pick 2 2027-07-01", "pick 3 2027-07-02", "tap CREA", "tap GIORNO 1");
             foreach (var stop in new[] { "Ponte Bisantis", "Complesso Monumentale" })
                 phone.Do("tap AGGIUNGI TAPPA", "tap " + stop, "answer Aggiungi");
+            // An event's detail opens on the same navigation stack.
+            var screen = phone.Do("tap AGGIUNGI TAPPA", "tap Natale al San Giovanni", "answer Apri dettaglio", "tap selected_heart.png");
+            Assert.Contains("4 QR-Code; back to: Natale al San Giovanni)", screen);
+            phone.Do("back", "back", "tap Natale al San Giovanni", "answer Aggiungi", "tap Natale al San Giovanni", "answer Rimuovi");
             Assert.Equal(1, Rows(phone.Do("tap Ponte Bisantis", "answer Rimuovi")));
             // Signed in on the bag's own form, the bag shows the saved itinerary at once.
-            var screen = phone.Do("tap SALVA");
+            screen = phone.Do("tap SALVA");
             Assert.Contains("=== VALIGIA ===", screen);
             Assert.Contains("Weekend\n    2027-07-01\n    2027-07-02", screen);
             Assert.Contains("Weekend\n    2027-07-01\n    2027-07-02", phone.Do("tap ITINERARI"));

@@ -290,11 +290,11 @@ namespace CalteZa.Helper
             {
                 Poi poi = (Poi)button.CommandParameter;
 
-                page.NavigateTo(new NavigationPage(new PoiEventPage(poi.id, Models.CaltezaType.POI)));
+                page.NavigateTo(new PoiEventPage(poi.id, Models.CaltezaType.POI));
             }
             else {
                 Event temp = (Event)button.CommandParameter;
-                page.NavigateTo(new NavigationPage(new PoiEventPage(temp.id, Models.CaltezaType.EVENT)));
+                page.NavigateTo(new PoiEventPage(temp.id, Models.CaltezaType.EVENT));
             }
 
 

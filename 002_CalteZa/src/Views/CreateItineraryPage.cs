@@ -197,7 +197,7 @@ namespace CalteZa.Views
                 else
                 {
                     var p = (Event) e.Item;
-                    Navigation.PushAsync(new NavigationPage(new PoiEventPage(p.id,CaltezaType.EVENT)));
+                    Navigation.PushAsync(new PoiEventPage(p.id,CaltezaType.EVENT));
                 }
             }
             else
@@ -228,7 +228,7 @@ namespace CalteZa.Views
                 else
                 {
                     var p = (Event) e.Item;
-                    await Navigation.PushAsync(new NavigationPage(new PoiEventPage(p.id,CaltezaType.EVENT)));
+                    await Navigation.PushAsync(new PoiEventPage(p.id,CaltezaType.EVENT));
                 }
             }
             else

@@ -252,7 +252,7 @@ namespace CalteZa.Views
                 else
                 {
                     PoiOrEvent ev = v.poi.extraData;
-                    await Navigation.PushAsync(new NavigationPage(new PoiEventPage(ev.id, CaltezaType.EVENT)));
+                    await Navigation.PushAsync(new PoiEventPage(ev.id, CaltezaType.EVENT));
                 }
             }
         }
