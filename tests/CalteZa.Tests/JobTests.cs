@@ -73,7 +73,10 @@ namespace CalteZa.Tests
         public void C3_filter_by_place_dates_and_types_then_around_me_then_cleared()
         {
             using var phone = new PhoneSession();
-            phone.Do("tap FILTRI", "type 1 Catanzaro");
+            // A phone that knows no position of its own leaves "around me" off.
+            Stubs.Phone.Position = null;
+            Assert.DoesNotContain("KM", phone.Do("tap FILTRI", "tap Intorno"));
+            phone.Do("type 1 Catanzaro");
             var screen = phone.After(800);
             Assert.Contains("[3] row Catanzaro, Calabria, Italia", screen);
             Assert.Contains("[5] row Catanzaro Lido, Catanzaro, Calabria, Italia", screen);

@@ -739,8 +739,15 @@ namespace CalteZa.ViewModel
             placeListVisibility = false;
             isActiveSlider = true;
             isAroundMe = true;
-            // This uses the last cached location rather than requesting a new fix.
+            // This uses the last cached location rather than requesting a new fix; a device with
+            // none leaves the search around me off.
             Location l = await Geolocation.GetLastKnownLocationAsync();
+            if (l == null)
+            {
+                isActiveSlider = false;
+                isAroundMe = false;
+                return;
+            }
             placePosition = new Position(l.Latitude, l.Longitude);
 
             place = await CaltezaAPI.GetNominatimValue(l.Latitude, l.Longitude);
@@ -890,8 +897,8 @@ namespace CalteZa.ViewModel
         {
             WaitingMilliSeconds = waitingMilliSeconds;
             // The timer is created with no due time, so it does not fire until TextChanged arms
-            // it. Its callback runs on a thread-pool thread, not the UI thread.
-            waitingTimer = new Timer((p) => Idled(this, EventArgs.Empty));
+            // it. Its callback runs on a thread-pool thread, so Idled is raised on the UI thread.
+            waitingTimer = new Timer((p) => Device.BeginInvokeOnMainThread(() => Idled(this, EventArgs.Empty)));
         }
         public void TextChanged()
         {
