@@ -310,7 +310,12 @@ namespace CalteZa.Tests
             Assert.Contains("Non puoi connetterti al totem se non hai effettuato il login", phone.Do("back", "scan totem:3"));
             phone.Do("answer OK", "tab Profilo");
             phone.SignIn();
-            var screen = phone.Do("tab QR-Code", "scan totem:1");
+            // A code of no totem, or a totems node that does not answer, leaves a page without buttons.
+            Assert.DoesNotContain("Connetti", phone.Do("tab QR-Code", "scan totem:99"));
+            Utils.StaticParameters.FIREBASE_URL = "http://127.0.0.1:9/";
+            Assert.DoesNotContain("Connetti", phone.Do("back", "scan totem:1"));
+            Utils.StaticParameters.FIREBASE_URL = phone.Url + "/";
+            var screen = phone.Do("back", "scan totem:1");
             Assert.Contains("Totem ingresso MARCA\n  Non connesso", screen);
             phone.Do("tap Connetti");
             Assert.Contains("Connesso\n  Segui le indicazioni sullo schermo del totem\n  [1] button \"Disconnetti\"", phone.After(1500));

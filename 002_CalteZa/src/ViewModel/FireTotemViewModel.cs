@@ -119,6 +119,8 @@ namespace CalteZa.ViewModel
         }
 
         private FirebaseClient firebase;
+        private IDisposable subscription;
+        private bool observing = true;
 
         /*
          * viene chiamata per connesssione al totem durante il cambio di stato 
@@ -192,10 +194,11 @@ namespace CalteZa.ViewModel
          */
         private void setObservableField()
         {
-            firebase.Child("totems").AsObservable<FTotem>().Subscribe((d) =>
+            subscription = firebase.Child("totems").AsObservable<FTotem>().Subscribe((d) =>
             {
-                // The stream carries events for every totem; only the one with this key is kept.
-                if (d.Key == totem.Key)
+                // The stream carries events for every totem; only the one with this key is kept,
+                // and a deletion, which carries no object, leaves the last state shown.
+                if (d.Key == totem.Key && d.Object != null)
                 {
                     totem = d.Object;
                     // The key is not part of the stored object, so it is copied from the event.
@@ -203,6 +206,23 @@ namespace CalteZa.ViewModel
                     setStatus();
                 }
             });
+        }
+
+        /*
+         * la pagina smette di ascoltare il totem quando scompare e riprende quando ricompare
+         */
+        public void stopObserving()
+        {
+            observing = false;
+            subscription?.Dispose();
+            subscription = null;
+        }
+
+        public void startObserving()
+        {
+            observing = true;
+            if (totem != null && subscription == null)
+                setObservableField();
         }
 
 
@@ -256,14 +276,26 @@ namespace CalteZa.ViewModel
          */
         private async void getTotem(int id_totem)
         {
-            var list = await GetAllTotems();
-            // FirstOrDefault gives null when no totem has this id.
+            List<FTotem> list;
+            try
+            {
+                list = await GetAllTotems();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+                return;
+            }
+            // FirstOrDefault gives null when no totem has this id: there is nothing to show.
             totem = list.Where(a => a.id == id_totem).FirstOrDefault();
+            if (totem == null)
+                return;
 
             // The status is set before subscribing. The listener compares against totem.Key, so
-            // totem must already be loaded.
+            // totem must already be loaded; a page already left subscribes when it shows again.
             setStatus();
-            setObservableField();
+            if (observing)
+                setObservableField();
         }
 
         /*

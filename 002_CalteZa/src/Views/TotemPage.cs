@@ -101,6 +101,18 @@ namespace CalteZa.Views
             // The page starts in the loading state rather than showing the layout built above.
             setPageContent("loading");
         }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            viewModel.startObserving();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            viewModel.stopObserving();
+        }
     }
 
 }
