@@ -280,7 +280,12 @@ namespace CalteZa.Tests
             Assert.Contains("Tutti i campi sono obbligatori.", phone.Do("answer ok", "tap Registrati", "tap 6"));
             phone.Do("answer OK", "type 1 Lucia", "type 2 Verdi", "type 3 lucia.verdi@example.it", "type 4 segreta1", "type 5 segreta2");
             Assert.Contains("Le password non coincidono.", phone.Do("tap 6"));
-            Assert.Contains("Registrazione completata", phone.Do("answer OK", "type 5 segreta1", "tap 6"));
+            Utils.StaticParameters.BASE_URL = "http://127.0.0.1:9";
+            var screen = phone.Do("answer OK", "type 5 segreta1", "tap 6");
+            Assert.Contains("Servizio non disponibile", screen);
+            Assert.DoesNotContain("(working...)", screen);
+            Utils.StaticParameters.BASE_URL = phone.Url;
+            Assert.Contains("Registrazione completata", phone.Do("answer OK", "tap 6"));
             phone.Do("answer OK", "tap Chiudi");
             Assert.Contains("=== Benvenuto Lucia ===", phone.SignIn("lucia.verdi@example.it", "segreta1"));
 

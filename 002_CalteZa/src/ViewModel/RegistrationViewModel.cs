@@ -52,15 +52,23 @@ namespace CalteZa.ViewModel
         }
 
         /// <summary>
-        /// Fields are sent exactly as bound, with no checking done here. If the call throws, the
-        /// loading box and the flag stay set.
+        /// Fields are sent exactly as bound, with no checking done here. If the call fails, the
+        /// result is the service's unavailability message.
         /// </summary>
         public async Task<string> register()
         {
             loading = true;
           
             page.boxLoading.IsVisible = true;
-            string registrationResult = await CaltezaAPI.register(name, surname, email, password, password_confirmation);
+            string registrationResult;
+            try
+            {
+                registrationResult = await CaltezaAPI.register(name, surname, email, password, password_confirmation);
+            }
+            catch (Exception)
+            {
+                registrationResult = "Servizio non disponibile";
+            }
             
             page.boxLoading.IsVisible = false;
             loading = false;
