@@ -63,12 +63,7 @@ namespace CalteZa.ViewModel
             {
                 await applicationModel.login(this.username, this.password);
             }
-            // loading stays true when login fails, so the page remains in its loading state.
-            if (applicationModel.authenticated)
-            {
-              
-                this.loading = false;
-            }
+            this.loading = false;
         }
 
     }

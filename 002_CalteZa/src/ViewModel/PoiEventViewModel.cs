@@ -281,8 +281,7 @@ namespace CalteZa.ViewModel
         private void setAudioButtonCommand(string path)
         {
             playAudio = new Command(async () => {
-                // The flag is reset only when Play throws; after a successful start, later taps do
-                // nothing.
+                // A tap while the audio plays stops it, so the next tap plays it again.
                 if (isInPlying == false)
                 {
                     try
@@ -300,13 +299,19 @@ namespace CalteZa.ViewModel
 
                      }
             }
+                else
+                {
+                    isInPlying = false;
+                    audioIcon = "circle_audio_on.png";
+                    await MediaManager.CrossMediaManager.Current.Stop();
+                }
           });
           
         }
 
         /// <summary>
-        /// Only fills in the form when a review by this user already exists, switching to update
-        /// mode; myReviewId is not set here.
+        /// Shows the form; when a review by this user already exists, it fills it in and switches
+        /// to update mode on that review.
         /// </summary>
         private void setWriteReviewCommand()
         {
@@ -318,10 +323,11 @@ namespace CalteZa.ViewModel
                     if (myReview != null)
                     {
                         updateReview = true;
-                        writeReviewVisibility = true;
+                        myReviewId = myReview.id;
                         myReviewContent = myReview.content;
                         valutation = myReview.feedback;
                     }
+                    writeReviewVisibility = true;
                 }
                
               

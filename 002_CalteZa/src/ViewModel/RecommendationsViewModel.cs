@@ -60,13 +60,14 @@ namespace CalteZa.ViewModel
             page.boxLoading.IsVisible = true; 
             try
             {
-                // Any failure, including a missing me or user_data, is swallowed and
-                // Recommendations stays null; finally always hides the loader.
+                // Any failure, including a missing me or user_data, leaves Recommendations null
+                // and is told to the user; finally always hides the loader.
                 RecommenderSystem recommenderSystem = await CaltezaAPI.GetRecommendations(applicationModel.me.user_data.id);
                 Recommendations = new ObservableCollection<Recommendation>(recommenderSystem.recommendations);
             }
             catch (Exception)
             {
+                await page.DisplayAlert(AppResources.ERROR, "Servizio non disponibile", "OK");
             }
             finally
             {

@@ -75,22 +75,24 @@ namespace CalteZa.ViewModel
         public async void getReviews()
         {
             reviews = await CaltezaAPI.GetReviews(id, type);
-            // Throws when GetReviews returns null, unlike the null-checked version in
-            // PoiEventViewModel.
-            nextPageEnabled = reviews.next_page_url != null;
-            prevPageEnabled = reviews.prev_page_url != null;
+            // No reviews (the request failed) leaves both page buttons off.
+            nextPageEnabled = reviews != null && reviews.next_page_url != null;
+            prevPageEnabled = reviews != null && reviews.prev_page_url != null;
         }
 
         public async void getNextPageReview()
         {
-            // Paging does not refresh nextPageEnabled or prevPageEnabled, so the buttons keep the
-            // first page's state.
+            // Each page sets the buttons anew, so the last page turns the next button off.
             reviews = await CaltezaAPI.GetPageReviews(reviews.next_page_url);
+            nextPageEnabled = reviews != null && reviews.next_page_url != null;
+            prevPageEnabled = reviews != null && reviews.prev_page_url != null;
         }
 
         public async void getPrevPageReview()
         {
             reviews = await CaltezaAPI.GetPageReviews(reviews.prev_page_url);
+            nextPageEnabled = reviews != null && reviews.next_page_url != null;
+            prevPageEnabled = reviews != null && reviews.prev_page_url != null;
         }
     }
 }
