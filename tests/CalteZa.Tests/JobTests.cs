@@ -76,7 +76,10 @@ namespace CalteZa.Tests
         public void C3_filter_by_place_dates_and_types_then_around_me_then_cleared()
         {
             using var phone = new PhoneSession();
-            phone.Do("tap FILTRI", "type 1 Catanzaro");
+            // A phone that knows no position of its own leaves "around me" off.
+            Stubs.Phone.Position = null;
+            Assert.DoesNotContain("KM", phone.Do("tap FILTRI", "tap Intorno"));
+            phone.Do("type 1 Catanzaro");
             var screen = phone.After(800);
             Assert.Contains("[3] row Catanzaro, Calabria, Italia", screen);
             Assert.Contains("[5] row Catanzaro Lido, Catanzaro, Calabria, Italia", screen);
@@ -300,7 +303,12 @@ namespace CalteZa.Tests
             Assert.Contains("Tutti i campi sono obbligatori.", phone.Do("answer ok", "tap Registrati", "tap 6"));
             phone.Do("answer OK", "type 1 Lucia", "type 2 Verdi", "type 3 lucia.verdi@example.it", "type 4 segreta1", "type 5 segreta2");
             Assert.Contains("Le password non coincidono.", phone.Do("tap 6"));
-            Assert.Contains("Registrazione completata", phone.Do("answer OK", "type 5 segreta1", "tap 6"));
+            Utils.StaticParameters.BASE_URL = "http://127.0.0.1:9";
+            var screen = phone.Do("answer OK", "type 5 segreta1", "tap 6");
+            Assert.Contains("Servizio non disponibile", screen);
+            Assert.DoesNotContain("(working...)", screen);
+            Utils.StaticParameters.BASE_URL = phone.Url;
+            Assert.Contains("Registrazione completata", phone.Do("answer OK", "tap 6"));
             phone.Do("answer OK", "tap Chiudi");
             // The server cannot give the profile: the sign-in fails and the user stays signed out.
             var categories = phone.Store.Data["categories"];
@@ -336,7 +344,12 @@ namespace CalteZa.Tests
             Assert.Contains("Non puoi connetterti al totem se non hai effettuato il login", phone.Do("back", "scan totem:3"));
             phone.Do("answer OK", "tab Profilo");
             phone.SignIn();
-            var screen = phone.Do("tab QR-Code", "scan totem:1");
+            // A code of no totem, or a totems node that does not answer, leaves a page without buttons.
+            Assert.DoesNotContain("Connetti", phone.Do("tab QR-Code", "scan totem:99"));
+            Utils.StaticParameters.FIREBASE_URL = "http://127.0.0.1:9/";
+            Assert.DoesNotContain("Connetti", phone.Do("back", "scan totem:1"));
+            Utils.StaticParameters.FIREBASE_URL = phone.Url + "/";
+            var screen = phone.Do("back", "scan totem:1");
             Assert.Contains("Totem ingresso MARCA\n  Non connesso", screen);
             phone.Do("tap Connetti");
             Assert.Contains("Connesso\n  Segui le indicazioni sullo schermo del totem\n  [1] button \"Disconnetti\"", phone.After(1500));
