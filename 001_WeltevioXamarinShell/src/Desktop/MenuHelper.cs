@@ -237,11 +237,10 @@ namespace Weltevio.Xamarin.Shell.Desktop
         {
             if (menuItem?.ChildMenuItems != null && menuItem.ChildMenuItems.Any())
             {
-                // All children go into one MenuPage, so more than nine children leaves every slot
-                // empty.
+                // The child page holds one MenuPage, so it shows the first nine children.
                 await navigationPageViewModel.PushAsync(
                     new ChildMenuDesktopPage(new MenuPage(
-                        LocalizeMenuItemsName(menuItem.ChildMenuItems), PageSize)));
+                        LocalizeMenuItemsName(menuItem.ChildMenuItems).Take(PageSize).ToList(), PageSize)));
             }
         }
 
