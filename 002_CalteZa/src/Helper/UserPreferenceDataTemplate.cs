@@ -70,6 +70,8 @@ namespace CalteZa.Helper
         private void checkBoxChanged(object sender, CheckedChangedEventArgs args)
         {
             CheckBox cb = (CheckBox)sender;
+            // A ticked or cleared preference shows the save button.
+            viewModel.selectedItem.Execute(null);
             // args.Value is the new state. True adds the bound item and false removes it.
             if (args.Value)
             {

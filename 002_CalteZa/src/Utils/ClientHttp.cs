@@ -37,7 +37,7 @@ namespace CalteZa.Utils
         {
             try
             {
-                HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
+                using HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
                 var response = await client.GetStringAsync(url);
                 JToken jObject = JObject.Parse(response);
                 var statusCode = jObject["status_code"].ToString();
@@ -68,7 +68,7 @@ namespace CalteZa.Utils
             try
             {
                 string json;
-                HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
+                using HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
                 json = await client.GetStringAsync(url);
                 results = JsonConvert.DeserializeObject<List<T>>(json);
                 return results;
@@ -89,7 +89,7 @@ namespace CalteZa.Utils
             try
             {
                 string json;
-                HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
+                using HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
                 json = await client.GetStringAsync(url);
                 return JsonConvert.DeserializeObject<T>(json);
 
@@ -108,7 +108,7 @@ namespace CalteZa.Utils
         {
             try
             {
-                HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
+                using HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
                 var response = await client.GetStringAsync(url);
                 JObject jObject = JObject.Parse(response);
                 var statusCode = jObject["status_code"].ToString();
@@ -134,7 +134,7 @@ namespace CalteZa.Utils
             try
             {
                 string json;
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 json = await client.GetStringAsync(url);
                 JToken jObject = JObject.Parse(json);
                 if ((jObject.Value<int?>("status_code") ?? 200) != 200)
@@ -157,7 +157,7 @@ namespace CalteZa.Utils
             try
             {
                 string json;
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.Timeout = System.TimeSpan.FromSeconds(10);
                 if (token != null)
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("authorization", "Bearer " + token );
@@ -186,7 +186,7 @@ namespace CalteZa.Utils
         {
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.Timeout = System.TimeSpan.FromSeconds(10);
                 if (token != null)
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("authorization", "Bearer " + token);
@@ -211,7 +211,7 @@ namespace CalteZa.Utils
 
         public async Task<T> putData(string url, FormUrlEncodedContent param, string token)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.Timeout = System.TimeSpan.FromSeconds(10);
             if (token != null)
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("authorization", "Bearer " + token);
@@ -229,7 +229,7 @@ namespace CalteZa.Utils
         {
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.Timeout = System.TimeSpan.FromSeconds(10);
                 if (token != null)
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("authorization", "Bearer " + token);
@@ -264,7 +264,7 @@ namespace CalteZa.Utils
             try
             {
                 string json;
-                HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(30) };
+                using HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(30) };
                 json = await client.GetStringAsync(url);
                 JObject jObject = JObject.Parse(json);
                 return new Tourplan() { data = json };
@@ -284,7 +284,7 @@ namespace CalteZa.Utils
         {
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 if (token != null)
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("authorization", "Bearer " + token);
 
@@ -309,7 +309,7 @@ namespace CalteZa.Utils
         {
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.Timeout = System.TimeSpan.FromSeconds(10);
                 if (token != null)
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("authorization", "Bearer " + token);
@@ -338,7 +338,7 @@ namespace CalteZa.Utils
         {
             try
             {
-                HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
+                using HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
                 var response = await client.PostAsync(url, param);
                 string result = await response.Content.ReadAsStringAsync();
                 return JsonConvert.DeserializeObject<T>(JObject.Parse(result).ToString());
@@ -351,7 +351,7 @@ namespace CalteZa.Utils
 
         public async Task<T> postData(string url, string token, FormUrlEncodedContent data)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.Timeout = System.TimeSpan.FromSeconds(10);
             if(token!=null)
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("authorization", "Bearer " + token);
@@ -368,7 +368,7 @@ namespace CalteZa.Utils
         /// </summary>
         public async Task<string> postRegistration(string url, FormUrlEncodedContent data)
         {
-            HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(50) };
+            using HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(50) };
             var response = await client.PostAsync(url, data);
             string result = await response.Content.ReadAsStringAsync();
             JObject jObject = JObject.Parse(result);
@@ -382,7 +382,7 @@ namespace CalteZa.Utils
             {
                 var content = new StringContent(JsonConvert.SerializeObject(graph), Encoding.UTF8,
                     "application/json");
-                HttpClient client= new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.Timeout = System.TimeSpan.FromSeconds(10);
                 var response =
                     await client.PostAsync(url, content).ConfigureAwait(continueOnCapturedContext: false);
@@ -419,7 +419,7 @@ namespace CalteZa.Utils
                 {"id_device", logUserAction.id_device}
             });
 
-            HttpClient client = new HttpClient{Timeout = System.TimeSpan.FromSeconds(10)};
+            using HttpClient client = new HttpClient{Timeout = System.TimeSpan.FromSeconds(10)};
             HttpResponseMessage response = await client.PostAsync(url, andro);
             string result = await response.Content.ReadAsStringAsync();
             var jsonResult = JObject.Parse(result);

@@ -535,9 +535,13 @@ namespace CalteZa.ViewModel
                     {
                         searchAroundMe = false;
                         isActiveSlider = false;
-                        placeListNominatim = await CaltezaAPI.GetNominatimByName(placeText);
-                        if (placeListNominatim != null)
+                        var searched = placeText;
+                        var found = await CaltezaAPI.GetNominatimByName(searched);
+                        // An answer for text that has changed since leaves the suggestions and
+                        // their places as they were.
+                        if (found != null && searched == placeText)
                         {
+                            placeListNominatim = found;
                             placeList.Clear();
                             // At most five suggestions are kept, in the same order as
                             // placeListNominatim, so a suggestion's index is also its index there.

@@ -47,10 +47,11 @@ namespace CalteZa.ViewModel
         string _name;
         TypeAssistant assistant;
         /// <summary>
-        /// Records which box was typed in last, so the idle callback knows whether to search for
-        /// the departure or the arrival.
+        /// Each records that its box was typed in since the idle callback last searched for it, so
+        /// a pause after typing in both boxes runs both searches.
         /// </summary>
         bool departureTextChanging;
+        bool arrivalTextChanging;
         bool _loading;
 
         public string name
@@ -333,7 +334,7 @@ namespace CalteZa.ViewModel
         }
         public void arrivalTextChanged()
         {
-            departureTextChanging = false;
+            arrivalTextChanging = true;
             assistant.TextChanged();
         }
 
@@ -389,6 +390,7 @@ namespace CalteZa.ViewModel
         {
             //qua deve checkare se è aggiornare partenza oppure aggiornare arrivo
             if (departureTextChanging) {
+                departureTextChanging = false;
                 // Skips the search when the text still equals the chosen result, as happens right
                 // after departureSelected sets departureText.
                 if (departure == null || !departureText.Equals(departure.display_name))
@@ -396,11 +398,13 @@ namespace CalteZa.ViewModel
                     if (departureText != "")
                     {
                         departurePinVisibility = false;
-                        departureListNominatim = await CaltezaAPI.GetNominatimByName(departureText);
-                        // A null result leaves the previous suggestions and their visibility as
-                        // they were.
-                        if (departureListNominatim != null)
+                        var searched = departureText;
+                        var found = await CaltezaAPI.GetNominatimByName(searched);
+                        // A null result, or one for text that has changed since, leaves the
+                        // previous suggestions, their places and their visibility as they were.
+                        if (found != null && searched == departureText)
                         {
+                            departureListNominatim = found;
                             departureList.Clear();
                             // Shows at most five suggestions.
                             for (int i = 0; i < departureListNominatim.Count&& i < 5; i++)
@@ -417,16 +421,19 @@ namespace CalteZa.ViewModel
                     }
                 }
             }
-            else
+            if (arrivalTextChanging)
             {
+                arrivalTextChanging = false;
                 if (arrival == null || !arrivalText.Equals(arrival.display_name))
                 {
                     if (arrivalText != "")
                     {
                         arrivalPinVisibility = false;
-                        arrivalListNominatim = await CaltezaAPI.GetNominatimByName(arrivalText);
-                        if (arrivalListNominatim != null)
+                        var searched = arrivalText;
+                        var found = await CaltezaAPI.GetNominatimByName(searched);
+                        if (found != null && searched == arrivalText)
                         {
+                            arrivalListNominatim = found;
                             arrivalList.Clear();
                             for (int i = 0; i < arrivalListNominatim.Count && i < 5; i++)
                             {

@@ -135,6 +135,8 @@ namespace CalteZa.ViewModel
                 if (await applicationModel.login(username, password))
                 {
                     setUserData();
+                    // A new sign-in has nothing to save yet, whatever an earlier session left.
+                    isVisibleButtonModify = false;
                 }
                 else
                 {

@@ -48,8 +48,7 @@ namespace CalteZa.Views
                     Padding = new Thickness(20,30,20,40)
                 };
 
-                // This uses the tour-plan title string even on the itinerary path.
-                var labelTitle = new Label { Text = AppResources.CREATION_TOURPLAN_TITLE,
+                var labelTitle = new Label { Text = AppResources.CREATE_ITINERARY,
                     FontFamily= Helper.Helper.FindResource("OpenSansSemiBold"),
                     FontSize =30,
 

@@ -34,8 +34,8 @@ namespace CalteZa.Views
         /// </summary>
         CachedImage imageProfile;
         /// <summary>
-        /// Created once and reused; setButtonEditVisibility reads it, so it must exist before any
-        /// name or surname edit fires TextChanged.
+        /// Created once and reused; it shows while the view model's isVisibleButtonModify is set,
+        /// that is after an edit and until it is saved.
         /// </summary>
         Button editProfileButton;
 
@@ -202,6 +202,7 @@ namespace CalteZa.Views
             {
                 editProfileButton = new Button { Text = "SALVA MODIFICHE", FontAttributes = FontAttributes.Bold, WidthRequest = App.ScreenWidth - 20, CornerRadius = 11, HorizontalOptions = LayoutOptions.Center, TextColor=(Color)Application.Current.Resources["AppOrange"], BackgroundColor=Color.Transparent };
                 editProfileButton.SetBinding(Button.CommandProperty, new Binding("sendUserModify"));
+                editProfileButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("isVisibleButtonModify"));
             }
             loggedForm.Children.Add(editProfileButton);
 
@@ -394,9 +395,9 @@ namespace CalteZa.Views
 
         private void setButtonEditVisibility()
         {
-            if (!editProfileButton.IsVisible)
+            if (!userViewModel.isVisibleButtonModify)
             {
-                editProfileButton.IsVisible = true;
+                userViewModel.isVisibleButtonModify = true;
             }
         }
 
