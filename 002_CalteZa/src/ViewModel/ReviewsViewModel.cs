@@ -59,6 +59,10 @@ namespace CalteZa.ViewModel
             {
                 _reviews = value;
                 OnPropertyChanged("reviews");
+                // Each page sets the buttons anew: no reviews (the request failed) leaves both off,
+                // and the last page turns the next button off.
+                nextPageEnabled = value != null && value.next_page_url != null;
+                prevPageEnabled = value != null && value.prev_page_url != null;
             }
         }
 
@@ -75,24 +79,16 @@ namespace CalteZa.ViewModel
         public async void getReviews()
         {
             reviews = await CaltezaAPI.GetReviews(id, type);
-            // No reviews (the request failed) leaves both page buttons off.
-            nextPageEnabled = reviews != null && reviews.next_page_url != null;
-            prevPageEnabled = reviews != null && reviews.prev_page_url != null;
         }
 
         public async void getNextPageReview()
         {
-            // Each page sets the buttons anew, so the last page turns the next button off.
             reviews = await CaltezaAPI.GetPageReviews(reviews.next_page_url);
-            nextPageEnabled = reviews != null && reviews.next_page_url != null;
-            prevPageEnabled = reviews != null && reviews.prev_page_url != null;
         }
 
         public async void getPrevPageReview()
         {
             reviews = await CaltezaAPI.GetPageReviews(reviews.prev_page_url);
-            nextPageEnabled = reviews != null && reviews.next_page_url != null;
-            prevPageEnabled = reviews != null && reviews.prev_page_url != null;
         }
     }
 }
