@@ -307,8 +307,10 @@ namespace CalteZa.ViewModel
             _arrivalDate = DateTime.Now.Date.AddDays(1);
             _maxDepartureDate = DateTime.Now.Date.AddDays(7);
             // One and two minutes from now as times of day, so near midnight they wrap to 00:00.
-            _arrivalTime = new TimeSpan(DateTime.Now.AddMinutes(1).Hour, DateTime.Now.AddMinutes(1).Minute, 0);
-            _departureTime = new TimeSpan(DateTime.Now.AddMinutes(2).Hour, DateTime.Now.AddMinutes(2).Minute, 0);
+            // The clock is read once, so hour and minute come from the same instant.
+            var now = DateTime.Now;
+            _arrivalTime = new TimeSpan(now.AddMinutes(1).Hour, now.AddMinutes(1).Minute, 0);
+            _departureTime = new TimeSpan(now.AddMinutes(2).Hour, now.AddMinutes(2).Minute, 0);
             applicationModel = ((App)Xamarin.Forms.Application.Current).applicationModel;
             // Searches run only after 600 ms without typing, not on every keystroke.
             assistant = new TypeAssistant(600);
