@@ -25,7 +25,7 @@ namespace Weltevio.Xamarin.Shell
         {
             SyncfusionLicenseProvider.RegisterLicense("YOUR_SYNCFUSION_LICENSE_KEY");
 
-            // Must run before the culture is set, because SetCultureCulture writes into
+            // Must run before the culture is set, because SetCurrentCulture writes into
             // Application.Current.Resources, which InitializeComponent replaces with the XAML
             // dictionary.
             InitializeComponent();
@@ -33,21 +33,21 @@ namespace Weltevio.Xamarin.Shell
                 .UseWindowSoftInputModeAdjust(WindowSoftInputModeAdjust.Resize);
             if (Application.Current.Properties.ContainsKey("CultureName"))
             {
-                ShellService.SetCultureCulture(new CultureInfo(Application.Current.Properties["CultureName"].ToString()));
+                ShellService.SetCurrentCulture(new CultureInfo(Application.Current.Properties["CultureName"].ToString()));
             }
             else
             {
-                ShellService.SetCultureCulture(new CultureInfo("fa-IR"));
+                ShellService.SetCurrentCulture(new CultureInfo("fa-IR"));
             }
-            // MainPage is still null here, so SetCultureCulture could not apply the direction; it
+            // MainPage is still null here, so SetCurrentCulture could not apply the direction; it
             // is copied onto the page explicitly below.
-            var p = new NavigationPage(new DesktopPage())
+            var navigationPage = new NavigationPage(new DesktopPage())
             {
                 BarBackgroundColor = Color.FromHex("2f405e"),
             };
-            p.FlowDirection = ShellService.FlowDirection;
+            navigationPage.FlowDirection = ShellService.FlowDirection;
 
-            MainPage = p;
+            MainPage = navigationPage;
         }
 
         /// <summary>

@@ -25,10 +25,10 @@ namespace Weltevio.Xamarin.Shell
         public static FlowDirection FlowDirection;
 
         /// <summary>
-        /// Sets the culture culture.
+        /// Sets the current culture.
         /// </summary>
         /// <param name="currentCulture">The current culture.</param>
-        public static void SetCultureCulture(CultureInfo currentCulture)
+        public static void SetCurrentCulture(CultureInfo currentCulture)
         {
             CurrentCulture = currentCulture;
 

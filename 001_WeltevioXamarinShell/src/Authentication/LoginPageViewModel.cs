@@ -98,14 +98,14 @@ namespace Weltevio.Xamarin.Shell.Authentication
             {
                 // The first segment is the username, and the rest is the password, colons kept.
                 // For example, "user1:ab:cd" gives ("user1", "ab:cd").
-                var arr = oauthToken.Split(new[] { ':' }, 2);
-                if (arr != null && arr.Count() >= 2)
+                var segments = oauthToken.Split(new[] { ':' }, 2);
+                if (segments != null && segments.Count() >= 2)
                 {
-                    var arr2 = arr.ToArray();
+                    var passwordSegments = segments.ToArray();
                     // Blanking slot 0 of the copy leaves only the segments after the username in
                     // the join.
-                    arr2[0] = string.Empty;
-                    return new Tuple<string, string>(arr[0], string.Join(string.Empty, arr2));
+                    passwordSegments[0] = string.Empty;
+                    return new Tuple<string, string>(segments[0], string.Join(string.Empty, passwordSegments));
                 }
             }
 

@@ -54,7 +54,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
 
                 if (answer)
                 {
-                    ShellService.SetCultureCulture(new CultureInfo(s));
+                    ShellService.SetCurrentCulture(new CultureInfo(s));
 
                     // The stored name is the culture string received in the message; persisting it
                     // before closing lets the next launch start in the chosen language.

@@ -15,7 +15,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
         #region Fields
 
         /// <summary>
-        /// Never read or changed in the shown code.
+        /// Never read or changed.
         /// </summary>
         private bool _isFirstLoad = true;
         private bool _isBusy;
@@ -30,14 +30,14 @@ namespace Weltevio.Xamarin.Shell.Desktop
         #region Constructors
         public ChangeLanguagePageViewModel(INavigation navigation) : base(navigation)
         {
-            ItemTappedCommand = new Command(TapCommandCommandHandler);
+            ItemTappedCommand = new Command(ItemTappedCommandHandler);
         }
 
         #endregion
 
         #region Event handlers
 
-        private void TapCommandCommandHandler(object obj)
+        private void ItemTappedCommandHandler(object obj)
         {
             // The page subscribes to "DoYouConfirm" and asks the user before switching. A tapped
             // item that is not a LanguageData throws here.

@@ -232,7 +232,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
                     ErrorMessageResource.No,
                     DisplayAlertHelper.PopupIcon.Error,
                     ErrorMessageResource.Yes)
-                    .ContinueWith(GetLatestVesion(true));
+                    .ContinueWith(GetLatestVersion(true));
             });
 
             MessagingCenter.Subscribe<DesktopDetailPageViewModel>(_vm, "ModerateUpdate", (model) =>
@@ -243,7 +243,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
                     ErrorMessageResource.No,
                     DisplayAlertHelper.PopupIcon.Warning,
                     ErrorMessageResource.Yes)
-                    .ContinueWith(GetLatestVesion(false));
+                    .ContinueWith(GetLatestVersion(false));
             });
 
             MessagingCenter.Subscribe<DesktopDetailPageViewModel>(_vm, "NonsignificantUpdate", (model) =>
@@ -254,7 +254,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
                     ErrorMessageResource.No,
                     DisplayAlertHelper.PopupIcon.Success,
                     ErrorMessageResource.Yes)
-                    .ContinueWith(GetLatestVesion(false));
+                    .ContinueWith(GetLatestVersion(false));
             });
 
             MessagingCenter.Subscribe<DesktopDetailPageViewModel>(_vm, "UnknownError", (model) =>
@@ -361,7 +361,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
         /// The continuation reads t.Result, which assumes the pop-up task completes and does not
         /// fault; true means the user chose the Yes button.
         /// </summary>
-        private static Action<Task<bool>> GetLatestVesion(bool closeApp)
+        private static Action<Task<bool>> GetLatestVersion(bool closeApp)
         {
             return async (Task<bool> t) =>
             {

@@ -146,11 +146,10 @@ namespace Weltevio.Xamarin.Shell.Desktop
         /// </summary>
         public static List<MenuItemDTO> LocalizeMenuItemsName(List<MenuItemDTO> menuItems)
         {
-            var ss = new ShellService();
-            var c = ss.GetCurrentCulture();
+            var culture = new ShellService().GetCurrentCulture();
             menuItems.ForEach(mi =>
             {
-                mi.Title = FieldsResource.ResourceManager.GetString(mi.Name, c);
+                mi.Title = FieldsResource.ResourceManager.GetString(mi.Name, culture);
             });
             return menuItems.OrderBy(m => m.Sequence).ToList();
         }
@@ -254,8 +253,8 @@ namespace Weltevio.Xamarin.Shell.Desktop
             {
                 // Tokens start as raw strings; a token that resolves to a type is replaced below
                 // by a new instance of that type.
-                var paramaetersValues = pageHandlerTokens.Skip(1).Cast<object>().ToArray();
-                var paramaetersTypes = new List<Type>();
+                var parameterValues = pageHandlerTokens.Skip(1).Cast<object>().ToArray();
+                var parameterTypes = new List<Type>();
 
                 int i = 0;
                 foreach (var item in pageHandlerTokens.Skip(1))
@@ -265,15 +264,15 @@ namespace Weltevio.Xamarin.Shell.Desktop
                     if (type == null)
                         type = typeof(string);
                     else
-                        paramaetersValues[i] = Activator.CreateInstance(type);
-                    paramaetersTypes.Add(type);
+                        parameterValues[i] = Activator.CreateInstance(type);
+                    parameterTypes.Add(type);
                     i++;
                 }
 
                 // The constructor is looked up by exact argument types; if none matches it is null
                 // and Invoke throws.
-                var constructor = pageType.GetConstructor(paramaetersTypes.ToArray());
-                await navigationPageViewModel.PushAsync(constructor.Invoke(paramaetersValues) as Page);
+                var constructor = pageType.GetConstructor(parameterTypes.ToArray());
+                await navigationPageViewModel.PushAsync(constructor.Invoke(parameterValues) as Page);
             }
         }
 
