@@ -248,10 +248,10 @@ namespace Weltevio.Xamarin.Shell.Authentication
                             error = $"Login{result.ErrorCode}";
                             break;
                         case "-1":
-                            error = $"Login2";
+                            error = "Login2";
                             break;
                         default:
-                            error = $"Login";
+                            error = "Login";
                             break;
                     }
                     Password = null;

@@ -24,9 +24,6 @@ namespace Weltevio.Xamarin.Shell.Desktop
         /// </summary>
         public void AppBuildVersion()
         {
-            var Assem = typeof(AboutPage).GetTypeInfo().Assembly.FullName;
-            var info = Assem.Split(',')[1].Split('=')[1];
-
             // The version comes from the shared AppVersion source, not from this assembly's
             // metadata.
             LabelAppVersion.Text = AppVersion.AppVersion;

@@ -94,8 +94,8 @@ namespace Weltevio.Xamarin.Shell.Desktop
             layout.Children.Add(MenuSFRotator,
                 Constraint.Constant(0),
                 Constraint.Constant(0),
-                Constraint.RelativeToParent(parent => parent.Width * 1 + 0),
-                Constraint.RelativeToParent(parent => parent.Height * 1 - 70));
+                Constraint.RelativeToParent(parent => parent.Width),
+                Constraint.RelativeToParent(parent => parent.Height - 70));
 
             var waitingBox = new BoxView
             {
@@ -107,8 +107,8 @@ namespace Weltevio.Xamarin.Shell.Desktop
             layout.Children.Add(waitingBox,
                 Constraint.Constant(0),
                 Constraint.Constant(0),
-                Constraint.RelativeToParent(parent => parent.Width * 1 + 0),
-                Constraint.RelativeToParent(parent => parent.Height * 1 + 0));
+                Constraint.RelativeToParent(parent => parent.Width),
+                Constraint.RelativeToParent(parent => parent.Height));
 
             var busyIndicator = new ActivityIndicator
             {
@@ -146,7 +146,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
             LblMenuItemAmount.SetBinding(VisualElement.IsVisibleProperty, "ListIsEmpty");
             layout.Children.Add(LblMenuItemAmount,
                 Constraint.RelativeToParent(parent => parent.Width * 0.5 - 75),
-                Constraint.RelativeToParent(parent => parent.Height * 0.45 + 0),
+                Constraint.RelativeToParent(parent => parent.Height * 0.45),
                 Constraint.Constant(150),
                 Constraint.Constant(50));
 
@@ -158,8 +158,8 @@ namespace Weltevio.Xamarin.Shell.Desktop
             };
             layout.Children.Add(bottomBar,
                 Constraint.Constant(0),
-                Constraint.RelativeToParent(parent => parent.Height * 1 - 70),
-                Constraint.RelativeToParent(parent => parent.Width * 1 + 0),
+                Constraint.RelativeToParent(parent => parent.Height - 70),
+                Constraint.RelativeToParent(parent => parent.Width),
                 Constraint.Constant(60));
 
             var bottomBarLine = new BoxView
@@ -170,8 +170,8 @@ namespace Weltevio.Xamarin.Shell.Desktop
             };
             layout.Children.Add(bottomBarLine,
                 Constraint.Constant(0),
-                Constraint.RelativeToParent(parent => parent.Height * 1 - 70),
-                Constraint.RelativeToParent(parent => parent.Width * 1 + 0),
+                Constraint.RelativeToParent(parent => parent.Height - 70),
+                Constraint.RelativeToParent(parent => parent.Width),
                 Constraint.Constant(0.4));
 
             var logoImage = new Image
@@ -183,7 +183,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
             };
             layout.Children.Add(logoImage,
                 Constraint.RelativeToParent(parent => parent.Width * 0.5 - 25),
-                Constraint.RelativeToParent(parent => parent.Height * 1 - 65),
+                Constraint.RelativeToParent(parent => parent.Height - 65),
                 Constraint.Constant(50),
                 Constraint.Constant(50));
 
@@ -383,7 +383,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
         }
         #endregion
 
-        sealed partial class MenuItemTemplateLoader
+        sealed class MenuItemTemplateLoader
         {
             /// <summary>
             /// The template, the rotator, the layout and the page, searched in this order for
@@ -417,7 +417,7 @@ namespace Weltevio.Xamarin.Shell.Desktop
                 var labelStyle = (Style)FindResource ("DesktopLabelStyle");
 
                 // Tiles fill each row from the rightmost column to the leftmost.
-                for (var index = 0; index < 9; index++)
+                for (var index = 0; index < MenuHelper.PageSize; index++)
                     AddMenuItem (grid, nameScope, index + 1, index / 3 * 2, 2 - index % 3, desktopDetail, labelStyle);
 
                 return grid;

@@ -1,5 +1,4 @@
 using System;
-using CYRETIX.Weltevio.OutService.Contracts.Portal.Common.Data.Response;
 using Weltevio.Xamarin.Base.Common;
 
 namespace Weltevio.Xamarin.Shell.Desktop
@@ -10,15 +9,14 @@ namespace Weltevio.Xamarin.Shell.Desktop
     public class DesktopManager : MasterDetailManagerBase, IDesktopManager
     {
         /// <summary>
-        /// Does nothing unless sign-in succeeded; the login response is then expected to be a
-        /// UserBriefProfileResponse.
+        /// Does nothing unless sign-in succeeded.
         /// </summary>
         public void InitPersonInfo()
         {
             if (Global.IsLoginSuccessful)
             {
-                SetPartyName($"{((UserBriefProfileResponse)Global.LoginResponse).Person.FirstName} {((UserBriefProfileResponse)Global.LoginResponse).Person.LastName}");
-                SetPhoto(((UserBriefProfileResponse)Global.LoginResponse).Person.ApplicantId);
+                SetPartyName($"{Global.LoginResponse.Person.FirstName} {Global.LoginResponse.Person.LastName}");
+                SetPhoto(Global.LoginResponse.Person.ApplicantId);
             }
         }
 
@@ -80,8 +78,8 @@ namespace Weltevio.Xamarin.Shell.Desktop
         /// </summary>
         public void UnsetIsLoggedIn()
         {
-            ((DesktopMasterPageViewModel)(object)MasterPageViewModel).IsLoggedIn = false;
-            ((DesktopDetailPageViewModel)(object)DetailPageViewModel).IsLoggedIn = false;
+            ((DesktopMasterPageViewModel)MasterPageViewModel).IsLoggedIn = false;
+            ((DesktopDetailPageViewModel)DetailPageViewModel).IsLoggedIn = false;
         }
     }
 }
