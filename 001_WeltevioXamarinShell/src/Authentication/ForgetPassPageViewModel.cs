@@ -109,7 +109,7 @@ namespace Weltevio.Xamarin.Shell.Authentication
             {
                 if (IsUsernameVisible)
                 {
-                    // Usernames of six characters or fewer are rejected locally without calling
+                    // Usernames of five characters or fewer are rejected locally without calling
                     // the service, e.g. "abcde" fails but "abcdef" passes.
                     if (string.IsNullOrEmpty(Username) || Username.Length <= 5)
                     {
