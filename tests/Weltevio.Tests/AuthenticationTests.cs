@@ -10,7 +10,7 @@ using Xunit;
 namespace Weltevio.Tests
 {
     /// <summary>
-    /// The rules the sign-in and password jobs rest on (W2, W5): every login failure reaches its
+    /// The rules that sign-in and the password change rest on: every login failure reaches its
     /// popup text, the second factor's endings, the password checks.
     /// </summary>
     public class AuthenticationTests

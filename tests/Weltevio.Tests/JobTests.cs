@@ -15,13 +15,13 @@ using static Weltevio.Tests.PhoneSession;
 namespace Weltevio.Tests
 {
     /// <summary>
-    /// The jobs W1-W12 of the shell, each done as its user does it on the phone's screen against
-    /// the server stand-in.
+    /// What the shell does for its user, each done as its user does it on the phone's screen
+    /// against the server stand-in.
     /// </summary>
     public class JobTests
     {
         [Fact]
-        public void W1_start_shows_the_public_menu_tiles_on_the_desktop_right_to_left()
+        public void Start_shows_the_public_menu_tiles_on_the_desktop_right_to_left()
         {
             using (var phone = new PhoneSession())
             {
@@ -35,7 +35,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W1_no_menu_shows_the_empty_list_and_a_failed_call_the_disconnect_page()
+        public void No_menu_shows_the_empty_list_and_a_failed_call_the_disconnect_page()
         {
             using (var phone = new PhoneSession(serverPath: "/none"))
                 Assert.Contains("image \"Image_Cloud.png\"", phone.Do("show"));
@@ -44,7 +44,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W2_sign_in_with_a_second_factor_typed_then_by_sms_shows_the_person_and_their_menu()
+        public void Sign_in_with_a_second_factor_typed_then_by_sms_shows_the_person_and_their_menu()
         {
             using (var phone = new PhoneSession())
             {
@@ -69,7 +69,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W3_fingerprint_sign_in_replays_the_stored_credential()
+        public void Fingerprint_sign_in_replays_the_stored_credential()
         {
             using (var phone = new PhoneSession())
             {
@@ -86,7 +86,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W4_a_forced_password_change_follows_the_second_factor_and_its_cancel_signs_out()
+        public void A_forced_password_change_follows_the_second_factor_and_its_cancel_signs_out()
         {
             using (var phone = new PhoneSession())
             {
@@ -99,7 +99,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W5_change_password_shows_the_servers_refusal_then_stores_the_new_password()
+        public void Change_password_shows_the_servers_refusal_then_stores_the_new_password()
         {
             using (var phone = new PhoneSession())
             {
@@ -115,7 +115,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W6_forgotten_password_asks_the_question_checks_the_mobile_and_returns_to_login()
+        public void Forgotten_password_asks_the_question_checks_the_mobile_and_returns_to_login()
         {
             using (var phone = new PhoneSession())
             {
@@ -137,7 +137,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W7_tiles_open_the_pages_their_handlers_name()
+        public void Tiles_open_the_pages_their_handlers_name()
         {
             using (var phone = new PhoneSession())
             {
@@ -159,7 +159,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W8_a_new_language_closes_the_app_and_the_next_start_is_english_left_to_right()
+        public void A_new_language_closes_the_app_and_the_next_start_is_english_left_to_right()
         {
             using (var phone = new PhoneSession())
             {
@@ -176,7 +176,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W9_about_shows_the_apps_name_version_company_copyright_and_description()
+        public void About_shows_the_apps_name_version_company_copyright_and_description()
         {
             using (var phone = new PhoneSession())
             {
@@ -192,7 +192,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W10_sign_out_brings_back_the_public_side_menu_and_desktop()
+        public void Sign_out_brings_back_the_public_side_menu_and_desktop()
         {
             using (var phone = new PhoneSession())
             {
@@ -212,7 +212,7 @@ namespace Weltevio.Tests
         }
 
         [Fact]
-        public void W11_a_push_notification_shows_its_title_and_messages_as_a_popup()
+        public void A_push_notification_shows_its_title_and_messages_as_a_popup()
         {
             using (var phone = new PhoneSession())
             {
@@ -229,7 +229,7 @@ namespace Weltevio.Tests
         [InlineData("login")]
         [InlineData("second factor")]
         [InlineData("forced password")]
-        public void W12_back_closes_the_side_menu_there_and_the_app_on_its_first_pages(string page)
+        public void Back_closes_the_side_menu_there_and_the_app_on_its_first_pages(string page)
         {
             using (var phone = new PhoneSession())
             {

@@ -15,7 +15,7 @@ using Xunit;
 namespace Weltevio.Tests
 {
     /// <summary>
-    /// The desktop's menu (W1, W7, W10): localized titles in the app's start culture, ordered, nine
+    /// The desktop's menu: localized titles in the app's start culture, ordered, nine
     /// tiles a page.
     /// </summary>
     public class MenuHelperTests
