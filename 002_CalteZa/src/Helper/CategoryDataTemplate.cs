@@ -59,39 +59,39 @@ namespace CalteZa.Helper
         /// </summary>
         void checkBoxBindingContextChanged(object sender, EventArgs e)
         {
-            CheckBox details = (CheckBox)sender;
+            CheckBox checkBox = (CheckBox)sender;
             // The handler is off while the saved state is restored below and attached again after,
             // so the restore does not run the add or remove filter command.
-            details.CheckedChanged -= checkBoxChanged;
+            checkBox.CheckedChanged -= checkBoxChanged;
 
             // Exact type match, so subclasses of Category or PoiOrEventType are ignored.
-            if (details.BindingContext != null && details.BindingContext.GetType() == typeof(Category))
+            if (checkBox.BindingContext != null && checkBox.BindingContext.GetType() == typeof(Category))
             {
-                details.IsChecked = viewModel.getSettedCategory((Category)details.BindingContext);
+                checkBox.IsChecked = viewModel.getSettedCategory((Category)checkBox.BindingContext);
             }
-            else if (details.BindingContext != null && details.BindingContext.GetType() == typeof(PoiOrEventType))
+            else if (checkBox.BindingContext != null && checkBox.BindingContext.GetType() == typeof(PoiOrEventType))
             {
-                details.IsChecked = viewModel.getSettedType((PoiOrEventType)details.BindingContext);
+                checkBox.IsChecked = viewModel.getSettedType((PoiOrEventType)checkBox.BindingContext);
             }
-            details.CheckedChanged += checkBoxChanged;
+            checkBox.CheckedChanged += checkBoxChanged;
 
         }
 
         void checkBoxChanged(object sender, CheckedChangedEventArgs args)
         {
-            CheckBox checkB = ((CheckBox)sender);
+            CheckBox checkBox = ((CheckBox)sender);
             if (args.Value == true)
             {
 
                 // BindingContext is dereferenced without a null check, so this assumes a bound
                 // item when the box changes.
-                if (checkB.BindingContext.GetType() == typeof(Category))
+                if (checkBox.BindingContext.GetType() == typeof(Category))
                 {
-                    viewModel.addCategoryFilter.Execute(checkB.BindingContext);
+                    viewModel.addCategoryFilter.Execute(checkBox.BindingContext);
                 }
-                else if (checkB.BindingContext.GetType() == typeof(PoiOrEventType))
+                else if (checkBox.BindingContext.GetType() == typeof(PoiOrEventType))
                 {
-                    viewModel.addTypeFilter.Execute(checkB.BindingContext);
+                    viewModel.addTypeFilter.Execute(checkBox.BindingContext);
                 }
 
             }
@@ -99,14 +99,14 @@ namespace CalteZa.Helper
             {
 
 
-                if (checkB.BindingContext.GetType() == typeof(Category))
+                if (checkBox.BindingContext.GetType() == typeof(Category))
                 {
 
-                    viewModel.removeCategoryFilter.Execute(checkB.BindingContext);
+                    viewModel.removeCategoryFilter.Execute(checkBox.BindingContext);
                 }
-                else if (checkB.BindingContext.GetType() == typeof(PoiOrEventType))
+                else if (checkBox.BindingContext.GetType() == typeof(PoiOrEventType))
                 {
-                    viewModel.removeTypeFilter.Execute(checkB.BindingContext);
+                    viewModel.removeTypeFilter.Execute(checkBox.BindingContext);
                 }
 
             }

@@ -24,8 +24,7 @@ namespace CalteZa.Helper
 
             return new DataTemplate(() =>
             {
-                var grid2 = new Grid();
-                StackLayout stack1 = new StackLayout { BackgroundColor = (Color)Application.Current.Resources["White"], Padding = new Thickness(10) };
+                StackLayout cellLayout = new StackLayout { BackgroundColor = (Color)Application.Current.Resources["White"], Padding = new Thickness(10) };
 
                 Frame frame = new Frame
                 {
@@ -49,7 +48,7 @@ namespace CalteZa.Helper
                 mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(0.4, GridUnitType.Star) });
 
                 AbsoluteLayout absoluteLayout = new AbsoluteLayout();
-                Frame frame1 = new Frame
+                Frame imageFrame = new Frame
                 {
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -65,53 +64,53 @@ namespace CalteZa.Helper
 
                 // Stretches the image frame over the full absolute layout using proportional
                 // bounds.
-                AbsoluteLayout.SetLayoutBounds(frame1, new Rectangle(0, 0, 1, 1));
-                AbsoluteLayout.SetLayoutFlags(frame1, AbsoluteLayoutFlags.All);
-                absoluteLayout.Children.Add(frame1);
+                AbsoluteLayout.SetLayoutBounds(imageFrame, new Rectangle(0, 0, 1, 1));
+                AbsoluteLayout.SetLayoutFlags(imageFrame, AbsoluteLayoutFlags.All);
+                absoluteLayout.Children.Add(imageFrame);
 
                 grid.Children.Add(absoluteLayout, 0, 0);
                 grid.Children.Add(mainGrid, 1, 0);
 
-                Label label = new Label { TextColor = (Color)Application.Current.Resources["Primary"], Text = "NAME", VerticalOptions = LayoutOptions.CenterAndExpand };
-                label.SetBinding(Label.TextProperty, "alias");
+                Label nameLabel = new Label { TextColor = (Color)Application.Current.Resources["Primary"], Text = "NAME", VerticalOptions = LayoutOptions.CenterAndExpand };
+                nameLabel.SetBinding(Label.TextProperty, "alias");
 
 
-                mainGrid.Children.Add(label, 0, 0);
+                mainGrid.Children.Add(nameLabel, 0, 0);
 
-                Label label1 = new Label { TextColor = (Color)Application.Current.Resources["Primary"], Text = "DATE_START", VerticalOptions = LayoutOptions.CenterAndExpand };
-                label1.SetBinding(Label.TextProperty, "checkin");
+                Label startLabel = new Label { TextColor = (Color)Application.Current.Resources["Primary"], Text = "DATE_START", VerticalOptions = LayoutOptions.CenterAndExpand };
+                startLabel.SetBinding(Label.TextProperty, "checkin");
 
-                mainGrid.Children.Add(label1, 0, 1);
+                mainGrid.Children.Add(startLabel, 0, 1);
 
-                Label label2 = new Label { TextColor = (Color)Application.Current.Resources["Primary"], Text = "DATE_END", VerticalOptions = LayoutOptions.CenterAndExpand };
-                label2.SetBinding(Label.TextProperty, "checkout");
+                Label endLabel = new Label { TextColor = (Color)Application.Current.Resources["Primary"], Text = "DATE_END", VerticalOptions = LayoutOptions.CenterAndExpand };
+                endLabel.SetBinding(Label.TextProperty, "checkout");
 
-                mainGrid.Children.Add(label2, 0, 2);
+                mainGrid.Children.Add(endLabel, 0, 2);
 
                 Grid buttonGrid = new Grid();
                 buttonGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) });
                 buttonGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) });
 
-                Button button = new Button { FontFamily = Helper.FindResource("FontAwesomeSolid"), TextColor = (Color)Application.Current.Resources["AppBlue"], BackgroundColor = Color.White };
+                Button deleteButton = new Button { FontFamily = Helper.FindResource("FontAwesomeSolid"), TextColor = (Color)Application.Current.Resources["AppBlue"], BackgroundColor = Color.White };
                 // The whole Itinerary becomes the CommandParameter that openItem and deleteItem
                 // cast back.
-                button.SetBinding(Button.CommandParameterProperty, ".");
-                button.Clicked += deleteItem;
-                button.Text = "\uf2ed";
-                buttonGrid.Children.Add(button, 0, 0);
+                deleteButton.SetBinding(Button.CommandParameterProperty, ".");
+                deleteButton.Clicked += deleteItem;
+                deleteButton.Text = "\uf2ed";
+                buttonGrid.Children.Add(deleteButton, 0, 0);
 
-                Button button2 = new Button { FontFamily = Helper.FindResource("FontAwesomeSolid"), TextColor = (Color)Application.Current.Resources["AppBlue"], BackgroundColor = Color.White };
-                button2.SetBinding(Button.CommandParameterProperty, ".");
-                button2.Clicked += openItem;
-                button2.Text = "\uf129";
-                buttonGrid.Children.Add(button2, 1, 0);
+                Button openButton = new Button { FontFamily = Helper.FindResource("FontAwesomeSolid"), TextColor = (Color)Application.Current.Resources["AppBlue"], BackgroundColor = Color.White };
+                openButton.SetBinding(Button.CommandParameterProperty, ".");
+                openButton.Clicked += openItem;
+                openButton.Text = "\uf129";
+                buttonGrid.Children.Add(openButton, 1, 0);
 
                 mainGrid.Children.Add(buttonGrid, 0, 3);
 
                 frame.Content = grid;
-                stack1.Children.Add(frame);
+                cellLayout.Children.Add(frame);
 
-                return new ViewCell { View = stack1 };
+                return new ViewCell { View = cellLayout };
 
 
             });

@@ -80,7 +80,7 @@ namespace CalteZa.Helper
         }
 
         private static ActivityIndicator createActivityIndicator() {
-            ActivityIndicator indicator = new ActivityIndicator
+            return new ActivityIndicator
             {
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -88,7 +88,6 @@ namespace CalteZa.Helper
                 IsRunning = true,
                 IsVisible = true
             };
-            return indicator;
         }
 
         /// <summary>
@@ -124,14 +123,11 @@ namespace CalteZa.Helper
 
         public static StackLayout creteCellStackLayout( LayoutOptions horizontalLayoutOptions, LayoutOptions verticalLayoutOptions)
         {
-            StackLayout stack = new StackLayout
+            return new StackLayout
             {
                 HorizontalOptions = horizontalLayoutOptions,
                 VerticalOptions = verticalLayoutOptions
             };
-
-
-            return stack;
         }
 
         /// <summary>
@@ -158,7 +154,7 @@ namespace CalteZa.Helper
             return new DataTemplate(() =>
             {
 
-                Label lblStartDate = new Label()
+                Label lblName = new Label()
                 {
                     TextColor = (Color)Application.Current.Resources["LightGray"],
                     HorizontalOptions = LayoutOptions.Start,
@@ -168,7 +164,7 @@ namespace CalteZa.Helper
                     FontAttributes = FontAttributes.Bold,
                     FontSize = 15
                 };
-                Label lblEndDate = new Label()
+                Label lblMidData = new Label()
                 {
                     TextColor = (Color)Application.Current.Resources["LightGray"],
                     HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -191,8 +187,8 @@ namespace CalteZa.Helper
                 };
 
               
-                lblStartDate.SetBinding(Label.TextProperty, "displayName");
-                lblEndDate.SetBinding(Label.TextProperty, midData);
+                lblName.SetBinding(Label.TextProperty, "displayName");
+                lblMidData.SetBinding(Label.TextProperty, midData);
                 lblPlace.SetBinding(Label.TextProperty, "geoposition.address");
 
 
@@ -260,8 +256,8 @@ namespace CalteZa.Helper
                 );
 
 
-                layoutInfo.Children.Add(lblStartDate, 0, 0);
-                layoutInfo.Children.Add(lblEndDate, 0, 1);
+                layoutInfo.Children.Add(lblName, 0, 0);
+                layoutInfo.Children.Add(lblMidData, 0, 1);
                 layoutInfo.Children.Add(lblPlace, 0, 2);
 
                 Grid layout = new Grid();

@@ -252,12 +252,7 @@ namespace CalteZa.Helper
 
                 parentStackLayout.Children.Add(frame);
 
-                var cell = new ViewCell { View = parentStackLayout };
-               
-
-                
-
-                return cell;
+                return new ViewCell { View = parentStackLayout };
 
                 
 
@@ -293,8 +288,8 @@ namespace CalteZa.Helper
                 page.NavigateTo(new PoiEventPage(poi.id, Models.CaltezaType.POI));
             }
             else {
-                Event temp = (Event)button.CommandParameter;
-                page.NavigateTo(new PoiEventPage(temp.id, Models.CaltezaType.EVENT));
+                Event ev = (Event)button.CommandParameter;
+                page.NavigateTo(new PoiEventPage(ev.id, Models.CaltezaType.EVENT));
             }
 
 

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 
 namespace CalteZa.Helper
 {
-    public partial class StepDataTemplate
+    public class StepDataTemplate
     {
         BasePage page;
         public StepDataTemplate(BasePage page)
@@ -17,8 +17,7 @@ namespace CalteZa.Helper
         //Template for the Collection View of the itinerary step
         public DataTemplate getPoiEventDataTemplate()
         {
-            // The cells come from createStepCell, which is declared in another part of this
-            // partial class.
+            // The cells come from createStepCell below.
             return new DataTemplate(createStepCell);
         }
 

@@ -128,11 +128,10 @@ namespace CalteZa.Helper
                             Children = {image, labelLayout, buttonLayout, indicatorColor}
                         }
                     });
-                var viewCell = new ViewCell
+                return new ViewCell
                 {
                     View = stackLayout
                 };
-                return viewCell;
 
             });
         }

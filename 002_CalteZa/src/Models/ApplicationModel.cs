@@ -241,10 +241,10 @@ namespace CalteZa.Models
             {
                 try
                 {
-                    Me me = await CaltezaAPI.UpdateImage(auth.token, this.me.user_data, mediaFile);
-                    if (me == null)
+                    Me updatedMe = await CaltezaAPI.UpdateImage(auth.token, this.me.user_data, mediaFile);
+                    if (updatedMe == null)
                         throw new Exception("Error 500");
-                    this.me = me;
+                    this.me = updatedMe;
                     return true;
                 }
                 catch (Exception)
@@ -255,16 +255,16 @@ namespace CalteZa.Models
             return false;
         }
 
-        public async Task<bool> updateData(User me)
+        public async Task<bool> updateData(User user)
         {
             if (auth != null)
             {
                 try
                 {
-                    Me me1 = await CaltezaAPI.UpdateMe(auth.token, me);
-                    if (me1 == null)
+                    Me updatedMe = await CaltezaAPI.UpdateMe(auth.token, user);
+                    if (updatedMe == null)
                         throw new Exception("Error 500");
-                    this.me = me1;
+                    this.me = updatedMe;
                     return true;
                 }
                 catch (Exception)

@@ -322,11 +322,11 @@ namespace CalteZa.Utils
         {
             ClientHttp<NominatimValue> request = new ClientHttp<NominatimValue>();
 
-            NominatimValue val = await request.getNominatimValue(StaticParameters.NOMINATIM_URL + "/reverse/?format=json&lat=" + latitude.ToString(CultureInfo.InvariantCulture) + "&lon=" + longitude.ToString(CultureInfo.InvariantCulture));
+            NominatimValue place = await request.getNominatimValue(StaticParameters.NOMINATIM_URL + "/reverse/?format=json&lat=" + latitude.ToString(CultureInfo.InvariantCulture) + "&lon=" + longitude.ToString(CultureInfo.InvariantCulture));
 
             Console.WriteLine(StaticParameters.NOMINATIM_URL + "/reverse/?format=json&lat=" + latitude.ToString(CultureInfo.InvariantCulture) + "&lon=" + longitude.ToString(CultureInfo.InvariantCulture));
 
-            return val;
+            return place;
         }
 
         public static async System.Threading.Tasks.Task<Authentication> Login(string username, string password)

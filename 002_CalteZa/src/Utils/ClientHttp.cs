@@ -266,7 +266,7 @@ namespace CalteZa.Utils
                 string json;
                 using HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(30) };
                 json = await client.GetStringAsync(url);
-                JObject jObject = JObject.Parse(json);
+                JObject.Parse(json);
                 return new Tourplan() { data = json };
             }
             catch (System.Exception e)
@@ -409,9 +409,7 @@ namespace CalteZa.Utils
                 user_id = logUserAction.user.id.ToString();
             }
 
-            var user = logUserAction.user;
-
-            var andro = new FormUrlEncodedContent(new Dictionary<string, string>
+            var form = new FormUrlEncodedContent(new Dictionary<string, string>
             {
                 {"source", "mobile_app"},
                 {"content", content},
@@ -420,7 +418,7 @@ namespace CalteZa.Utils
             });
 
             using HttpClient client = new HttpClient{Timeout = System.TimeSpan.FromSeconds(10)};
-            HttpResponseMessage response = await client.PostAsync(url, andro);
+            HttpResponseMessage response = await client.PostAsync(url, form);
             string result = await response.Content.ReadAsStringAsync();
             var jsonResult = JObject.Parse(result);
             var statusCode = jsonResult["status_code"].ToString();
