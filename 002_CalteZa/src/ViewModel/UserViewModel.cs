@@ -64,10 +64,10 @@ namespace CalteZa.ViewModel
         {
             title = "Login";
             this.page = page;
-            loadiang();
+            load();
         }
 
-        public void loadiang()
+        public void load()
         {
             applicationModel = ((App)App.Current).applicationModel;
 

@@ -36,37 +36,21 @@ namespace CalteZa.Views
             BindingContext = viewModel;
 
 
-            var grid0 = new Grid();
-            grid0.HeightRequest = 50;
-            grid0.ColumnDefinitions.Add(
+            var tabGrid = new Grid();
+            tabGrid.HeightRequest = 50;
+            tabGrid.ColumnDefinitions.Add(
                 new ColumnDefinition
                 {
                     Width = new GridLength(0.5, GridUnitType.Star),
                 });
 
-            grid0.ColumnDefinitions.Add(
+            tabGrid.ColumnDefinitions.Add(
                 new ColumnDefinition
                 {
                     Width = new GridLength(0.5, GridUnitType.Star),
                 });
 
-            grid0.BackgroundColor = (Color)Application.Current.Resources["AppOrange"];
-
-
-
-            var grid = new Grid();
-
-            grid.ColumnDefinitions.Add(
-                new ColumnDefinition
-                {
-                    Width = new GridLength(0.3, GridUnitType.Star),
-                });
-
-            grid.ColumnDefinitions.Add(
-                new ColumnDefinition
-                {
-                    Width = new GridLength(0.7, GridUnitType.Star),
-                });
+            tabGrid.BackgroundColor = (Color)Application.Current.Resources["AppOrange"];
 
             bagButton = new Button
             {
@@ -83,7 +67,7 @@ namespace CalteZa.Views
             // buttons is disabled at any time and marks the active list.
             bagButton.IsEnabled = false;
 
-            grid0.Children.Add(bagButton, 0,0);
+            tabGrid.Children.Add(bagButton, 0,0);
 
             itineraryButton = new Button
             {
@@ -96,11 +80,11 @@ namespace CalteZa.Views
             };
             itineraryButton.Clicked += ItineraryButton_Clicked;
             
-            grid0.Children.Add(itineraryButton, 1, 0);
+            tabGrid.Children.Add(itineraryButton, 1, 0);
 
 
             mainStack = new StackLayout();
-            mainStack.Children.Add(grid0);
+            mainStack.Children.Add(tabGrid);
 
             itemList = new ListView();
             itemList.SeparatorVisibility = SeparatorVisibility.None;
@@ -140,7 +124,7 @@ namespace CalteZa.Views
             bagButton.IsEnabled = false;
         }
 
-        public async void custumOnAppearing()
+        public async void customOnAppearing()
         {
             this.boxLoading.IsVisible = true;
 

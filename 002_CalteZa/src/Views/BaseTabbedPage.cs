@@ -53,11 +53,11 @@ namespace CalteZa.Views
             NavigationPage page = (NavigationPage)CurrentPage;
             if(page.CurrentPage is BagPage)
             {
-                ((BagPage)page.CurrentPage).custumOnAppearing();
+                ((BagPage)page.CurrentPage).customOnAppearing();
             }          
             if(page.CurrentPage is UserPage)
             {
-                ((UserPage)page.CurrentPage).custoOnAppearing();
+                ((UserPage)page.CurrentPage).customOnAppearing();
             }
         }
     }

@@ -39,7 +39,6 @@ namespace CalteZa.Views
         private async void BuildingList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             boxLoading.IsVisible = true;
-            Building selectedBuilding = e.SelectedItem as Building;
             // On that early return the loading box stays visible, since it was shown before the
             // check.
             if (((ListView)sender).SelectedItem == null)

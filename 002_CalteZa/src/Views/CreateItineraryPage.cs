@@ -37,8 +37,6 @@ namespace CalteZa.Views
             daysStack = new StackLayout();
             poiSelectedStack = new StackLayout();
 
-            var su = new ListView();
-            su.IsGroupingEnabled = true; 
             BindingContext = viewModel;
             // Toggles the tapped day's list and add button and hides every other day, so at most
             // one day is expanded at a time. The key must be a boxed int day index.
@@ -46,14 +44,14 @@ namespace CalteZa.Views
             {
                 // The cast throws if the command parameter is not an int, so every button that
                 // uses this command must set an int CommandParameter.
-                int choosen = (int) key;
+                int chosen = (int) key;
                 for (int i = 0; i < lists.Length; i++)
                 {
-                    if (i == choosen)
+                    if (i == chosen)
                     {
-                        var state = lists[choosen].IsVisible;
-                        lists[choosen].IsVisible = !state;
-                        addButtons[choosen].IsVisible = !state;
+                        var state = lists[chosen].IsVisible;
+                        lists[chosen].IsVisible = !state;
+                        addButtons[chosen].IsVisible = !state;
                     }
                     else
                     {
@@ -68,7 +66,7 @@ namespace CalteZa.Views
             addOnDayClicked = new Command<object>((key) =>
             {
                 int position = (int) key;
-                // Lw_ItemTapped later adds the chosen stop to this day, so the index has to be
+                // SelectedList_ItemTapped later adds the chosen stop to this day, so the index has to be
                 // stored before the selection view is shown.
                 viewModel.clickedDay = position;
                 mainStack.Children.Remove(scroll);
@@ -79,22 +77,22 @@ namespace CalteZa.Views
             {
                 Padding = new Thickness(20, 30, 20, 40)
             };
-            Label l = new Label()
+            Label titleLabel = new Label()
             {
                 Text = "Crea il tuo itinerario",
                 FontFamily = Helper.Helper.FindResource("OpenSansSemiBold"),
                 FontSize = 30,
                 HorizontalTextAlignment = TextAlignment.Center,
             };
-            Label sl = new Label()
+            Label subtitleLabel = new Label()
             {
                 Text = "Aggiungi i punti di interesse che vuoi visitare",
                 FontSize = 25,
                 FontFamily = Helper.Helper.FindResource("OpenSansRegular"),
                 HorizontalTextAlignment = TextAlignment.Center
             };
-            stackTitles.Children.Add(l);
-            stackTitles.Children.Add(sl);
+            stackTitles.Children.Add(titleLabel);
+            stackTitles.Children.Add(subtitleLabel);
             daysStack.Children.Add(stackTitles);
             // Both builders add children to daysStack and poiSelectedStack, so those stacks must
             // exist first. The day sections go after the titles and before the save button.
@@ -164,13 +162,13 @@ namespace CalteZa.Views
             };
             back.Clicked += BackButton_Clicked;
             poiSelectedStack.Children.Add(back);
-            ListView lw = new ListView();
-            lw.ItemsSource = viewModel.applicationModel.PoiOrEventSelected;
+            ListView selectedList = new ListView();
+            selectedList.ItemsSource = viewModel.applicationModel.PoiOrEventSelected;
             var template =  new PoiEventDataTemplate(this);
-            lw.ItemTemplate = template.getPoiEventDataTemplate(false);
-            lw.RowHeight = (int)(App.ScreenHeight*0.2);
-            lw.ItemTapped += Lw_ItemTapped;
-            poiSelectedStack.Children.Add(lw);
+            selectedList.ItemTemplate = template.getPoiEventDataTemplate(false);
+            selectedList.RowHeight = (int)(App.ScreenHeight*0.2);
+            selectedList.ItemTapped += SelectedList_ItemTapped;
+            poiSelectedStack.Children.Add(selectedList);
         }
         
         private void BackButton_Clicked(object sender, EventArgs e)
@@ -184,12 +182,12 @@ namespace CalteZa.Views
         /// A tap on a selected item either opens its details or adds it to the day stored in
         /// clickedDay. The second button of the alert returns false, which means "Aggiungi".
         /// </summary>
-        private async void Lw_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void SelectedList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             if(await DisplayAlert("Seleziona azione","","Apri dettaglio","Aggiungi"))
             {
                 //DETTAGLIO
-                if (((Object) e.Item).GetType() == typeof(Poi))
+                if (e.Item.GetType() == typeof(Poi))
                 {
                     var p = (Poi) e.Item;
                     Navigation.PushAsync(new PoiEventPage(p.id,CaltezaType.POI));
@@ -220,7 +218,7 @@ namespace CalteZa.Views
             if(await DisplayAlert("Seleziona azione","","Apri dettaglio","Rimuovi"))
             {
                 //DETTAGLIO
-                if (((Object) e.Item).GetType() == typeof(Poi))
+                if (e.Item.GetType() == typeof(Poi))
                 {
                     var p = (Poi) e.Item;
                     await Navigation.PushAsync(new PoiEventPage(p.id,CaltezaType.POI));

@@ -74,20 +74,19 @@ namespace CalteZa.Views
             for (int i = 0; i < viewModel.applicationModel.PoiOrEventSelected.Count; i++)
             {
                 PoiOrEvent poi = viewModel.applicationModel.PoiOrEventSelected[i];
-                Grid headerView = new Grid();
-                StackLayout sl = new StackLayout(){BackgroundColor = (Color)Application.Current.Resources["White"], Padding = new Thickness(10) };
-                Frame f = new Frame() { VerticalOptions = LayoutOptions.FillAndExpand };
-                f.CornerRadius = 10;
-                f.Padding = new Thickness(5);
-                f.BorderColor = ((Color) Application.Current.Resources["Primary"]);
-                Grid g = new Grid(){BackgroundColor = Color.White};
-                g.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
+                StackLayout cardLayout = new StackLayout(){BackgroundColor = (Color)Application.Current.Resources["White"], Padding = new Thickness(10) };
+                Frame cardFrame = new Frame() { VerticalOptions = LayoutOptions.FillAndExpand };
+                cardFrame.CornerRadius = 10;
+                cardFrame.Padding = new Thickness(5);
+                cardFrame.BorderColor = ((Color) Application.Current.Resources["Primary"]);
+                Grid cardGrid = new Grid(){BackgroundColor = Color.White};
+                cardGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
                 // The image column's width is a fixed share of screen height. For example, a
                 // 800-unit-tall screen gives a 120-unit column, and the other two columns split
                 // the remaining width 70/30.
-                g.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(App.ScreenHeight*0.15) });
-                g.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(0.7,GridUnitType.Star) });
-                g.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(0.3,GridUnitType.Star) });
+                cardGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(App.ScreenHeight*0.15) });
+                cardGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(0.7,GridUnitType.Star) });
+                cardGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(0.3,GridUnitType.Star) });
                 
                 //-------- SECONDA COLONNA ------------ //
                 Grid titleValutationGrid = new Grid();
@@ -109,14 +108,14 @@ namespace CalteZa.Views
                 AbsoluteLayout.SetLayoutBounds(imageFrame,new Rectangle(0,0,1,1));
                 AbsoluteLayout.SetLayoutFlags(imageFrame,AbsoluteLayoutFlags.All);
                 firstColumExt.Children.Add(imageFrame);
-                Button sb = new Button();
-                sb.ImageSource = "add.png";    
+                Button addButton = new Button();
+                addButton.ImageSource = "add.png";    
                 // The add button carries the item as its parameter, but no command is assigned
                 // here.
-                sb.CommandParameter = poi;
-                g.Children.Add(firstColumExt,0,0);
-                g.Children.Add(titleValutationGrid,1,0);
-                g.Children.Add(sb,2,0);
+                addButton.CommandParameter = poi;
+                cardGrid.Children.Add(firstColumExt,0,0);
+                cardGrid.Children.Add(titleValutationGrid,1,0);
+                cardGrid.Children.Add(addButton,2,0);
                 // Items without an icon keep the loading placeholder as their image.
                 if (poi.icon != null)
                 {
@@ -129,9 +128,9 @@ namespace CalteZa.Views
 
                 poiName.Text = poi.name;
                 valutation.Valutation = poi.ave_feedback;
-                f.Content = g;
-                sl.Children.Add(f);
-                poiSelectedStack.Children.Add(sl);
+                cardFrame.Content = cardGrid;
+                cardLayout.Children.Add(cardFrame);
+                poiSelectedStack.Children.Add(cardLayout);
             }
             
         }

@@ -65,14 +65,14 @@ namespace CalteZa.Views
         {
             StackLayout loggedFormView = new StackLayout();
             loggedFormView.SetBinding(IsVisibleProperty, "applicationModel.authenticated");
-            Label test = new Label
+            Label nameLabel = new Label
             {
                 TextColor = Color.Black
             };
-            test.Text = "prova";
+            nameLabel.Text = "prova";
             // The binding overwrites the placeholder text as soon as the path resolves.
-            test.SetBinding(Label.TextProperty, "applicationModel.me.user_data.name");
-            loggedFormView.Children.Add(test);
+            nameLabel.SetBinding(Label.TextProperty, "applicationModel.me.user_data.name");
+            loggedFormView.Children.Add(nameLabel);
 
 
             Button logoutButton = new Button { Text = "LOGOUT" };

@@ -113,7 +113,7 @@ namespace CalteZa.Views
             ((ExploreViewModel)viewModel).orderListByAlphabet(true);  //ordina la lista di poi in ordine alfabetico
         }
 
-        private void OrderStar_Clicked(object sende, EventArgs e)
+        private void OrderStar_Clicked(object sender, EventArgs e)
         {
             ((ExploreViewModel)viewModel).orderListByRating(false);
         }

@@ -80,7 +80,7 @@ namespace CalteZa.Views
             userLayout.Children.Add(mainUserLayout, 0, 0);
 
 
-            Label ValutationLabel = new Label
+            Label contentLabel = new Label
             {
                 FontFamily = Helper.Helper.FindResource("OpenSansRegular"),
                 FontSize = 16,
@@ -97,10 +97,10 @@ namespace CalteZa.Views
 
             // The review text is placed below the user grid, inside the scroll view, so long
             // content can scroll.
-            ValutationLabel.SetBinding(Label.TextProperty, "review.content");
+            contentLabel.SetBinding(Label.TextProperty, "review.content");
 
             mainStackLayout.Children.Add(userLayout);
-            mainStackLayout.Children.Add(ValutationLabel);
+            mainStackLayout.Children.Add(contentLabel);
 
 
 

@@ -259,12 +259,12 @@ namespace CalteZa.Views
             accordionType = LayoutHelper.creteAccordion(AppResources.searchByType);
             accordionType.IndicatorView = LayoutHelper.labelIcon("\uF077", 30, "AppBlue", "FontAwesomeSolid");
 
-            StackLayout stackCategoryn = new StackLayout();
-            stackCategoryn.BackgroundColor = (Color)Application.Current.Resources["LightGray"];
-            stackCategoryn.Padding = new Thickness(5, 5, 5, 10);
+            StackLayout stackType = new StackLayout();
+            stackType.BackgroundColor = (Color)Application.Current.Resources["LightGray"];
+            stackType.Padding = new Thickness(5, 5, 5, 10);
             // The fixed height of half the screen gives the CollectionView a bounded area to
             // scroll in, since it sits inside the outer ScrollView.
-            stackCategoryn.HeightRequest = (int)(App.ScreenHeight * 0.5);
+            stackType.HeightRequest = (int)(App.ScreenHeight * 0.5);
 
             this.cvType = new CollectionView
             {
@@ -276,9 +276,9 @@ namespace CalteZa.Views
             // The same template factory is used for types and categories, and Clear Filter calls
             // it again to rebuild the cells.
             this.cvType.ItemTemplate = categoryDataTemplate.getCategoryDataTemplate();
-            stackCategoryn.Children.Add(cvType);
+            stackType.Children.Add(cvType);
 
-            accordionType.AccordionContentView = stackCategoryn;
+            accordionType.AccordionContentView = stackType;
 
             stack.Children.Add(accordionType);
             //End Search box Type

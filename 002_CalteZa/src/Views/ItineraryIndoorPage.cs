@@ -42,9 +42,9 @@ namespace CalteZa.Views
             gridTitle.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30, GridUnitType.Absolute) });
             gridTitle.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
-            ImageButton cancelText = new ImageButton {  Source = "exit.png"  };
-            cancelText.Clicked += Close_Clicked;
-            Label text = new Label
+            ImageButton closeButton = new ImageButton {  Source = "exit.png"  };
+            closeButton.Clicked += Close_Clicked;
+            Label titleLabel = new Label
             {
                 Text = "Segui il percorso",
                 TextColor = Color.White,
@@ -54,8 +54,8 @@ namespace CalteZa.Views
             };
 
             gridTitle.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-            gridTitle.Children.Add(cancelText, 0, 0);
-            gridTitle.Children.Add(text, 1, 0);
+            gridTitle.Children.Add(closeButton, 0, 0);
+            gridTitle.Children.Add(titleLabel, 1, 0);
 
 
             // The title is placed in the list header, so it scrolls along with the steps rather

@@ -23,7 +23,7 @@ namespace CalteZa.Views
         EventOccurrence eventOccurrence;
         ScrollView scroll;
         Layout<View> absLayout;
-        Map poiPosition;
+        Map poiMap;
         HVScrollGridView thumbnails;
         ImageGalleryViewModel imageGallery;
         Label nameLabel;
@@ -44,7 +44,7 @@ namespace CalteZa.Views
 
         StackLayout toolsButtonsStack;
         ImageButton audio;
-        ImageButton heartEmpty;
+        ImageButton heartButton;
         ImageButton photo_360;
         bool isInPlaying;
 
@@ -101,7 +101,7 @@ namespace CalteZa.Views
             gestureRecognizerOpenNavigation = new TapGestureRecognizer();
             gestureRecognizerOpenNavigation.Tapped += GestureRecognizerOpenNavigation_Tapped;
 
-            poiPosition = new Map
+            poiMap = new Map
             {
                 MapType = MapType.Street,
                 HeightRequest = App.ScreenHeight / 4
@@ -113,9 +113,9 @@ namespace CalteZa.Views
             audio = new ImageButton { IsVisible = false, BackgroundColor = Color.Transparent };
             audio.Clicked += Audio_Clicked;
 
-            heartEmpty = new ImageButton { BackgroundColor = Color.Transparent };
-            heartEmpty.SetBinding(ImageButton.SourceProperty, "poi.heart_image");
-            heartEmpty.Clicked += AddIcon_Clicked;
+            heartButton = new ImageButton { BackgroundColor = Color.Transparent };
+            heartButton.SetBinding(ImageButton.SourceProperty, "poi.heart_image");
+            heartButton.Clicked += AddIcon_Clicked;
 
             toolsButtonsStack = new StackLayout
             {
@@ -123,7 +123,7 @@ namespace CalteZa.Views
                 HorizontalOptions = LayoutOptions.EndAndExpand
             };
             toolsButtonsStack.Children.Add(audio);
-            toolsButtonsStack.Children.Add(heartEmpty);
+            toolsButtonsStack.Children.Add(heartButton);
 
             StackLayout headerLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
             headerLayout.Children.Add(valutation);
@@ -181,7 +181,7 @@ namespace CalteZa.Views
             infoMainStacklayout.Children.Add(infoUtilGrid);
 
             mainStackLayout = new StackLayout();
-            mainStackLayout.Children.Add(poiPosition);
+            mainStackLayout.Children.Add(poiMap);
             mainStackLayout.Children.Add(stack);
             mainStackLayout.Children.Add(thumbnails);
             mainStackLayout.Children.Add(infoMainStacklayout);
@@ -238,11 +238,10 @@ namespace CalteZa.Views
             if (poi == null)
             {
                 // Any earlier pin is removed before the single pin for this item is added.
-                poiPosition.Pins.Clear();
+                poiMap.Pins.Clear();
                 if (type == CaltezaType.POI)
                 {
-                    Poi p = await CaltezaAPI.GetPoiDetail(id);
-                    poi = p;
+                    poi = await CaltezaAPI.GetPoiDetail(id);
                     this.iconType.Text = poi.iconType;
                     // The heart image reflects whether this item is already in the user's selected
                     // list; it must be set after the detail is loaded because Contains compares
@@ -272,11 +271,11 @@ namespace CalteZa.Views
                             Icon = BitmapDescriptorFactory.DefaultMarker((Color)Application.Current.Resources["AppBlue"])
 
                         };
-                        poiPosition.Pins.Add(iconPoi);
+                        poiMap.Pins.Add(iconPoi);
 
                         // The map is centred on the item with a 0.2 km radius and moved without
                         // animation, so it opens already framed on the pin.
-                        poiPosition.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(poi.geoposition.latitude, poi.geoposition.longitude), Xamarin.Forms.GoogleMaps.Distance.FromKilometers(0.2)), false);
+                        poiMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(poi.geoposition.latitude, poi.geoposition.longitude), Xamarin.Forms.GoogleMaps.Distance.FromKilometers(0.2)), false);
 
 
                         Label addres = new Label { Text = AppResources.ADDRESS,FontFamily = Helper.Helper.FindResource("OpenSansBold")};
@@ -357,9 +356,9 @@ namespace CalteZa.Views
                             Icon = BitmapDescriptorFactory.DefaultMarker((Color)Application.Current.Resources["AppOrange"])
 
                         };
-                        poiPosition.Pins.Add(iconPoi);
+                        poiMap.Pins.Add(iconPoi);
 
-                        poiPosition.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(model.poi.geoposition.latitude, model.poi.geoposition.longitude), Xamarin.Forms.GoogleMaps.Distance.FromKilometers(0.2)), false);
+                        poiMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(model.poi.geoposition.latitude, model.poi.geoposition.longitude), Xamarin.Forms.GoogleMaps.Distance.FromKilometers(0.2)), false);
                         Label addres = new Label { Text = AppResources.ADDRESS, FontAttributes = FontAttributes.Bold };
                         Label addressdescription = new Label { Text = model.poi.geoposition.address, FontAttributes = FontAttributes.Italic };
 
@@ -386,7 +385,7 @@ namespace CalteZa.Views
                     {
                         // Without a linked place, the event's own geoposition is used and the pin
                         // gets the default marker; with neither, no pin and no address are shown.
-                        poiPosition.Pins.Add(new Pin
+                        poiMap.Pins.Add(new Pin
                         {
                             Position = new Position(poi.geoposition.latitude, poi.geoposition.longitude),
 
@@ -394,7 +393,7 @@ namespace CalteZa.Views
                             BindingContext = poi
                         });
 
-                        poiPosition.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(poi.geoposition.latitude, poi.geoposition.longitude), Xamarin.Forms.GoogleMaps.Distance.FromKilometers(0.2)), false);
+                        poiMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(poi.geoposition.latitude, poi.geoposition.longitude), Xamarin.Forms.GoogleMaps.Distance.FromKilometers(0.2)), false);
                         Label addres = new Label { Text = AppResources.ADDRESS, FontAttributes = FontAttributes.Bold };
                         Label addressdescription = new Label { Text = poi.geoposition.address, FontAttributes = FontAttributes.Italic };
 
@@ -732,7 +731,7 @@ namespace CalteZa.Views
         /// method. Once logged in, the user's existing review decides between editing it
         /// (updateReview with its id and content) and writing a new one starting at 1 star.
         /// </summary>
-        async void Review_Clicked(System.Object send, System.EventArgs e)
+        async void Review_Clicked(System.Object sender, System.EventArgs e)
         {
             if (!poiEventViewModel.applicationModel.authenticated)
             {
@@ -765,7 +764,7 @@ namespace CalteZa.Views
             }
         }
 
-        async void SendReview_Clicked(System.Object send, System.EventArgs e)
+        async void SendReview_Clicked(System.Object sender, System.EventArgs e)
         {
             boxLoading.IsVisible = true;
             // Sending is attempted only for an authenticated user; otherwise the loading box is
@@ -879,8 +878,6 @@ namespace CalteZa.Views
                 return;
             isOpenInfoPage = true;
 
-
-            var temp = ((HVScrollGridView)sender).BindingContext;
             await Navigation.PushModalAsync(new ImageGalleryPage(imageGallery, thumbnails.SelectedItem));
         }
 
@@ -982,7 +979,7 @@ namespace CalteZa.Views
         /// Adds one grid row with the heading and, for each opening, its name, its day range and
         /// its hours as HH:mm.
         /// </summary>
-        private void setNormalOpening(List<Opening> normalOpenenig)
+        private void setNormalOpening(List<Opening> normalOpenings)
         {
 
             StackLayout openingTimeStack = new StackLayout();
@@ -992,7 +989,7 @@ namespace CalteZa.Views
             infoUtilGrid.Children.Add(openingTimeStack, 1, infoUtilIndex);
             infoUtilIndex++;
 
-            foreach (Opening day in normalOpenenig)
+            foreach (Opening day in normalOpenings)
             {
                 Label jour = new Label
                 {
@@ -1040,19 +1037,19 @@ namespace CalteZa.Views
                 };
                 openingTimeStack.Children.Add(specialday);
 
-                Label label_type = new Label
+                Label dateRangeLabel = new Label
                 {
                     Text = "DAL: " + string.Format("{0:dd/MM/yyyy HH:mm}", jour.date_from) +
                            " AL:" + string.Format("{0:dd/MM/yyyy HH:mm}", jour.date_to)
                 };
-                Label daySpecial = new Label
+                Label typeLabel = new Label
                 {
                     Text = jour.Type.name,
                     TextColor = jour.Type.color
                 };
 
-                openingTimeStack.Children.Add(label_type);
-                openingTimeStack.Children.Add(daySpecial);
+                openingTimeStack.Children.Add(dateRangeLabel);
+                openingTimeStack.Children.Add(typeLabel);
             }
 
         }
@@ -1128,11 +1125,11 @@ namespace CalteZa.Views
                 return;
             boxLoading.IsVisible = true;
 
-            EventOccurrence eventOccurrenceTab2 = (EventOccurrence)e.Item;
+            EventOccurrence selectedEvent = (EventOccurrence)e.Item;
 
             // A new page is created by id and type, so it loads its own detail on first
             // appearance.
-            await Navigation.PushAsync(new PoiEventPage(eventOccurrenceTab2.id, CaltezaType.EVENT));
+            await Navigation.PushAsync(new PoiEventPage(selectedEvent.id, CaltezaType.EVENT));
             boxLoading.IsVisible = false;
         }
 

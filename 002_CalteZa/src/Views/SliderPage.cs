@@ -20,7 +20,7 @@ namespace CalteZa.Views
 
         private StructureBaseViewModel viewModel;
 
-        public SliderPage(StructureBaseViewModel viewModel, HVScrollGridView selectedItem)
+        public SliderPage(StructureBaseViewModel viewModel, HVScrollGridView thumbnails)
         {
             mainAbsoluteLayout = new AbsoluteLayout();
             mainStackLayout = new StackLayout();
@@ -40,14 +40,14 @@ namespace CalteZa.Views
 
             this.mainLayout = mainAbsoluteLayout;
 
-            defineSlider(selectedItem);
+            defineSlider(thumbnails);
 
             defineExitButton();
 
             setPageContent("loading");
         }
 
-        private void defineSlider(HVScrollGridView selectedItem) 
+        private void defineSlider(HVScrollGridView thumbnails) 
         {
 
 
@@ -56,12 +56,12 @@ namespace CalteZa.Views
                 BackgroundColor = Color.Black
             };
 
-            slider.ItemsSource = selectedItem.ItemsSource;
+            slider.ItemsSource = thumbnails.ItemsSource;
             slider.ItemTemplate = ImageDataTemplate.getImageDataTemplate();
             slider.HeightRequest = App.ScreenHeight;
             slider.WidthRequest = App.ScreenWidth;
             // Set after ItemsSource so the carousel can find the tapped item among its items.
-            slider.CurrentItem = selectedItem.SelectedItem;
+            slider.CurrentItem = thumbnails.SelectedItem;
             mainStackLayout.Children.Add(slider);
         }
 

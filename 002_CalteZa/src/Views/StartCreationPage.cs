@@ -193,8 +193,8 @@ namespace CalteZa.Views
             dayEntryArrival.HeightRequest = 50;
             stack.Children.Add(dayEntryArrival);
 
-            var arrvialTimeLabel = new Label { Text = AppResources.SELECT_ARRIVAL_TIME_TOUR };
-            stack.Children.Add(arrvialTimeLabel);
+            var arrivalTimeLabel = new Label { Text = AppResources.SELECT_ARRIVAL_TIME_TOUR };
+            stack.Children.Add(arrivalTimeLabel);
             var timeEntryArrival = new TimePicker { };
             timeEntryArrival.SetBinding(TimePicker.TimeProperty, "arrivalTime");
             timeEntryArrival.HeightRequest = 50;

@@ -135,7 +135,7 @@ namespace CalteZa.Views
             };
 
             cover.SetBinding(CachedImage.SourceProperty, "cover.path");
-            var backgroundCachedImage = new StackLayout()
+            var coverBackdrop = new StackLayout()
             {
                 BackgroundColor = Color.White
             };
@@ -143,9 +143,9 @@ namespace CalteZa.Views
             // Artefact covers get a light gray backdrop. The others stay white.
             if(type.Equals(CaltezaType.ARTEFACT))
             {
-                backgroundCachedImage.BackgroundColor = (Color)Application.Current.Resources["LightGray"];
+                coverBackdrop.BackgroundColor = (Color)Application.Current.Resources["LightGray"];
             }
-            backgroundCachedImage.Children.Add(cover);
+            coverBackdrop.Children.Add(cover);
 
             audioButton = new ImageButton();
             audioButton.SetBinding(ImageButton.SourceProperty, "iconAudioButton");
@@ -170,7 +170,7 @@ namespace CalteZa.Views
 
             // The cover on its backdrop and the button column share cell (0,0). The buttons are
             // added second, so they draw on top of the image.
-            mainGrid.Children.Add(backgroundCachedImage,0,0);
+            mainGrid.Children.Add(coverBackdrop,0,0);
             mainGrid.Children.Add(overlayButtonCoverLayout, 0,0);
         }
 
@@ -203,9 +203,9 @@ namespace CalteZa.Views
             }
             isOpenInfo = true;
 
-            var listView = (HVScrollGridView)sender;
+            var thumbnailGrid = (HVScrollGridView)sender;
 
-            await Navigation.PushModalAsync(new SliderPage(viewModel, listView));
+            await Navigation.PushModalAsync(new SliderPage(viewModel, thumbnailGrid));
         }
 
         private void defineAccordion()
@@ -219,7 +219,7 @@ namespace CalteZa.Views
             firstAccordion.SetBinding(Accordion.TitleBindableProperty, "firstTitleAccordion");
             firstAccordion.SetBinding(Accordion.IsVisibleProperty, "isVisibleFirstAccordion");
 
-            var firstAccordionContentGrid = new StackLayout() {
+            var firstAccordionContent = new StackLayout() {
                 Padding = new Thickness(1, 5, 1, 1),
                 BackgroundColor = Color.White,
             };
@@ -234,8 +234,8 @@ namespace CalteZa.Views
             contentFirstAccordion.SeparatorVisibility = SeparatorVisibility.None;
             contentFirstAccordion.ItemSelected += ContentFirstAccordion_ItemSelected;
 
-            firstAccordionContentGrid.Children.Add(contentFirstAccordion);
-            firstAccordion.AccordionContentView = firstAccordionContentGrid;
+            firstAccordionContent.Children.Add(contentFirstAccordion);
+            firstAccordion.AccordionContentView = firstAccordionContent;
 
             secondAccordion = new Accordion()
             {
@@ -246,7 +246,7 @@ namespace CalteZa.Views
             secondAccordion.SetBinding(Accordion.TitleBindableProperty, "secondTitleAccordion");
             secondAccordion.SetBinding(Accordion.IsVisibleProperty, "isVisibleSecondAccordion");
 
-            var secondAccordionContentGrid = new StackLayout() {
+            var secondAccordionContent = new StackLayout() {
                 Padding = new Thickness(1, 5, 1, 1)
             };
             contentSecondAccordion = new ListView();
@@ -258,8 +258,8 @@ namespace CalteZa.Views
             contentSecondAccordion.ItemTemplate = new StructureItemListTemplate(CaltezaType.ARTEFACT).template;
             contentSecondAccordion.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "childrenSecond");
 
-            secondAccordionContentGrid.Children.Add(contentSecondAccordion);
-            secondAccordion.AccordionContentView = secondAccordionContentGrid;
+            secondAccordionContent.Children.Add(contentSecondAccordion);
+            secondAccordion.AccordionContentView = secondAccordionContent;
 
             infoStackLayout.Children.Add(firstAccordion);
             infoStackLayout.Children.Add(secondAccordion);

@@ -25,10 +25,10 @@ namespace CalteZa.Views
         Accordion[] accordions;
         ICommand buttonListClicked;
         StackLayout titleLayout;
-        public TourplanPage(int id, BagItem it)
+        public TourplanPage(int id, BagItem bagItem)
         {
-            if (it != null) {
-                viewModel = new TourplanViewModel(it);
+            if (bagItem != null) {
+                viewModel = new TourplanViewModel(bagItem);
             }
             else {
                 viewModel = new TourplanViewModel();
@@ -41,10 +41,6 @@ namespace CalteZa.Views
 
             daysStack = new StackLayout();
             scroll = new ScrollView();
-            ListView overallList = new ListView
-            {
-                IsGroupingEnabled = true
-            };
 
             titleLayout = new StackLayout() { Padding = new Thickness(20,0,20,20) };
                Label titlelabel = new Label
@@ -235,7 +231,7 @@ namespace CalteZa.Views
                         if (sender.Equals(lists[i]))
                         {
                             viewModel.visit(v.poi.extraData, i, e.ItemIndex);
-                            ((Visit)e.Item).visited_image = viewModel.bagItem.Log.visited(i + 1, e.ItemIndex + 1) ? "apply.png" : "";
+                            v.visited_image = viewModel.bagItem.Log.visited(i + 1, e.ItemIndex + 1) ? "apply.png" : "";
                             break;
                         }
                     }

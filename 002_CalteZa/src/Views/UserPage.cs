@@ -69,7 +69,7 @@ namespace CalteZa.Views
             absLayout.Children.Add(scroll);
 
             // Starts in the loading state; the view model is expected to switch the content once
-            // loadiang has run.
+            // load has run.
             setPageContent("loading");
         }
 
@@ -78,9 +78,9 @@ namespace CalteZa.Views
         /// Public entry point for the appearing logic; the page does not override OnAppearing for
         /// this, so whoever shows the page has to call it.
         /// </summary>
-        public void custoOnAppearing()
+        public void customOnAppearing()
         {
-            userViewModel.loadiang();
+            userViewModel.load();
         }
 
 
@@ -181,20 +181,6 @@ namespace CalteZa.Views
             // The photo, name and surname fields and the accordions go above the save and logout
             // buttons, so loadUserData must run first.
             loadUserData(loggedForm);
-
-            // This label is bound to the user's name but is never added to the layout, so it has
-            // no visible effect.
-            var data = new Label
-            {
-                TextColor = Color.Black,
-
-            };
-            data.SetBinding(Label.TextProperty, new Binding("applicationModel.me.user_data.name"));
-
-            var header = new StackLayout
-            {
-                Padding = new Thickness(0, 20, 0, 20),
-            };
 
             // The null check keeps a single instance; any state set on the button, such as
             // IsVisible, survives if this method runs again.
@@ -304,7 +290,7 @@ namespace CalteZa.Views
 
             var youngPeople = new Frame { HeightRequest = 18, HasShadow = false };
             youngPeople.Content = new Label { VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center };
-            (youngPeople.Content as Label).SetBinding(Label.TextProperty, new Binding("young_people"));
+            youngPeople.Content.SetBinding(Label.TextProperty, new Binding("young_people"));
 
             var buttonYoungPlus = createImageButton("circle_plus.png");
             var buttonYoungMinus = createImageButton("circle_minus.png");
@@ -340,16 +326,16 @@ namespace CalteZa.Views
             var prefContentView = new StackLayout() { Padding = new Thickness(5) };
 
 
-            var prefListViw = new ListView();
+            var prefListView = new ListView();
 
-            prefListViw.HeightRequest = App.ScreenWidth / 2;
-            prefListViw.SetBinding(ListView.ItemsSourceProperty, "Categories");
+            prefListView.HeightRequest = App.ScreenWidth / 2;
+            prefListView.SetBinding(ListView.ItemsSourceProperty, "Categories");
 
             // Each list gets its own template instance, and both receive the page, so item views
             // can reach page-level members.
-            prefListViw.ItemTemplate = new UserPreferenceDataTemplate(this).getDataTemplate();
+            prefListView.ItemTemplate = new UserPreferenceDataTemplate(this).getDataTemplate();
 
-            prefContentView.Children.Add(prefListViw);
+            prefContentView.Children.Add(prefListView);
 
 
             accordionPreferences.AccordionContentView = prefContentView;
@@ -363,16 +349,16 @@ namespace CalteZa.Views
             accordionTransportPreferences.TitleColor = Color.White;
             var prefTransportContentView = new StackLayout() { Padding = new Thickness(5) };
 
-            var prefTransportListViw = new ListView();
+            var prefTransportListView = new ListView();
 
-            prefTransportListViw.HeightRequest = App.ScreenWidth / 2;
+            prefTransportListView.HeightRequest = App.ScreenWidth / 2;
             // Transport means reuse the same preference template as Categories, so both
             // collections must expose the members that template binds to.
-            prefTransportListViw.SetBinding(ListView.ItemsSourceProperty, "transportmeans");
+            prefTransportListView.SetBinding(ListView.ItemsSourceProperty, "transportmeans");
 
-            prefTransportListViw.ItemTemplate = new UserPreferenceDataTemplate(this).getDataTemplate();
+            prefTransportListView.ItemTemplate = new UserPreferenceDataTemplate(this).getDataTemplate();
 
-            prefTransportContentView.Children.Add(prefTransportListViw);
+            prefTransportContentView.Children.Add(prefTransportListView);
 
 
             accordionTransportPreferences.AccordionContentView = prefTransportContentView;
@@ -442,7 +428,7 @@ namespace CalteZa.Views
         /// stars. The value goes in column 0, minus in column 1 and plus in column 2; column 3
         /// stays empty as spacing.
         /// </summary>
-        private StackLayout createContentPeople(string title, Frame entry, ImageButton plus, ImageButton minus)
+        private StackLayout createContentPeople(string title, Frame valueFrame, ImageButton plus, ImageButton minus)
         {
             var root = new StackLayout() { Spacing = 0 };
             var grid = new Grid();
@@ -462,7 +448,7 @@ namespace CalteZa.Views
                 TextColor = Color.White
             });
 
-            grid.Children.Add(entry, 0, 0);
+            grid.Children.Add(valueFrame, 0, 0);
             grid.Children.Add(minus, 1, 0);
             grid.Children.Add(plus, 2, 0);
 
