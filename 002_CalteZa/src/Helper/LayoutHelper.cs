@@ -121,7 +121,7 @@ namespace CalteZa.Helper
                 obj, new Rectangle(x, y, width, height));
         }
 
-        public static StackLayout creteCellStackLayout( LayoutOptions horizontalLayoutOptions, LayoutOptions verticalLayoutOptions)
+        public static StackLayout createCellStackLayout( LayoutOptions horizontalLayoutOptions, LayoutOptions verticalLayoutOptions)
         {
             return new StackLayout
             {
@@ -315,7 +315,7 @@ namespace CalteZa.Helper
             return indicatorLabel;
         }
 
-        public static Accordion creteAccordion(string title)
+        public static Accordion createAccordion(string title)
         {
             return new Accordion()
             {

@@ -60,7 +60,7 @@ namespace CalteZa.Helper
                     cb.IsChecked = viewModel.getSettedCategory((Category)cb.BindingContext);
                 } else if (cb.BindingContext.GetType() == typeof(TransportMeans))
                 {
-                    cb.IsChecked = viewModel.getSettedTransportMenas((TransportMeans)cb.BindingContext);
+                    cb.IsChecked = viewModel.getSettedTransportMeans((TransportMeans)cb.BindingContext);
                 }
                 // The handler is attached after IsChecked is set, so restoring a checked state
                 // does not run the add command.

@@ -20,13 +20,13 @@ namespace CalteZa.Utils
 
             // No Threshold is set here, so a downward swipe uses the recognizer's default while an
             // upward swipe needs 50.
-            SwipeGestureRecognizer _swipeGestureRecognizerDow = new SwipeGestureRecognizer();
-            _swipeGestureRecognizerDow.Direction = SwipeDirection.Down;
-            _swipeGestureRecognizerDow.Swiped += Btn_Close_Clicked;
+            SwipeGestureRecognizer _swipeGestureRecognizerDown = new SwipeGestureRecognizer();
+            _swipeGestureRecognizerDown.Direction = SwipeDirection.Down;
+            _swipeGestureRecognizerDown.Swiped += Btn_Close_Clicked;
 
            
             this.GestureRecognizers.Add(_swipeGestureRecognizerUp);
-            this.GestureRecognizers.Add(_swipeGestureRecognizerDow);
+            this.GestureRecognizers.Add(_swipeGestureRecognizerDown);
             var cachedImage = new CachedImage { Aspect = Aspect.AspectFit };
             cachedImage.SetBinding(CachedImage.SourceProperty, "Source");
             

@@ -64,7 +64,7 @@ namespace CalteZa.Utils
         /// longitude give a diagonal ≈ 157.2 km, so the radius is ≈ 110 km at 0.7. At weight 0.5
         /// the radius just reaches the corners.
         /// </summary>
-        public static void setMapDistance(List<Pin> pins, ClusteredMap map, float weigth)
+        public static void setMapDistance(List<Pin> pins, ClusteredMap map, float weight)
         {
             // An empty list leaves the map unchanged. A single pin gives a radius of zero.
             if (pins.Count<=0)
@@ -85,7 +85,7 @@ namespace CalteZa.Utils
             var c_lat = ((min_lat + max_lat) / 2);
             var c_lon = ((min_lng + max_lng) / 2);
             var dst = MapCenterAndRadiusCalculator.calcDistance(min_lat, min_lng, max_lat, max_lng, GeoCodeCalcMeasurement.KILOMETERS);
-            map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(c_lat, c_lon), Distance.FromKilometers(dst*weigth)), false);
+            map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(c_lat, c_lon), Distance.FromKilometers(dst*weight)), false);
 
         }
     }

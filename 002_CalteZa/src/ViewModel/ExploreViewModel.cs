@@ -79,8 +79,8 @@ namespace CalteZa.ViewModel
         {
             updateType = new Command(async () =>
             {
-                List<PoiOrEventType> c = await CaltezaAPI.GetTypes();
-                typeList = new ObservableCollection<PoiOrEventType>(c);
+                List<PoiOrEventType> types = await CaltezaAPI.GetTypes();
+                typeList = new ObservableCollection<PoiOrEventType>(types);
             }, () => true);
         }
         private void setSwapCategoryFilter()
@@ -91,40 +91,35 @@ namespace CalteZa.ViewModel
                 {
                     Console.WriteLine("KEY NULL");
                 }
-                Category c = key;
-                filters.swapCategory(c);
+                filters.swapCategory(key);
             });
         }
         private void setAddCategoryFilter()
         {
             addCategoryFilter = new Command<Category>((Category key) =>
             {
-                Category c = key;
-                filters.addCategory(c);
+                filters.addCategory(key);
             });
         }
         private void setAddTypeFilter()
         {
             addTypeFilter = new Command<PoiOrEventType>((PoiOrEventType key) =>
             {
-                PoiOrEventType t = key;
-                filters.addType(t);
+                filters.addType(key);
             });
         }
         private void setRemoveCategoryFilter()
         {
             removeCategoryFilter = new Command<Category>(async (Category key) =>
             {
-                Category c = key;
-                filters.removeCategory(c);
+                filters.removeCategory(key);
             });
         }
         private void setRemoveTypeFilter()
         {
             removeTypeFilter = new Command<PoiOrEventType>(async (PoiOrEventType key) =>
             {
-                PoiOrEventType t = key;
-                filters.removeType(t);
+                filters.removeType(key);
             });
         }
         private void setUpdatePinOnMap()
@@ -309,8 +304,8 @@ namespace CalteZa.ViewModel
                     // boundingbox is read as [lat, lat, lon, lon]: one corner comes from items 0
                     // and 2, the other from items 1 and 3.
                     Bounds b = new Bounds(
-                        new Position((double)place.boundingbox[0], (double)place.boundingbox[2]),
-                        new Position((double)place.boundingbox[1], (double)place.boundingbox[3]));
+                        new Position(place.boundingbox[0], place.boundingbox[2]),
+                        new Position(place.boundingbox[1], place.boundingbox[3]));
 
                     map.MoveToRegion(MapSpan.FromBounds(b), true);
                 }
@@ -424,7 +419,7 @@ namespace CalteZa.ViewModel
                     heartToolbar = "heart_button.png";
                     selectedPois = false;
                 }
-                updateFilterdListHeart();
+                updateFilteredListHeart();
             });
         }
 
@@ -465,7 +460,7 @@ namespace CalteZa.ViewModel
                 }
             }
             // Copies the map items' heart images onto the filtered list.
-            updateFilterdListHeart();
+            updateFilteredListHeart();
             OnPropertyChanged("swapPoiSelected");
         }
 
@@ -581,7 +576,7 @@ namespace CalteZa.ViewModel
                     // raises a property change, which the Clear above does not.
                     filteredPoiOrEvents = new ObservableCollection<PoiOrEvent>(PoiOrEventOnMap);
                 }
-                updateFilterdListHeart();
+                updateFilteredListHeart();
             }
         }
 
@@ -625,7 +620,7 @@ namespace CalteZa.ViewModel
         /// Items missing from the filtered list are skipped. The work grows with map size times
         /// list size.
         /// </summary>
-        public void updateFilterdListHeart()
+        public void updateFilteredListHeart()
         {
             
             foreach (PoiOrEvent p in PoiOrEventOnMap)
@@ -790,7 +785,7 @@ namespace CalteZa.ViewModel
             else
                 filteredPoiOrEvents = new ObservableCollection<PoiOrEvent>(filteredPoiOrEvents.OrderByDescending(x => x.name));
 
-            updateFilterdListHeart();
+            updateFilteredListHeart();
         }
 
         public void orderListByRating(bool ascending)
@@ -804,7 +799,7 @@ namespace CalteZa.ViewModel
             else
                 filteredPoiOrEvents = new ObservableCollection<PoiOrEvent>(filteredPoiOrEvents.OrderByDescending(x => x.star));
 
-            updateFilterdListHeart();
+            updateFilteredListHeart();
         }
 
         private DateTime _startDate;
@@ -908,7 +903,7 @@ namespace CalteZa.ViewModel
         {
             // Each call restarts a single shot of WaitingMilliSeconds (600 by default) with no
             // repeat. Idled therefore fires once, 600 ms after the last keystroke.
-            waitingTimer.Change(WaitingMilliSeconds, -1);
+            waitingTimer.Change(WaitingMilliSeconds, Timeout.Infinite);
         }
 
     }

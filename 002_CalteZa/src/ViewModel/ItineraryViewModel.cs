@@ -20,7 +20,7 @@ namespace CalteZa.ViewModel
         /// One collection per day; index 0 is day_number 1.
         /// </summary>
         public List<ObservableCollection<PoiOrEvent>> days;
-        public List<List<Step>> temp;
+        public List<List<Step>> stepsByDay;
 
         int id;
         private ApplicationModel _applicationModel;
@@ -35,7 +35,7 @@ namespace CalteZa.ViewModel
 
         //EDIT E VISUALIZZA RECENSIONI
         private bool _writeReviewVisibility;
-        private bool _buttonWriteRewviewVisibility;
+        private bool _buttonWriteReviewVisibility;
         private string _myReviewContent;
         private int _valutation;
         public bool updateReview;
@@ -108,10 +108,10 @@ namespace CalteZa.ViewModel
 
         public bool buttonWriteReviewVisibility
         {
-            get { return _buttonWriteRewviewVisibility; }
+            get { return _buttonWriteReviewVisibility; }
             set
             {
-                _buttonWriteRewviewVisibility = value;
+                _buttonWriteReviewVisibility = value;
                 OnPropertyChanged("buttonWriteReviewVisibility");
             }
         }
@@ -240,48 +240,48 @@ namespace CalteZa.ViewModel
 
 
             //definisce poi e eventi per ciacun giorno
-            temp = new List<List<Step>>();
+            stepsByDay = new List<List<Step>>();
             // The number of buckets comes from itinerary.days; if it is 0, every step lookup below
             // goes out of range.
             for (int i = 0; i < itinerary.days; i++)
             {
                 days.Add(new ObservableCollection<PoiOrEvent>());
-                temp.Add(new List<Step>());
+                stepsByDay.Add(new List<Step>());
             }
 
             //prendo dall'itinerario prelevato dal db tutti gli step corrispondenti all'id dell'itinerario e li metto
-            //all'interno di temp[day number].. quindi ogni day number va a singolo index
+            //all'interno di stepsByDay[day number].. quindi ogni day number va a singolo index
             for (int i = 0; i < itinerary.steps.Count; i++)
             {
-                var temps = itinerary.steps[i];
+                var step = itinerary.steps[i];
                 // day_number is 1-based; a step with day_number 0 or greater than days throws
                 // here.
-                temp[temps.day_number - 1].Add(temps);
+                stepsByDay[step.day_number - 1].Add(step);
 
             }
 
             //per ogni day number ordino in questo caso in base a sequence
-            for (int j = 0; j < temp.Count; j++)
+            for (int j = 0; j < stepsByDay.Count; j++)
             {
 
               
                 // Inside each day, steps are shown in ascending sequence order, whatever order the
                 // server sent.
-                temp[j].Sort((Step x, Step y) => { return x.sequence.CompareTo(y.sequence); });
+                stepsByDay[j].Sort((Step x, Step y) => { return x.sequence.CompareTo(y.sequence); });
 
 
                 //per ogni day number in questo caso 2, all'interno aggiungiamo gli step con daynumber uguale a j a day[j](day number)
-                for (int k= 0; k < temp[j].Count; k++)
+                for (int k= 0; k < stepsByDay[j].Count; k++)
                 {
-                    if (temp[j][k].poi != null)
+                    if (stepsByDay[j][k].poi != null)
                     {
                         // A step with both poi and event shows only the poi; a step with neither
                         // is skipped, which moves the positions of the stops after it.
-                        days[j].Add((PoiOrEvent)temp[j][k].poi);
+                        days[j].Add(stepsByDay[j][k].poi);
                     }
-                    else if (temp[j][k].@event != null)
+                    else if (stepsByDay[j][k].@event != null)
                     {
-                        days[j].Add((PoiOrEvent)temp[j][k].@event);
+                        days[j].Add(stepsByDay[j][k].@event);
                     }
                 }
                 
@@ -405,14 +405,12 @@ namespace CalteZa.ViewModel
             {
 
                 update_button_visibility = true;
-                StepVisited stepv = new StepVisited(step.id, type, 1, day_number + 1, sequence + 1);
-                bagItem.Log.updateStep(stepv);
+                bagItem.Log.updateStep(new StepVisited(step.id, type, 1, day_number + 1, sequence + 1));
             }
             else
             {
                 update_button_visibility = true;
-                StepVisited stepv = new StepVisited(step.id, type, 0, day_number + 1, sequence + 1);
-                bagItem.Log.updateStep(stepv);
+                bagItem.Log.updateStep(new StepVisited(step.id, type, 0, day_number + 1, sequence + 1));
 
             }
         }

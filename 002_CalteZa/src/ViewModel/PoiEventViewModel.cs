@@ -25,7 +25,7 @@ namespace CalteZa.ViewModel
 
 
         private bool _writeReviewVisibility;
-        private bool _buttonWriteRewviewVisibility;
+        private bool _buttonWriteReviewVisibility;
         private string _myReviewContent;
         private int _valutation;
         public bool updateReview;
@@ -37,7 +37,7 @@ namespace CalteZa.ViewModel
         private bool _audioVisibility;
         private string _audioIcon;
 
-        private bool isInPlying;
+        private bool isInPlaying;
 
         private ApplicationModel _applicationModel;
 
@@ -63,10 +63,10 @@ namespace CalteZa.ViewModel
       
         public bool buttonWriteReviewVisibility
         {
-            get { return _buttonWriteRewviewVisibility; }
+            get { return _buttonWriteReviewVisibility; }
             set
             {
-                _buttonWriteRewviewVisibility = value;
+                _buttonWriteReviewVisibility = value;
                 OnPropertyChanged("buttonWriteReviewVisibility");
             }
         }
@@ -207,7 +207,7 @@ namespace CalteZa.ViewModel
             applicationModel = ((App)Application.Current).applicationModel;
             heartToolbar = ExploreViewModel.getIstance().heartToolbar;
             audioVisibility = false;
-            isInPlying = false;
+            isInPlaying = false;
 
             setWriteReviewCommand();
             setSendReviewCommand();
@@ -282,18 +282,18 @@ namespace CalteZa.ViewModel
         {
             playAudio = new Command(async () => {
                 // A tap while the audio plays stops it, so the next tap plays it again.
-                if (isInPlying == false)
+                if (isInPlaying == false)
                 {
                     try
                     {
-                        isInPlying = true;
+                        isInPlaying = true;
                         audioIcon = "circle_audio_off.png";
 
                         await MediaManager.CrossMediaManager.Current.Play(path);
                     }
                     catch (Exception ex)
                     {
-                        isInPlying = false;
+                        isInPlaying = false;
                         audioIcon = "circle_audio_on.png";
                         System.Console.WriteLine(ex.Message);
 
@@ -301,7 +301,7 @@ namespace CalteZa.ViewModel
             }
                 else
                 {
-                    isInPlying = false;
+                    isInPlaying = false;
                     audioIcon = "circle_audio_on.png";
                     await MediaManager.CrossMediaManager.Current.Stop();
                 }

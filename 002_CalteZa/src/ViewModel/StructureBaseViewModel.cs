@@ -233,7 +233,7 @@ namespace CalteZa.ViewModel
         public StructureBaseViewModel(CaltezaType type, int id, StructureBasePage basePage)
         {
             setCommandItineraryIndoor();
-            seCommandAudio();
+            setCommandAudio();
             isVisibleReadMore = false;
             isVisibileAudioButton = false;
             isVisibileItineraryButton = false;
@@ -427,7 +427,7 @@ namespace CalteZa.ViewModel
         /// One button toggles playback: while playing, prepared or buffering it stops, otherwise it
         /// plays urlAudio; the icon shows the action the next tap will take.
         /// </summary>
-        void seCommandAudio()
+        void setCommandAudio()
         {
             openAudio = new Command(async () =>
             {

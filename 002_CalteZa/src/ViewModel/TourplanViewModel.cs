@@ -14,7 +14,7 @@ namespace CalteZa.ViewModel
     {
         
         public List<ObservableCollection<Visit>> daysCollection;
-        public List<List<Visit>> temp;
+        public List<List<Visit>> visitsByDay;
         private int _days;
 
         private int tourID;
@@ -148,12 +148,12 @@ namespace CalteZa.ViewModel
             daysLabelText = "Durata " + days + " giorni";
 
             daysCollection = new List<ObservableCollection<Visit>>();
-            temp = new List<List<Visit>>();
+            visitsByDay = new List<List<Visit>>();
 
             for (int i = 0; i < days; i++)
             {
                 daysCollection.Add(new ObservableCollection<Visit>());
-                temp.Add(new List<Visit>());
+                visitsByDay.Add(new List<Visit>());
 
             }
 
@@ -166,19 +166,19 @@ namespace CalteZa.ViewModel
 
                 // Each visit goes into the list for its entry day. Visits dated on or before
                 // departure land in day 0. A visit dated after the last day would index past the
-                // end of temp.
-                temp[getIndexFromVisit(v)].Add(v);
+                // end of visitsByDay.
+                visitsByDay[getIndexFromVisit(v)].Add(v);
             }
 
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < visitsByDay.Count; i++)
             {
                 // Within a day, stops are ordered by entry time, so position j is the visiting
                 // order the log refers to.
-                temp[i].Sort((x, y) => x.enter.CompareTo(y.enter));
+                visitsByDay[i].Sort((x, y) => x.enter.CompareTo(y.enter));
 
-                for (int j = 0; j < temp[i].Count; j++)
+                for (int j = 0; j < visitsByDay[i].Count; j++)
                 {
-                    daysCollection[i].Add(temp[i][j]);
+                    daysCollection[i].Add(visitsByDay[i][j]);
                 }
             }
 
@@ -299,13 +299,13 @@ namespace CalteZa.ViewModel
             // The dates are converted to seconds since 1970-01-01 and the time of day is added,
             // e.g. 1970-01-02 at 01:00 gives 86400 + 3600 = 90000. The DateTime Kind is not
             // considered.
-            TimeSpan st = applicationModel.departureDate.Subtract(new DateTime(1970, 1, 1, 0, 0, 0));
-            long st_t = (long)(st.TotalSeconds + applicationModel.departureTime.TotalSeconds);
+            TimeSpan departureSinceEpoch = applicationModel.departureDate.Subtract(new DateTime(1970, 1, 1, 0, 0, 0));
+            long date_start = (long)(departureSinceEpoch.TotalSeconds + applicationModel.departureTime.TotalSeconds);
 
-            TimeSpan ft = applicationModel.arrivalDate.Subtract(new DateTime(1970, 1, 1, 0, 0, 0));
-            long ft_t = (long)(ft.TotalSeconds + applicationModel.arrivalTime.TotalSeconds);
+            TimeSpan arrivalSinceEpoch = applicationModel.arrivalDate.Subtract(new DateTime(1970, 1, 1, 0, 0, 0));
+            long date_end = (long)(arrivalSinceEpoch.TotalSeconds + applicationModel.arrivalTime.TotalSeconds);
 
-            return await CaltezaAPI.SaveTourplan(applicationModel.itineraryAlias, st_t, ft_t, tour.data, applicationModel.auth.token);
+            return await CaltezaAPI.SaveTourplan(applicationModel.itineraryAlias, date_start, date_end, tour.data, applicationModel.auth.token);
 
         }
 
@@ -369,14 +369,12 @@ namespace CalteZa.ViewModel
             if (!bagItem.Log.visited(day_number + 1, sequence + 1))
             {
                 update_button_visibility = true;
-                StepVisited stepVisited = new StepVisited(step.id, type, 1, day_number + 1, sequence + 1);
-                bagItem.Log.updateStep(stepVisited);
+                bagItem.Log.updateStep(new StepVisited(step.id, type, 1, day_number + 1, sequence + 1));
             }
             else
             {
                 update_button_visibility = true;
-                StepVisited stepVisited = new StepVisited(step.id, type, 0, day_number + 1, sequence + 1);
-                bagItem.Log.updateStep(stepVisited);
+                bagItem.Log.updateStep(new StepVisited(step.id, type, 0, day_number + 1, sequence + 1));
             }
         }
 

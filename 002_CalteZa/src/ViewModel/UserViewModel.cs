@@ -268,8 +268,6 @@ namespace CalteZa.ViewModel
             {
                 loading = true;
                 page.boxLoading.IsVisible = true;
-                var name = applicationModel.me.user_data.name;
-
                 var user = applicationModel.me.user_data;
                 // The edited preferences are attached to user_data before it is sent to the
                 // server.
@@ -318,7 +316,7 @@ namespace CalteZa.ViewModel
         /// <summary>
         /// Same check as getSettedCategory, for a means of transport.
         /// </summary>
-        public bool getSettedTransportMenas(TransportMeans t)
+        public bool getSettedTransportMeans(TransportMeans t)
         {
             return userPreferences.contains(t);
         }

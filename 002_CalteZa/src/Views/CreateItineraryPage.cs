@@ -129,7 +129,7 @@ namespace CalteZa.Views
 
             for (int i = 0; i < viewModel.days.Count; i++)
             {
-                accordions[i] = LayoutHelper.creteAccordion("GIORNO "+(i+1));
+                accordions[i] = LayoutHelper.createAccordion("GIORNO "+(i+1));
                 accordions[i].IndicatorView = LayoutHelper.labelIcon("\uf077",30,"AppBlue","FontAwesomeSolid");
                 StackLayout accordionStack = new StackLayout();
                 accordions[i].AccordionContentView = accordionStack;

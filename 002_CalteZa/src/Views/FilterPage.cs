@@ -206,7 +206,7 @@ namespace CalteZa.Views
             //End Serach box place
 
             //Search box date
-            Accordion accordionDate = LayoutHelper.creteAccordion(AppResources.searchByDate);
+            Accordion accordionDate = LayoutHelper.createAccordion(AppResources.searchByDate);
             accordionDate.IndicatorView = LayoutHelper.labelIcon("\uF077", 30, "AppBlue", "FontAwesomeSolid");
 
             Label startDateLabel = new Label
@@ -256,7 +256,7 @@ namespace CalteZa.Views
             //End search box date
 
             //Search box type
-            accordionType = LayoutHelper.creteAccordion(AppResources.searchByType);
+            accordionType = LayoutHelper.createAccordion(AppResources.searchByType);
             accordionType.IndicatorView = LayoutHelper.labelIcon("\uF077", 30, "AppBlue", "FontAwesomeSolid");
 
             StackLayout stackType = new StackLayout();
@@ -285,7 +285,7 @@ namespace CalteZa.Views
 
 
             //Search box category
-            accordionCategory = LayoutHelper.creteAccordion(AppResources.searchByCategory);
+            accordionCategory = LayoutHelper.createAccordion(AppResources.searchByCategory);
             accordionCategory.IndicatorView = LayoutHelper.labelIcon("\uF077", 30, "AppBlue", "FontAwesomeSolid");
 
             StackLayout stackCategory = new StackLayout();

@@ -99,7 +99,7 @@ namespace CalteZa.Views
             lists = new ListView[itineraryViewModel.days.Count];
             for (int i = 0; i < itineraryViewModel.days.Count; i++)
             {
-                Accordion accordion = LayoutHelper.creteAccordion("GIORNO " + (i + 1));
+                Accordion accordion = LayoutHelper.createAccordion("GIORNO " + (i + 1));
                 accordion.IndicatorView = LayoutHelper.labelIcon("\uf077", 30, "AppBlue", "FontAwesomeSolid");
 
                 lists[i] = new ListView
@@ -129,7 +129,7 @@ namespace CalteZa.Views
         /// </summary>
         private void createReviewAccordion()
         {
-            Accordion accordionReview = LayoutHelper.creteAccordion("L'OPINIONE DEGLI UTENTI");
+            Accordion accordionReview = LayoutHelper.createAccordion("L'OPINIONE DEGLI UTENTI");
             accordionReview.IndicatorView = LayoutHelper.labelIcon("\uf077", 30, "AppBlue", "FontAwesomeSolid");
             StackLayout stackAccordion = new StackLayout();
             accordionReview.AccordionContentView = stackAccordion;

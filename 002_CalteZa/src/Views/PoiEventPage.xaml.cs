@@ -512,7 +512,7 @@ namespace CalteZa.Views
                     // The review section is an accordion: a button to start writing, a hidden form
                     // bound to writeReviewVisibility, and either the review list or a message when
                     // there are none.
-                    Accordion accordionReview = LayoutHelper.creteAccordion("L'OPINIONE DEGLI UTENTI");
+                    Accordion accordionReview = LayoutHelper.createAccordion("L'OPINIONE DEGLI UTENTI");
                     accordionReview.IndicatorView = LayoutHelper.labelIcon("\uf077", 30, "AppBlue", "FontAwesomeSolid");
 
                     StackLayout stackAccordion = new StackLayout();
@@ -607,7 +607,7 @@ namespace CalteZa.Views
                         setContact(s.contacts);
                     }
 
-                    Accordion accordionReview = LayoutHelper.creteAccordion("L'OPINIONE DEGLI UTENTI");
+                    Accordion accordionReview = LayoutHelper.createAccordion("L'OPINIONE DEGLI UTENTI");
                     accordionReview.IndicatorView = LayoutHelper.labelIcon("\uf077", 30, "AppBlue", "FontAwesomeSolid");
 
                     StackLayout stackAccordion = new StackLayout();
@@ -1099,7 +1099,7 @@ namespace CalteZa.Views
         private void loadRelatedEvent(List<EventOccurrence> events)
         {
 
-            Accordion relatedEventAccordion = LayoutHelper.creteAccordion("EVENTI CORRELATI");
+            Accordion relatedEventAccordion = LayoutHelper.createAccordion("EVENTI CORRELATI");
             relatedEventAccordion.IndicatorView = LayoutHelper.labelIcon("\uf077", 30, "AppBlue", "FontAwesomeSolid");
 
 

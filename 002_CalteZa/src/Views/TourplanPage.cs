@@ -163,7 +163,7 @@ namespace CalteZa.Views
                 if (viewModel.daysCollection[i].Count > 0)
                 {
 
-                    accordions[i] = LayoutHelper.creteAccordion("GIORNO " + (i + 1)+ " - " + viewModel.applicationModel.departureDate.AddDays(i).ToString("dd/MM/yyyy"));
+                    accordions[i] = LayoutHelper.createAccordion("GIORNO " + (i + 1)+ " - " + viewModel.applicationModel.departureDate.AddDays(i).ToString("dd/MM/yyyy"));
                     accordions[i].IndicatorView = LayoutHelper.labelIcon("\uf077", 30, "AppBlue", "FontAwesomeSolid");
 
                     StackLayout listlayout = new StackLayout();

@@ -266,7 +266,7 @@ namespace CalteZa.Views
 
             // Three counters follow: adults, young_people and children. They are labelled ADULTI,
             // BAMBINI and NEONATI, so "children" here means infants.
-            var accordionPeople = LayoutHelper.creteAccordion("CHI VIAGGIA CON TE");
+            var accordionPeople = LayoutHelper.createAccordion("CHI VIAGGIA CON TE");
 
             accordionPeople.BackgroundColor = (Color)Application.Current.Resources["AppOrange"];
             accordionPeople.TitleColor = Color.White;
@@ -318,7 +318,7 @@ namespace CalteZa.Views
 
 
 
-            var accordionPreferences = LayoutHelper.creteAccordion("COSA PREFERISCI VISITARE");
+            var accordionPreferences = LayoutHelper.createAccordion("COSA PREFERISCI VISITARE");
 
             accordionPreferences.BackgroundColor = (Color)Application.Current.Resources["AppOrange"];
             accordionPreferences.IndicatorView = LayoutHelper.labelIcon("\uf077", 30, "White", "FontAwesomeSolid");
@@ -342,7 +342,7 @@ namespace CalteZa.Views
 
             stack.Children.Add(accordionPreferences);
 
-            var accordionTransportPreferences = LayoutHelper.creteAccordion("COME PREFERISCI MUOVERTI");
+            var accordionTransportPreferences = LayoutHelper.createAccordion("COME PREFERISCI MUOVERTI");
 
             accordionTransportPreferences.BackgroundColor = (Color)Application.Current.Resources["AppOrange"];
             accordionTransportPreferences.IndicatorView = LayoutHelper.labelIcon("\uf077", 30, "White", "FontAwesomeSolid");
