@@ -183,8 +183,8 @@ namespace CaltezaServer
         /// <summary>Great-circle distance in km.</summary>
         public static double Km(double lat1, double lon1, double lat2, double lon2)
         {
-            double R(double d) => d * Math.PI / 180;
-            var a = Math.Pow(Math.Sin(R(lat2 - lat1) / 2), 2) + Math.Cos(R(lat1)) * Math.Cos(R(lat2)) * Math.Pow(Math.Sin(R(lon2 - lon1) / 2), 2);
+            double Radians(double d) => d * Math.PI / 180;
+            var a = Math.Pow(Math.Sin(Radians(lat2 - lat1) / 2), 2) + Math.Cos(Radians(lat1)) * Math.Cos(Radians(lat2)) * Math.Pow(Math.Sin(Radians(lon2 - lon1) / 2), 2);
             return 6371 * 2 * Math.Asin(Math.Sqrt(a));
         }
 

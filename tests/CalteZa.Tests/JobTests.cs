@@ -4,13 +4,13 @@ using Xunit;
 namespace CalteZa.Tests
 {
     /// <summary>
-    /// The CalteZa jobs (../shared/JOBS.md C1–C19) as the user does them on the phone's screen,
+    /// What the CalteZa app does for its user, done as the user does it on the phone's screen,
     /// each from a fresh start of the real App against the server stand-in.
     /// </summary>
     public class JobTests
     {
         [Fact]
-        public void C1_C18_map_loads_the_region_moved_to_zooms_on_a_cluster_and_shows_a_pin_then_the_credits()
+        public void Map_loads_the_region_moved_to_zooms_on_a_cluster_and_shows_a_pin_then_the_credits()
         {
             using var phone = new PhoneSession();
             // At start the map is not drawn yet, so the first load takes the app's default box:
@@ -40,7 +40,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C2_C7_list_searches_sorts_and_opens_and_hearts_from_list_and_detail_fill_the_favourites()
+        public void List_searches_sorts_and_opens_and_hearts_from_list_and_detail_fill_the_favourites()
         {
             using var phone = new PhoneSession();
             Assert.Contains("Non hai ancora selezionato nessun punto di interesse", phone.Do("tap heart_button.png"));
@@ -73,7 +73,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C3_filter_by_place_dates_and_types_then_around_me_then_cleared()
+        public void Filter_by_place_dates_and_types_then_around_me_then_cleared()
         {
             using var phone = new PhoneSession();
             // A phone that knows no position of its own leaves "around me" off.
@@ -108,7 +108,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C4_signed_in_user_gets_recommendations_from_the_filter_page()
+        public void Signed_in_user_gets_recommendations_from_the_filter_page()
         {
             using var phone = new PhoneSession();
             Assert.DoesNotContain("SUGGERITI PER TE", phone.Do("tap FILTRI"));
@@ -121,7 +121,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C5_details_show_hours_openings_contacts_and_related_events_and_open_maps_audio_360_and_gallery()
+        public void Details_show_hours_openings_contacts_and_related_events_and_open_maps_audio_360_and_gallery()
         {
             using var phone = new PhoneSession();
             var screen = phone.Do("tab QR-Code", "scan poi:1");
@@ -156,7 +156,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C6_reviews_are_read_opened_and_mine_written_after_signing_in_then_edited()
+        public void Reviews_are_read_opened_and_mine_written_after_signing_in_then_edited()
         {
             using var phone = new PhoneSession();
             var screen = phone.Do("tab QR-Code", "scan poi:2", "tap L'OPINIONE");
@@ -180,7 +180,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C8_inner_structure_goes_down_to_an_artefact_with_descriptions_and_slider()
+        public void Inner_structure_goes_down_to_an_artefact_with_descriptions_and_slider()
         {
             using var phone = new PhoneSession();
             var screen = phone.Do("tab QR-Code", "scan poi:2", "tap VISITA", "tap MOSTRA TUTTO");
@@ -201,7 +201,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C9_indoor_route_from_start_room_to_goal_room_and_its_error_when_the_service_is_down()
+        public void Indoor_route_from_start_room_to_goal_room_and_its_error_when_the_service_is_down()
         {
             using var phone = new PhoneSession();
             phone.Do("tab QR-Code", "scan poi:2", "tap VISITA", "tap circle_itinerary_indoor.png", "tap Palazzo del MARCA", "tap Piano terra");
@@ -221,7 +221,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C10_C12_C14_itinerary_made_from_favourites_is_saved_to_the_bag_followed_reviewed_and_deleted()
+        public void Itinerary_made_from_favourites_is_saved_to_the_bag_followed_reviewed_and_deleted()
         {
             using var phone = new PhoneSession();
             Assert.Contains("Non puoi visualizzare la pagina se non hai effettuato il login", phone.Do("tab Valigia", "tap Annulla"));
@@ -261,7 +261,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C11_C13_tour_planned_from_favourites_is_saved_to_the_bag_then_activated_marked_and_uploaded()
+        public void Tour_planned_from_favourites_is_saved_to_the_bag_then_activated_marked_and_uploaded()
         {
             using var phone = new PhoneSession();
             phone.Do("pan 3 38.91 16.59 5", "tap LISTA", "tap 4", "tap 6", "tap 8", "back", "tap selected_heart.png", "tap Pianifica la visita");
@@ -295,7 +295,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C15_profile_refuses_bad_sign_ins_registers_edits_changes_the_photo_and_signs_out()
+        public void Profile_refuses_bad_sign_ins_registers_edits_changes_the_photo_and_signs_out()
         {
             using var phone = new PhoneSession();
             Assert.Contains("Login fallito", phone.Do("tab Profilo", "tap Entra"));
@@ -337,7 +337,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C16_C17_scanned_codes_open_a_detail_and_totems_that_are_connected_freed_and_taken_by_others_live()
+        public void Scanned_codes_open_a_detail_and_totems_that_are_connected_freed_and_taken_by_others_live()
         {
             using var phone = new PhoneSession();
             Assert.Contains("=== Mostra: Rotella e il Novecento ===", phone.Do("tab QR-Code", "scan event:101"));
@@ -367,7 +367,7 @@ namespace CalteZa.Tests
         }
 
         [Fact]
-        public void C19_usage_log_goes_to_the_server_after_five_closed_detail_pages_and_at_sign_out()
+        public void Usage_log_goes_to_the_server_after_five_closed_detail_pages_and_at_sign_out()
         {
             using var phone = new PhoneSession();
             phone.Do("tab QR-Code", "scan poi:1", "back", "scan event:103", "back", "scan poi:2", "tap VISITA", "tap REPERTI", "tap Busto marmoreo");

@@ -7,7 +7,7 @@ using Xunit;
 namespace CalteZa.Tests
 {
     /// <summary>
-    /// The client-side rules the CalteZa jobs rest on, through the app's model classes and the
+    /// The client-side rules the CalteZa app rests on, through the app's model classes and the
     /// JSON the server sends.
     /// </summary>
     public class ModelRulesTests
