@@ -66,8 +66,8 @@ namespace CalteZa.Views
             addOnDayClicked = new Command<object>((key) =>
             {
                 int position = (int) key;
-                // SelectedList_ItemTapped later adds the chosen stop to this day, so the index has to be
-                // stored before the selection view is shown.
+                // SelectedList_ItemTapped later adds the chosen stop to this day, so the index has to
+                // be stored before the selection view is shown.
                 viewModel.clickedDay = position;
                 mainStack.Children.Remove(scroll);
                 mainStack.Children.Add(poiSelectedStack);
